@@ -1,0 +1,10 @@
+namespace UIClan.Lab
+{
+	public class UIResearchInfo
+	{
+
+		public UIResearchInfo()
+		{
+        }
+	}
+}

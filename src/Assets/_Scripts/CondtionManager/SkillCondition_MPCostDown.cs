@@ -1,0 +1,43 @@
+using UnityEngine;
+using JalroRio;
+public class SkillCondition_MPCostDown : SkillConditionBase
+{
+    public override bool Approch(ConditionData data, IUnitTargetInfomation targetInfo)
+    {
+        if (targetInfo == null) 
+            return false;
+
+        SkillCondition_MPCostDown condition = targetInfo.conditionInfo.SkillConditionGroup.Get_SkillCondition<SkillCondition_MPCostDown>(Global.SkillCondition_BuffType.MP_COST_DOWN);
+        if (condition == null && targetInfo is Sample_Unit)
+        {
+            condition = targetInfo.trs.gameObject.AddComponent<SkillCondition_MPCostDown>();
+            condition._ConditionData = data;
+            condition._target = targetInfo;
+
+            condition._target.conditionInfo.SkillConditionGroup.Add_SkillCondition(condition);
+            return true;
+        }
+        if (condition == null)
+            return false;
+        if (condition._ConditionData.CalcedValue <= data.CalcedValue)
+        {
+            if (targetInfo is Sample_Unit)
+            { 
+                condition._ConditionData = data;
+            }
+            return true;
+        }
+
+        return false;
+    }
+
+    public override void OnUpdate()
+    {
+
+    }
+
+    public override void OnRelease()
+    {
+        base.OnRelease();
+    }
+}

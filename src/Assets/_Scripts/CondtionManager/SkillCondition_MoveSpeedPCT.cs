@@ -1,0 +1,46 @@
+using UnityEngine;
+
+public class SkillCondition_MoveSpeedPCT : SkillConditionBase
+{
+    public override bool Approch(ConditionData data, IUnitTargetInfomation targetInfo)
+    {
+        if (targetInfo == null) return false;
+
+        SkillCondition_MoveSpeedPCT condition = targetInfo.conditionInfo.SkillConditionGroup.Get_SkillCondition<SkillCondition_MoveSpeedPCT>(Global.SkillCondition_BuffType.MOVE_SPEED_PCT);
+        if (condition == null)
+        {
+            condition = targetInfo.trs.gameObject.AddComponent<SkillCondition_MoveSpeedPCT>();
+            condition._ConditionData = data;
+            condition._target = targetInfo;
+
+            condition._target.Attribute.MOVE_SPEED.PctValue += condition._ConditionData.CalcedValuePct;
+            condition._target.conditionInfo.SkillConditionGroup.Add_SkillCondition(condition);
+            return true;
+        }
+        if (condition._ConditionData.CalcedValuePct <= data.CalcedValuePct)
+        {
+            condition._target.Attribute.MOVE_SPEED.PctValue -= condition._ConditionData.CalcedValuePct;
+            condition._ConditionData = data;
+            condition._target.Attribute.MOVE_SPEED.PctValue += condition._ConditionData.CalcedValuePct;
+            return true;
+        }
+
+        return false;
+    }
+
+    public override void OnUpdate()
+    {
+
+    }
+
+    public override void OnRelease()
+    {
+
+        if (_target != null)
+        {
+            _target.Attribute.MOVE_SPEED.PctValue -= _ConditionData.CalcedValuePct;
+        }
+
+            base.OnRelease();
+    }
+}

@@ -1,0 +1,104 @@
+using UnityEngine;
+using  JalroRio;
+using Vectrosity;
+using Newtonsoft.Json;
+using System.Text;
+
+public class DefObject : MonoBehaviour
+{
+	public DefenceBattle_Info info;
+	public UISprite image;
+	public UILabel label;
+		public UIButton button;
+		public UILabel lblCount;
+		public UISprite rarity;
+
+		public void Init(ref DefenceBattle_Info ninfo, string sprname, string spawntim, int nrarity =-1, int count = 1)
+		{
+			info = ninfo;
+		image = UITool.FindComponent<UISprite> (transform, "image");
+			image.spriteName = sprname;
+		label = UITool.FindComponent<UILabel> (transform, "lblTime");
+			label.text = string.Format (GlobalFunction.GetString (10000088), spawntim);
+
+		lblCount = UITool.FindComponent<UILabel> (transform, "lblCount");
+		if (lblCount != null)
+			lblCount.text = string.Format (GlobalFunction.GetString (10000089), count.ToString("#,0"));
+
+		if (nrarity > -1) {
+			rarity = UITool.FindComponent<UISprite> (image, "back");
+
+			switch (nrarity)
+			{
+			case 0:
+					rarity.spriteName = "Bg_Minian_board01";
+				break;
+			case 1:
+					rarity.spriteName = "Bg_Minian_board02";
+					break;
+			case 2:
+					rarity.spriteName = "Bg_Minian_board03";
+					break;
+			case 3:
+					rarity.spriteName = "Bg_Minian_board04";
+				break;
+			}
+				
+		}
+		button = image.GetComponent<UIButton> ();
+		button.tweenTarget = null;
+		button.onClick.Clear ();
+		button.onClick.Add (new EventDelegate (onClicked));
+	}
+
+		public void onClicked()
+		{
+			if(ReferenceEquals(SingletonBase<DefenceBattleEditor>.Instance.UI.defObjSelect , this))
+			{
+				UnSelect ();
+				SingletonBase<DefenceBattleEditor>.Instance.UI.defObjSelect = null;
+				return;
+			}
+			if (SingletonBase<DefenceBattleEditor>.Instance.UI.defObjSelect != null)
+				SingletonBase<DefenceBattleEditor>.Instance.UI.defObjSelect.UnSelect ();
+		image.color = Color.red; 
+			SingletonBase<DefenceBattleEditor>.Instance.UI.defObjSelect = this;
+			SingletonBase<DefenceBattleEditor>.Instance.UI.selectType = info.SummonType;
+			switch (info.SummonType) {
+		case Global.DEFENCEBATTLE_SUMMONTYPE.AVATAR:
+		case Global.DEFENCEBATTLE_SUMMONTYPE.MINION:
+			int[] cb = CellManager.Instance.GetCellPosXZ (VVector3.GetVec3(info.SpawnX,0f,info.SpawnZ));
+			Vector2 cellPos = VVector2.GetVec2 (cb [0], cb [1]);
+			SingletonBase<DefenceBattleEditor>.Instance.UI.Cell = CellManager.Instance.GetConvertPos ((int)cellPos.x, (int)cellPos.y).ToString ();
+				SingletonBase<DefenceBattleEditor>.Instance.UI.Level = info.Value;
+
+				string uname = TableManager.Instance.Get<TableUnit> ().GetData(int.Parse(info.Idx)).name;
+				for (int i=0;i<SingletonBase<DefenceBattleEditor>.Instance.UI.unitlist.Length;i++)
+				{
+					if (uname == SingletonBase<DefenceBattleEditor>.Instance.UI.unitlist [i]) {
+						SingletonBase<DefenceBattleEditor>.Instance.UI.unitarrayIndex = i;
+						break;
+					}
+				}
+				break;
+			case Global.DEFENCEBATTLE_SUMMONTYPE.ITEM:
+				string iname = TableManager.Instance.Get<TableItem> ().GetData(int.Parse(info.Idx)).name;
+				for (int i=0;i<SingletonBase<DefenceBattleEditor>.Instance.UI.itemlist.Length;i++)
+				{
+					if (iname == SingletonBase<DefenceBattleEditor>.Instance.UI.itemlist [i]) {
+						SingletonBase<DefenceBattleEditor>.Instance.UI.itemarrayIndex = i;
+						break;
+					}
+				}
+				break;
+			}
+		SingletonBase<DefenceBattleEditor>.Instance.UI.SpawnTimer = info.SpawnTime;
+		}
+
+		public void UnSelect()
+		{
+			image.color = Color.white;
+			SingletonBase<DefenceBattleEditor>.Instance.UI.defObjSelect = null;
+		}
+
+}

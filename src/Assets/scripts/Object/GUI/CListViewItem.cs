@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/*
+ * DESC: ListView Item Container
+ */
+public class CListViewItem 
+{
+	public int m_Index;
+	public GameObject m_GameObject;
+}

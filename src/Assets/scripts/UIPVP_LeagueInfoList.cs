@@ -1,0 +1,5 @@
+using Monster;
+
+public class UIPVP_LeagueInfoList : UIListBase<TablePVPLeague.Data>
+{
+}

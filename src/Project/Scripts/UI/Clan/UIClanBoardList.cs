@@ -1,0 +1,8 @@
+using JalroRio;
+
+namespace UIClan
+{
+	public class UIClanBoardList : UIListBase<ClanManager.ClanBoardData>
+	{
+	}
+}

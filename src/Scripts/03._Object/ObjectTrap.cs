@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ObjectTrap : ObjectBase {
+	protected override void Awake() {
+		base.Awake();
+	}
+}

@@ -1,0 +1,15 @@
+namespace UIBattleRecord.List
+{
+	/// <summary>
+	/// 공격기록 리스트 전용
+	/// </summary>
+    public class UIBattleRecord_ListAttack : UIBattleRecord_ListBase
+    {
+        public override void Reset()
+        {
+            SetData(new System.Collections.Generic.List<UIBattleSlot_Module.RECORD_MODULE>(Model.recordAttaks));
+
+            base.Reset();
+        }
+    }
+}
