@@ -4,6 +4,7 @@ using Ot;
 using JalroRio;
 
 
+#if IDEFENCEMODEL_REPEAT // repeat of IDefenceModel in Scripts/Global/GlobalDefine.cs, left out of the build
 public interface IDefenceModel
 {
 	IUnitTargetInfomation target { get; }
@@ -21,6 +22,7 @@ public interface IDefenceModel
 	void DieUnit(IUnitTargetInfomation trUnit);
 	void ForceTarget(IUnitTargetInfomation trUnit);
 }
+#endif
 
 public class DefenceModelBase : MonoBehaviour
 {

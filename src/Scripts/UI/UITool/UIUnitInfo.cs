@@ -83,12 +83,12 @@ namespace UICard
                 {
                     if (m_unitData.idx != UnitIndex)
                     {
-                        m_unitData = JalroRio.SingletonBase<JalroRio.TableManager>.Instance.Get<TableUnit>().GetData(UnitIndex);
+                        m_unitData = JalroRio.SingletonBase<TableManager>.Instance.Get<TableUnit>().GetData(UnitIndex);
                     }
                 }
                 else
                 {
-                    m_unitData = JalroRio.SingletonBase<JalroRio.TableManager>.Instance.Get<TableUnit>().GetData(UnitIndex);
+                    m_unitData = JalroRio.SingletonBase<TableManager>.Instance.Get<TableUnit>().GetData(UnitIndex);
                 }
 
                 return m_unitData;
@@ -386,7 +386,7 @@ namespace UICard
         {
             if (unitData != null)
             {
-                TableUnitSkill.Data unitSkillData = JalroRio.SingletonBase<JalroRio.TableManager>.Instance.Get<TableUnitSkill>().GetData(unitData.skill_idx[0]);
+                TableUnitSkill.Data unitSkillData = JalroRio.SingletonBase<TableManager>.Instance.Get<TableUnitSkill>().GetData(unitData.skill_idx[0]);
 
                 SetAITarget(UnitData);
                 SetSkilltargetsubType(unitSkillData);

@@ -1,0 +1,209 @@
+// Plain stand-in for the game's server: answers from files in a data folder on 127.0.0.1 and records every request it gets.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading.Tasks;
+
+namespace GameServer
+{
+	// One request as the server saw it. Params are the fields of the JSON object the client posts in the form field "data"
+	// (strings as they are, other values as JSON text); a body without that field gives its form fields instead.
+	public class Request
+	{
+		public string Method;
+		public string Route;
+		public string Body;
+		public string Data;
+		public Dictionary<string, string> Params = new Dictionary<string, string>();
+	}
+
+	// GET /a/b answers with <data>/a/b (404 when missing); POST /a/b answers with <data>/a/b.json, or with the plainest success
+	// body when that file is missing. The client's encryption is not undone: keep RequestHandler.cryption off with this server.
+	public class Server
+	{
+		public const string SuccessBody = "{\"error_code\":0,\"result\":\"success\"}";
+
+		readonly List<Request> m_requests = new List<Request>();
+		HttpListener m_listener;
+		string m_dataFolder;
+
+		public int Port { get; private set; }
+
+		public string Url
+		{
+			get { return "http://127.0.0.1:" + Port + "/"; }
+		}
+
+		// A copy of the requests received so far, oldest first.
+		public List<Request> Requests
+		{
+			get
+			{
+				lock (m_requests)
+				{
+					return new List<Request>(m_requests);
+				}
+			}
+		}
+
+		// Port 0 takes a free port (read it back from Port).
+		public void Start(int port, string dataFolder)
+		{
+			if (port == 0)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
+			Port = port;
+			m_dataFolder = Path.GetFullPath(dataFolder);
+			m_listener = new HttpListener();
+			m_listener.Prefixes.Add(Url);
+			m_listener.Start();
+			Task.Run(Loop);
+		}
+
+		public void Stop()
+		{
+			if (m_listener != null)
+			{
+				m_listener.Close();
+				m_listener = null;
+			}
+		}
+
+		async Task Loop()
+		{
+			HttpListener listener = m_listener;
+			while (listener.IsListening)
+			{
+				HttpListenerContext context;
+				try
+				{
+					context = await listener.GetContextAsync();
+				}
+				catch (Exception)
+				{
+					return;
+				}
+				_ = Task.Run(() => Answer(context));
+			}
+		}
+
+		void Answer(HttpListenerContext context)
+		{
+			try
+			{
+				Request request = Record(context.Request);
+				Console.WriteLine("[GameServer] " + request.Method + " " + request.Route + (request.Data != null ? " " + request.Data : ""));
+
+				string path = FilePath(request.Route, request.Method == "POST" ? ".json" : "");
+				byte[] body = null;
+				if (path != null && File.Exists(path))
+				{
+					body = File.ReadAllBytes(path);
+				}
+				else if (request.Method == "POST")
+				{
+					body = Encoding.UTF8.GetBytes(SuccessBody);
+				}
+
+				HttpListenerResponse response = context.Response;
+				if (body == null)
+				{
+					response.StatusCode = 404;
+					body = Encoding.UTF8.GetBytes("not found: " + request.Route);
+				}
+				response.ContentLength64 = body.Length;
+				response.OutputStream.Write(body, 0, body.Length);
+				response.Close();
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[GameServer] " + e.Message);
+				context.Response.Abort();
+			}
+		}
+
+		Request Record(HttpListenerRequest httpRequest)
+		{
+			Request request = new Request();
+			request.Method = httpRequest.HttpMethod;
+			request.Route = Uri.UnescapeDataString(httpRequest.Url.AbsolutePath);
+			using (StreamReader reader = new StreamReader(httpRequest.InputStream, Encoding.UTF8))
+			{
+				request.Body = reader.ReadToEnd();
+			}
+
+			Dictionary<string, string> fields = ParseForm(request.Body);
+			if (fields.TryGetValue("data", out request.Data))
+			{
+				ReadParams(request.Data, request.Params);
+			}
+			else
+			{
+				request.Params = fields;
+			}
+
+			lock (m_requests)
+			{
+				m_requests.Add(request);
+			}
+			return request;
+		}
+
+		static Dictionary<string, string> ParseForm(string body)
+		{
+			Dictionary<string, string> fields = new Dictionary<string, string>();
+			foreach (string pair in body.Split('&', StringSplitOptions.RemoveEmptyEntries))
+			{
+				int at = pair.IndexOf('=');
+				string name = at < 0 ? pair : pair.Substring(0, at);
+				string value = at < 0 ? "" : pair.Substring(at + 1);
+				fields[Unescape(name)] = Unescape(value);
+			}
+			return fields;
+		}
+
+		static string Unescape(string s)
+		{
+			return Uri.UnescapeDataString(s.Replace('+', ' '));
+		}
+
+		// Encrypted or otherwise not a JSON object: no params, the raw text stays in Data.
+		static void ReadParams(string json, Dictionary<string, string> result)
+		{
+			try
+			{
+				using (JsonDocument doc = JsonDocument.Parse(json))
+				{
+					if (doc.RootElement.ValueKind != JsonValueKind.Object)
+					{
+						return;
+					}
+					foreach (JsonProperty property in doc.RootElement.EnumerateObject())
+					{
+						JsonElement value = property.Value;
+						result[property.Name] = value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
+					}
+				}
+			}
+			catch (JsonException)
+			{
+			}
+		}
+
+		// The file for a route inside the data folder, or null for a route that leaves it.
+		string FilePath(string route, string extension)
+		{
+			string path = Path.GetFullPath(Path.Combine(m_dataFolder, route.TrimStart('/') + extension));
+			string root = m_dataFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+			return path.StartsWith(root, StringComparison.Ordinal) ? path : null;
+		}
+	}
+}
