@@ -10,6 +10,13 @@ public class UIAttendance_Controller : JalroRio.UIBase, IController
 		Close,			// 닫기
 	}
 
+	/// <summary> 하위 페이지에서 보내는 이벤트 값 </summary>
+	public static class EECV
+	{
+		public const int OPEN_VIEWER = (int)EVENT_TYPE.Viewer;	// 선택한 페이지 열기
+		public const int OPEN_LOBBY = (int)EVENT_TYPE.Close;	// 닫고 로비로
+	}
+
 	private bool activated = false;
 	public bool IsFirst
 	{

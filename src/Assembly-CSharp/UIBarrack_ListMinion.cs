@@ -1,6 +1,8 @@
 using Sort;
 using System.Collections.Generic;
 using UIArmySort;
+using JalroRio;
+using eSortType = UIArmySort.eSortType;
 
 public class UIBarrack_ListMinion : UIListBase<int>
 {

@@ -12,6 +12,7 @@ namespace Sort
         {
             LOGIN_TIME,  
             MINIGAME,      
+            NAME,
         }
 
         private static SortBase<SortData>.DelegateKeyType dGetPopup = null;
@@ -28,6 +29,7 @@ namespace Sort
             {
                 case SortType.MINIGAME: return KeyType.INT;               
                     case SortType.LOGIN_TIME: return KeyType.DOUBLE;
+                    case SortType.NAME: return KeyType.STRING;
             }
 
             return KeyType.NONE;
@@ -59,6 +61,15 @@ namespace Sort
                     case SortType.LOGIN_TIME: return target_data.LoginTime;
                 }
                 return base.GetDoubleKey(sortType);
+            }
+
+            public override string GetStringKey(byte sortType)
+            {
+                switch ((SortType)sortType)
+                {
+                    case SortType.NAME: return target_data.Name;
+                }
+                return base.GetStringKey(sortType);
             }
         }
     }

@@ -27,6 +27,7 @@ public class UILobby : UIBase
     public const int kSelectDefaultIndex = -99;
     public int selectedUsersBldgIdx = kSelectDefaultIndex;
     public int selectedBlockIdx = kSelectDefaultIndex;
+    UIUserResouce_Manager.AddResourceType topResType = UIUserResouce_Manager.AddResourceType.NONE;
     public ObjectBuilding clickedBuilding { get; set; }
 
     GameObject newAvatar;

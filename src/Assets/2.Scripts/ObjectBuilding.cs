@@ -433,7 +433,7 @@ public class ObjectBuilding : ObjectBase, IUnitTargetInfomation, IDrag_Hit {
                         {
                             if (isSelect)
                             {
-                                uiHUD.ShowLobbyBuildingName(users_bldg_idx, true);
+                                uiHUD.ShowLobbyBuildingName(users_bldg_idx, true, false);
                             }
                             else
                             {
@@ -876,7 +876,7 @@ public class ObjectBuilding : ObjectBase, IUnitTargetInfomation, IDrag_Hit {
             }
             else
             {
-                if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.BATTLE || BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REVENGE)
+                if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.PVP || BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REVENGE)
                 {
                     BattleModule_Timer timer = CommanderManager.instance.BattleTimer;
 
@@ -943,7 +943,7 @@ public class ObjectBuilding : ObjectBase, IUnitTargetInfomation, IDrag_Hit {
 
         if(stateEffect != null)
         {
-            stateEffect.OnSpawnState();
+            stateEffect.OnSpawnState(true);
         }
 
         Attr.HP.Init(Attr.HP_MAX.NowValue);

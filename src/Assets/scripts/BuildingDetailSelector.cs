@@ -132,7 +132,7 @@ public class UILobby_BuildSelect : MonoBehaviour {
 		selectBtnInfo.gameObject.SetActive(true);
 		selectBtnBlockRemove.gameObject.SetActive(false);
 		
-		if (tableBuilding.category == (int) Global.DEF_BLDG_CATEGORY.DEF_BLDG_CATEGORY_CONST) 
+		if (tableBuilding.category == (int) Global.DEF_BLDG_CATEGORY.DEF_BLDG_CATEGORY_DECO) 
 		{
             selectBtnUpgrade.gameObject.SetActive(false);
 			selectBtnCancel.gameObject.SetActive(false);

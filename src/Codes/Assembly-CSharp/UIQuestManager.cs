@@ -121,7 +121,7 @@ public class UIQuestManager : UIBase
 
 		UpdateNewMark();
 
-		PlayAnim();
+		PlayAnim(true);
 	}
 
 	void	onClicked_Category( int _category )

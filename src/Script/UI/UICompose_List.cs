@@ -102,17 +102,17 @@ public class UICompose_List : UIListBase<TableUnitCompose.Data> {
     {
         List<Sort.SSortValue> sortVal = new List<Sort.SSortValue>();
 
-        sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.IS_COMPOSE, false ) );
+        sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.ISGET, false ) );
 
         switch( sortType )
         {
-            case UIArmySort.eSortType.RARITY:   sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.RARITY, isIncrease ) ); break;
-            case UIArmySort.eSortType.COST:     sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.COST, isIncrease ) ); break;
-            case UIArmySort.eSortType.LEVEL:    sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.LEVEL, isIncrease ) ); break;
-            case UIArmySort.eSortType.HP:       sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.HP, isIncrease ) ); break;
-            case UIArmySort.eSortType.DAMAGE:   sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.DAMAGE, isIncrease ) ); break;
+            case UIArmySort.eSortType.RARITY:   sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.RARITY, isIncrease ) ); break;
+            case UIArmySort.eSortType.COST:     sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.COST, isIncrease ) ); break;
+            case UIArmySort.eSortType.LEVEL:    sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.LEVEL, isIncrease ) ); break;
+            case UIArmySort.eSortType.HP:       sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.HP, isIncrease ) ); break;
+            case UIArmySort.eSortType.DAMAGE:   sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.DAMAGE, isIncrease ) ); break;
         }
-        sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.eSortType.TYPE, true ) );
+        sortVal.Add( new Sort.SSortValue( (int)Sort.SortUnitComposeData.SortType.INDEX, true ) );
 
         List<Sort.SortUnitComposeData.SortData> pSortList = new List<Sort.SortUnitComposeData.SortData>();
 

@@ -243,7 +243,7 @@ public class SocialManager : GlobalBase<SocialManager> {
 
     void BallonArrived()
     {
-        UIHUD UIHUD = JalroRio.UIManager.Instance.Get<UIHUD>();
+        UIHUD UIHUD = UIManager.Instance.Get<UIHUD>();
         if (UIHUD != null)
         {
             UIHUD.AddLobbyGatherFp(balloonTransform);
@@ -440,7 +440,7 @@ public class SocialManager : GlobalBase<SocialManager> {
     // request Friend
     public void Request_FriendRequest(string request_id, Action<JsonData, int> del)
     {
-        UILobbyOtherUser UIFriendInfo = JalroRio.UIManager.Instance.Get<UILobbyOtherUser>();
+        UILobbyOtherUser UIFriendInfo = UIManager.Instance.Get<UILobbyOtherUser>();
         if (UIFriendInfo.IsActivate == true && targetFriendInfo.User_ID == request_id)
         {
             del += UIFriendInfo.OnResponse_FriendRequest;
@@ -456,7 +456,7 @@ public class SocialManager : GlobalBase<SocialManager> {
     // request Friend
     public void Request_FriendReceiveAllow(string request_id, Action<JsonData, int> del)
     {
-        UILobbyOtherUser UIFriendInfo = JalroRio.UIManager.Instance.Get<UILobbyOtherUser>();
+        UILobbyOtherUser UIFriendInfo = UIManager.Instance.Get<UILobbyOtherUser>();
         if (UIFriendInfo.IsActivate == true && targetFriendInfo.User_ID == request_id)
         {
             del += UIFriendInfo.OnResponse_ReceiveAllow;
@@ -473,7 +473,7 @@ public class SocialManager : GlobalBase<SocialManager> {
     public void Request_FriendDelete(string request_id, Action<JsonData, int> del)
     {
         // 친구 정보 페이지에서 해당 친구의 정보 페이지인 경우 호출
-        UILobbyOtherUser UIFriendInfo = JalroRio.UIManager.Instance.Get<UILobbyOtherUser>();
+        UILobbyOtherUser UIFriendInfo = UIManager.Instance.Get<UILobbyOtherUser>();
         if (UIFriendInfo.IsActivate == true && targetFriendInfo.User_ID == request_id)
         {
             del += UIFriendInfo.OnResponse_Delete;
@@ -490,7 +490,7 @@ public class SocialManager : GlobalBase<SocialManager> {
     public void Request_RequestCancel(string request_id, Action<JsonData, int> del)
     {
         // 친구 정보 페이지에서 해당 친구의 정보 페이지인 경우 호출
-        UILobbyOtherUser UIFriendInfo = JalroRio.UIManager.Instance.Get<UILobbyOtherUser>();
+        UILobbyOtherUser UIFriendInfo = UIManager.Instance.Get<UILobbyOtherUser>();
         if (UIFriendInfo.IsActivate == true && targetFriendInfo.User_ID == request_id)
         {
             del += UIFriendInfo.OnResponse_Delete;
@@ -505,7 +505,7 @@ public class SocialManager : GlobalBase<SocialManager> {
     // request Friend point send once
     public void Request_FriendPointSend(string friend_id, Action<JsonData, int> del)
     {
-        UILobbyOtherUser UIFriendInfo = JalroRio.UIManager.Instance.Get<UILobbyOtherUser>();
+        UILobbyOtherUser UIFriendInfo = UIManager.Instance.Get<UILobbyOtherUser>();
         if (UIFriendInfo.IsActivate == true && targetFriendInfo.User_ID == friend_id)
         {
             del += UIFriendInfo.OnResponse_FriendPointSend;
@@ -522,7 +522,7 @@ public class SocialManager : GlobalBase<SocialManager> {
     public void Request_FriendPointSendAll(Action<JsonData, int> del)
     {
 
-        UILobbyOtherUser UIFriendInfo = JalroRio.UIManager.Instance.Get<UILobbyOtherUser>();
+        UILobbyOtherUser UIFriendInfo = UIManager.Instance.Get<UILobbyOtherUser>();
         if (UIFriendInfo.IsActivate == true )
         {
             del += UIFriendInfo.OnResponse_FriendPointSend;
@@ -611,7 +611,7 @@ public class SocialManager : GlobalBase<SocialManager> {
             BallonEntrance();
         }
 
-        JalroRio.GuideManager.Instance.EndCheck();
+        GuideManager.Instance.EndCheck();
     }
 
     #region Response
@@ -706,7 +706,7 @@ public class SocialManager : GlobalBase<SocialManager> {
             UserDataManager.Instance.UpdateData(jsonData);
             UIUserResouce_Manager.instance.UpdateMoney();
 
-            UISystemMessage UISystemMessage = JalroRio.UIManager.Instance.Get<UISystemMessage>();
+            UISystemMessage UISystemMessage = UIManager.Instance.Get<UISystemMessage>();
 
             if (UISystemMessage != null)
             {
@@ -732,7 +732,7 @@ public class SocialManager : GlobalBase<SocialManager> {
             UserDataManager.Instance.UpdateData(jsonData);
             UIUserResouce_Manager.instance.UpdateMoney();
 
-            UISystemMessage UISystemMessage = JalroRio.UIManager.Instance.Get<UISystemMessage>();
+            UISystemMessage UISystemMessage = UIManager.Instance.Get<UISystemMessage>();
 
             if (UISystemMessage != null)
             {
@@ -760,7 +760,7 @@ public class SocialManager : GlobalBase<SocialManager> {
 
             //아래 DATA세팅 해주지 않으면 UILOBBY_VIEW에서 타겟의 유저의 타운 세팅 못해줌
             UserDataManager.Instance.target.Target_IDX = TargetFriendInfo.User_ID;
-            JalroRio.UIManager.Instance.DeactivateByType(JalroRio.UIBase.TYPE.Popup);
+            UIManager.Instance.DeactivateByType(JalroRio.UIBase.TYPE.Popup);
         }
 
         OnDelegate_Request(jsonData, errorCode);

@@ -138,7 +138,7 @@ namespace UIAttendance_NR
 
             switch ( page )
             {
-                case Page_Type.Main:                    prefab_path = "Attendance/Attendance_N";                break;
+                case Page_Type.New:                     prefab_path = "Attendance/Attendance_N";                break;
             }
 
             GameObject prefab = null;

@@ -667,7 +667,7 @@ public class UIHUD : UIBase
     }
 
 
-    public void ShowReconBuildingInfo(Transform trTarget, int bldg_idx, int level, bool show)
+    public void ShowReconBuildingInfo(Transform trTarget = null, int bldg_idx = 0, int level = 0, bool show = false)
     {
         UISprite sprBg = reconGroup.transform.FindChild("BG").GetComponent<UISprite>();
         UILabel labelBdlgName = reconGroup.transform.FindChild("NameLabel").GetComponent<UILabel>();

@@ -395,7 +395,7 @@ public class UIArmy_PopupSelectDeck : UIBase
         packet.Add("deck_num", m_armyDeck.SelectDeckIndex());
         packet.Add("slot_num", slotNum);
 
-        SingletonBase<UIManager>.Instance.ShowIndicator();
+        SingletonBase<UIManager>.Instance.ShowIndicator(true);
         SingletonBase<RequestHandler>.Instance.Request("/minion/deck/slot.in", packet, OnResponseMinionDeckSlotIn, true);
     }
 
@@ -418,7 +418,7 @@ public class UIArmy_PopupSelectDeck : UIBase
         packet.Add("deck_num", m_armyDeck.SelectDeckIndex());
         packet.Add("slot_num", slotNum);
 
-        SingletonBase<UIManager>.Instance.ShowIndicator();
+        SingletonBase<UIManager>.Instance.ShowIndicator(true);
         SingletonBase<RequestHandler>.Instance.Request("/minion/deck/slot.out", packet, OnResponseMinionDeckSlotOut, true);
     }
 
@@ -446,7 +446,7 @@ public class UIArmy_PopupSelectDeck : UIBase
         packet.Add("slot_num", slotNum);
         packet.Add("target_slot_num", targetSlotNum);
 
-        SingletonBase<UIManager>.Instance.ShowIndicator();
+        SingletonBase<UIManager>.Instance.ShowIndicator(true);
         SingletonBase<RequestHandler>.Instance.Request("/minion/deck/slot.swap", packet, OnResponseMinionDeckSlotChange, true);
     }
 

@@ -165,7 +165,7 @@ public static class StringHandle // 문자열 처리
     }
 
     // 문자열 바이트 끊기
-    public static string CutByte( string strVal, int strLength, string strReplace )
+    public static string CutByte( string strVal, int strLength, string strReplace = "" )
     {
         if ( string.IsNullOrEmpty( strVal ) )
         {

@@ -18,6 +18,19 @@ namespace UnityEngine
 		public static float Max(float a, float b) { return a > b ? a : b; }
 		public static int Max(int a, int b) { return a > b ? a : b; }
 
+		public static float Max(params float[] values)
+		{
+			float m = values.Length > 0 ? values[0] : 0f;
+			foreach (float v in values)
+			{
+				if (v > m)
+				{
+					m = v;
+				}
+			}
+			return m;
+		}
+
 		public static float Clamp(float value, float min, float max)
 		{
 			if (value < min)

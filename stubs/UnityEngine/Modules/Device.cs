@@ -68,6 +68,15 @@ namespace UnityEngine
 		{
 			Debug.Log("[Application] OpenURL " + url);
 		}
+
+		// Nothing to close here: the quit is only recorded.
+		public static bool hasQuit { get; private set; }
+
+		public static void Quit()
+		{
+			Debug.Log("[Application] Quit");
+			hasQuit = true;
+		}
 	}
 
 	public static class Screen

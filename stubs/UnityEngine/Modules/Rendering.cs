@@ -43,6 +43,9 @@ namespace UnityEngine
 			}
 		}
 
+		public int pixelWidth { get { return (int)PixelRect().width; } }
+		public int pixelHeight { get { return (int)PixelRect().height; } }
+
 		Rect PixelRect()
 		{
 			return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);

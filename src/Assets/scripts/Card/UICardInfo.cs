@@ -90,7 +90,7 @@ namespace UICard
             if(gameObject.GetComponent<TweenTargetWidget>())
             {
                 TweenTargetWidget widget = gameObject.GetComponent<TweenTargetWidget>();
-                widget.SetState((tweenValue == true) ? TweenTargetWidget.State.SHOW : TweenTargetWidget.State.HIDDEN, false);
+                widget.SetState((tweenValue == true) ? TweenTargetWidget.State.Normal : TweenTargetWidget.State.Disabled, false);
             }
         }
 

@@ -93,7 +93,7 @@ public class SocketIOManager : JalroRio.SingletonBase<SocketIOManager>
 		socket.pingTimeout		= 30;
 
 		dictSocketIOEvent = new Dictionary<Global.SOCKETIO_EVENT, CustomSocketIOEvent>(default(FastEnumIntEqualityComparer<Global.SOCKETIO_EVENT>));
-		for (Global.SOCKETIO_EVENT e = Global.SOCKETIO_EVENT.CONNECT; e < Global.SOCKETIO_EVENT.MAX; ++e)
+		for (Global.SOCKETIO_EVENT e = Global.SOCKETIO_EVENT.CONNECT; e < Global.SOCKETIO_EVENT.SIZE; ++e)
 		{
 			if (dictSocketIOEvent.ContainsKey(e)) { dictSocketIOEvent.Remove(e); }		// 이벤트 중복 방지
 			if (dictSocketIOEventName.ContainsKey(e))

@@ -197,7 +197,7 @@ namespace UIArmy
                 for(int i=0; i<m_btnGemLock.Length; ++i)
                 {
                 	m_btnGemLock[i].gameObject.SetActive(true);
-                    m_imgGamLock[i].enabled = !(unitData.rarity == (Global.DEF_UNIT_RARITY_TYPE)i);
+                    m_imgGamLock[i].enabled = !((Global.DEF_UNIT_RARITY_TYPE)unitData.rarity == (Global.DEF_UNIT_RARITY_TYPE)i);
                 }
 
                 m_selectUnitMaxExp = 0f;
@@ -209,7 +209,7 @@ namespace UIArmy
             {
                 for(int i=0; i<m_btnGemLock.Length; ++i)
                 {
-                    m_btnGemLock[i].gameObject.SetActive(!(unitData.rarity == (Global.DEF_UNIT_RARITY_TYPE)i));
+                    m_btnGemLock[i].gameObject.SetActive(!((Global.DEF_UNIT_RARITY_TYPE)unitData.rarity == (Global.DEF_UNIT_RARITY_TYPE)i));
                     m_imgGamLock[i].enabled = true;
                 }
 
@@ -433,7 +433,7 @@ namespace UIArmy
                 }
             }
 
-            JalroRio.UISystemMessage.ShowText(messageCode);
+            UISystemMessage.ShowText(messageCode);
         }
 
         public void OnClickReset()

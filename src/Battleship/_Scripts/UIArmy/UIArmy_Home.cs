@@ -127,7 +127,7 @@ namespace UIArmy
             if (IsActive == true &&
                 m_hideGroup.activeSelf == true)
             {
-                SingletonBase<UI3DCamera>.Instance.TargetUI(m_cameraView);
+                SingletonBase<UI3DCamera>.Instance.TargetUI(m_cameraView, new Rect(0, 0, 0, 0));
                 SingletonBase<UI3DCamera>.Instance.ViewPrefab(UI3DCamera.TYPE.MINION, deck_list);
             }
         }

@@ -25,6 +25,7 @@ public class GameMain : JalroRio.GlobalBase<GameMain>
 	// 씬
 	public enum SCENE
 	{
+		NONE,
 		PATCH,
 		LOGIN,				// 첫 로그인 또는 - 튜토리얼 이후 - 헤이븐, 캐릭터생성, 액트, 추가구매, 조각교환, 건설/강화, 스토리, 미니게임, 드랍스테이지, 피의전쟁유틸리티, 피의전쟁
 		TUTORIAL_RECON,
@@ -60,6 +61,8 @@ public class GameMain : JalroRio.GlobalBase<GameMain>
 		BATTLE,
 		BATTLE_END,
 		REVENGE,
+		NORMAL = HOME,
+		LOBBY = HOME,
 	}
 	#endregion 
 

@@ -40,7 +40,7 @@ public class BuildingTemplate : MonoBehaviour
 
     void OnClick()
     {
-        if (this.buildingData.bldg_type == eBuildingType.TILE || !mapEditorMain.townHallMode || this.nowCount < this.maxCount) // 본진인 경우에는 제한이 필요하다.
+        if ((eBuildingType)this.buildingData.bldg_type == eBuildingType.TILE || !mapEditorMain.townHallMode || this.nowCount < this.maxCount) // 본진인 경우에는 제한이 필요하다.
             mapEditorMain.SpawnBuilding(this.buildingData.idx);
     }
 
@@ -54,7 +54,7 @@ public class BuildingTemplate : MonoBehaviour
             this.maxCount = JalroRio.SingletonBase<TableManager>.Instance.Get<TableBuildingCnt>().GetCnt(objectTownHall.Level, buildingData.group_idx);
         }
 
-        if (this.buildingData.bldg_type == eBuildingType.TILE || this.maxCount <= 0)
+        if ((eBuildingType)this.buildingData.bldg_type == eBuildingType.TILE || this.maxCount <= 0)
         {
             this.countLabel.text = string.Empty;    
         }

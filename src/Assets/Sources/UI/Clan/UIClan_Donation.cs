@@ -693,7 +693,7 @@ namespace UIClan.Donation
             }
 
             bool bEnable = (GlobalBase<UserDataManager>.Instance.UsersClan.ClanData.m_clanUsers.DonationCount >= 3);
-            m_tween.SetState(bEnable == false ? TweenTargetWidget.State.Normal : TweenTargetWidget.State.Full, false);
+            m_tween.SetState(bEnable == false ? TweenTargetWidget.State.Normal : TweenTargetWidget.State.Disabled, false);
             GetComponent<UnityEngine.Collider>().enabled = (bEnable == false);
         }
     }

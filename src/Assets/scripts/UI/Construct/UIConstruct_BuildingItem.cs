@@ -131,7 +131,7 @@ public class UIConstruct_BuildingItem : MonoBehaviour
 
 				for(int i = 0; i < need_bldg.Count; ++i)
 				{
-					if(need_bldg[i].Status == Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_NORMAL || need_bldg[i].Status == Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_UPGRADE)
+					if(need_bldg[i].Status == Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_IDLE || need_bldg[i].Status == Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_UPGRADE)
 					{
 						needBldgCnt += 1;
 					}

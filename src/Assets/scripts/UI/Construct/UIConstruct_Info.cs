@@ -110,7 +110,7 @@ public class UIConstruct_Info : UIObjectBase
 
 		switch(data.buildingData.category)
 		{
-			case (int)Global.DEF_BLDG_CATEGORY.RESOURCE:
+			case (int)Global.DEF_BLDG_CATEGORY.DEF_BLDG_CATEGORY_RESOURCE:
 			{
 				statDatas.Add(new UIConstruct_Info.StatData(kIconHP, 10070017, bldgLvData.hp, CColor.red));
 
@@ -137,7 +137,7 @@ public class UIConstruct_Info : UIObjectBase
 			}
 			break;
 
-		case (int)Global.DEF_BLDG_CATEGORY.DEFENCE:
+		case (int)Global.DEF_BLDG_CATEGORY.DEF_BLDG_CATEGORY_BATTLE:
 			{
 				statDatas.Add(new UIConstruct_Info.StatData(kIconHP,       10070017, bldgLvData.hp, CColor.red));
 				statDatas.Add(new UIConstruct_Info.StatData(kIconAttack,   10040226, bldgLvData.damage, CColor.sky_blue));
@@ -155,7 +155,7 @@ public class UIConstruct_Info : UIObjectBase
 			}
 			break;
 
-		case (int)Global.DEF_BLDG_CATEGORY.SPECIAL:
+		case (int)Global.DEF_BLDG_CATEGORY.DEF_BLDG_CATEGORY_SUPPORT:
 			{
 				statDatas.Add(new UIConstruct_Info.StatData(kIconHP, 10070017, bldgLvData.hp, CColor.red));
 

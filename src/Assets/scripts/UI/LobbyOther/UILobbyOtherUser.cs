@@ -346,27 +346,27 @@ public class UILobbyOtherUser : JalroRio.UIBase
     public void OnClickPresentFriendPoint()
     {
         if (JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.IsFriend)
-            JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendPointSend(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID);
+            JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendPointSend(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID, null);
     }
 
     public void OnClickMyRequestCancel()
     {
-        JalroRio.GlobalBase<SocialManager>.Instance.Request_RequestCancel(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID);
+        JalroRio.GlobalBase<SocialManager>.Instance.Request_RequestCancel(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID, null);
     }
 
     public void OnClickOtherRequestConfirm()
     {
-        JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendReceiveAllow(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID);
+        JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendReceiveAllow(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID, null);
     }
 
     public void OnClickOtherRequestCancel()
     {
-        JalroRio.GlobalBase<SocialManager>.Instance.Request_RequestCancel(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID);
+        JalroRio.GlobalBase<SocialManager>.Instance.Request_RequestCancel(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID, null);
     }
 
     public void OnClickMyRequest()
     {
-        JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendRequest(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID);
+        JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendRequest(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID, null);
     }
 
     public override void OnClickBack()
@@ -397,7 +397,7 @@ public class UILobbyOtherUser : JalroRio.UIBase
     {
         PopupManager.instance.Close(false);
 
-        JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendDelete(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID);
+        JalroRio.GlobalBase<SocialManager>.Instance.Request_FriendDelete(JalroRio.GlobalBase<SocialManager>.Instance.TargetFriendInfo.User_ID, null);
     }
 
     public void OnResponse_FriendPointSend(LitJson.JsonData jsonData, int errorCode)

@@ -202,7 +202,7 @@ namespace UICard
 				break;
 			}
 			this.m_currentAtlasName = string.Empty;
-			this.m_currentSpriteName = GlobalFunction.GetItemSpriteName(this.m_CurrentItemData.ItemType, this.m_CurrentItemData.ItemIdx, out this.m_currentAtlasName, this.icon_big);
+			this.m_currentSpriteName = GlobalFunction.GetItemSpriteName(this.m_CurrentItemData.ItemType, this.m_CurrentItemData.ItemIdx, ref this.m_currentAtlasName, this.icon_big);
 			this.m_currentItemName = GlobalFunction.GetItemString(this.m_CurrentItemData.ItemType, this.m_CurrentItemData.ItemIdx);
 		}
 

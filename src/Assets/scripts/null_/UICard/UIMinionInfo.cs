@@ -396,7 +396,7 @@ namespace UICard
 			{
 				UserDataManager.Users_Minion.LabAttribute labAttribute = null;
 				TableUnitLabAttr.Data data = null;
-				GlobalFunction.GetMinionAttributeData(this.UnitIndex, out labAttribute, out data);
+				GlobalFunction.GetMinionAttributeData(this.UnitIndex, ref labAttribute, ref data);
 				Global.DEF_UNIT_RARITY_TYPE rarity = Global.DEF_UNIT_RARITY_TYPE.EMPTY;
 				if (data != null)
 				{
@@ -447,7 +447,7 @@ namespace UICard
 			{
 				UserDataManager.Users_Minion.LabAttribute labAttribute = null;
 				TableUnitLabAttr.Data data = null;
-				GlobalFunction.GetMinionAttributeData(this.UnitIndex, out labAttribute, out data);
+				GlobalFunction.GetMinionAttributeData(this.UnitIndex, ref labAttribute, ref data);
 				if (labAttribute != null && data != null)
 				{
 					float f = (float)labAttribute.Value1 / 100f;

@@ -59,7 +59,7 @@ public class UIConstruct_UI : UIObjectBase
 			{
 				EventDelegate myDelegate = new EventDelegate(this, "OnClickTab");
 				myDelegate.parameters[0] = new EventDelegate.Parameter(tabs[i]);
-				myDelegate.parameters[1] = new EventDelegate.Parameter((UIConstruct_Manager.EVENT_TYPE)((int)UIConstruct_Manager.EVENT_TYPE.TabSmallInteriors + i));
+				myDelegate.parameters[1] = new EventDelegate.Parameter((UIConstruct_Manager.EVENT_TYPE)((int)UIConstruct_Manager.EVENT_TYPE.Tab_0 + i));
 				tabs[i].onChange.Add(myDelegate);
 				objTabsCnt[i] = tabs[i].transform.FindChild("Count").gameObject;
 				lblTabsCnt[i] = tabs[i].transform.FindChild("Count/lblCnt").GetComponent<UILabel>();

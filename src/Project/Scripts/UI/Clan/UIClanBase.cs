@@ -1,7 +1,7 @@
 using JalroRio;
 using LitJson;
 using System;
-using UICommonLayer;
+using static UICommonLayer;
 using UIClan;
 using UnityEngine;
 

@@ -75,7 +75,7 @@ namespace Minigame
 
             if (IsActive == true)
             {
-                OnGetCommonLayer().ChangeLayerType(UICommonLayer.Layer_Type.NONE);
+                OnGetCommonLayer().ChangeLayerType(UICommonLayer.Layer_Type.NONE, 0);
             }
         }
 

@@ -93,6 +93,14 @@ namespace JalroRio
 			}
 		}
 
+		/// <summary>
+		/// 씬 전환 (GameMain 에 맡긴다)
+		/// </summary>
+		protected void ChangeScene(GameMain.SCENE scene, params object[] args)
+		{
+			GlobalBase<GameMain>.Instance.ChangeScene(scene, args);
+		}
+
 		private IEnumerator CloseCoroutine<T>(System.Action onClosed) where T : UIBase
 		{
 			PlayAnim(false);

@@ -114,8 +114,22 @@ namespace JalroRio
 				return null;
 			}
 
-			GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
-			obj.name = prefab.name;
+			return GetInstance(prefab);
+		}
+
+		/// <summary>
+		/// 이미 읽은 프리팹(비동기 로드나 번들에서 받은 것)을 하나 만든다.
+		/// </summary>
+		public static GameObject GetInstance(UnityEngine.Object prefab)
+		{
+			GameObject source = prefab as GameObject;
+			if (source == null)
+			{
+				return null;
+			}
+
+			GameObject obj = UnityEngine.Object.Instantiate(source) as GameObject;
+			obj.name = source.name;
 			return obj;
 		}
 

@@ -68,6 +68,12 @@ namespace JalroRio
 			return FindComponent<T>(root.transform, path);
 		}
 
+		/// <summary>root 의 오브젝트</summary>
+		public static GameObject FindGameObject(this Component root)
+		{
+			return root != null ? root.gameObject : null;
+		}
+
 		/// <summary>root 아래 path("a/b") 의 자식 오브젝트</summary>
 		public static GameObject FindGameObject(this Component root, string path)
 		{
@@ -263,6 +269,18 @@ namespace JalroRio
 			}
 		}
 
+		/// <summary>토글을 켜고 끈다 (같은 오브젝트의 버튼도 함께)</summary>
+		public static void SetButtonEnable(this UIToggle toggle, bool isEnable)
+		{
+			if (toggle == null)
+			{
+				return;
+			}
+
+			toggle.enabled = isEnable;
+			SetButtonEnable(toggle.GetComponent<UIButton>(), isEnable);
+		}
+
 		/// <summary>게이지 : value / max (0~1)</summary>
 		public static void SetValue(UIProgressBar bar, float value, float max)
 		{
@@ -398,6 +416,12 @@ namespace JalroRio
 				}
 			}
 			return text;
+		}
+
+		/// <summary>지금(로컬 시간)부터 goalTime 까지 남은 시간 글자</summary>
+		public static string ConvertTimeText(DateTime goalTime, bool isDigit = false)
+		{
+			return ConvertTimeText((int)(goalTime - GlobalBase<TimeManager>.Instance.LocalDateTime).TotalSeconds, isDigit);
 		}
 
 		private static string ConvertDigitTime(int seconds, ETIME_BASE_PART basePart)

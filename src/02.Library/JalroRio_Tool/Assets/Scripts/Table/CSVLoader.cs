@@ -16,8 +16,8 @@ namespace JalroRio
 	{
 		#region variable
 
-		public const char kSeparator = ',';
-		public const char kArraySeparator = '|';
+		private const char kSeparator = ',';
+		private const char kArraySeparator = '|';
 
 		public List<string> colsList = new List<string>();
 

@@ -187,6 +187,7 @@ namespace Global
 		DEF_BLDG_CATEGORY_BATTLE,
 		DEF_BLDG_CATEGORY_SUPPORT,
 		DEF_BLDG_CATEGORY_DECO,
+		RACE,
 	}
 
 	public enum DEF_BLDG_STATUS : int
@@ -243,6 +244,7 @@ namespace Global
 		DEF_BLDG_TYPE_TRAP_SLOW,
 		DEF_BLDG_TYPE_TRAP_AVATAR,
 		DEF_BLDG_TYPE_BARRACK,
+		DEF_BLDG_TYPE_WALL,
 		DEF_BLDG_TYPE_MAX,
 	}
 
@@ -299,6 +301,11 @@ namespace Global
 		ETC,
 		SPECIAL_EDITION,
 		MILEAGE,
+		EVENT,
+		BOOST,
+		TICKET,
+		COSTUME,
+		CHALLENGE,
 	}
 
 	public enum DEF_SKILL_LOCATION_TYPE : int
@@ -463,6 +470,8 @@ namespace Global
 	public enum EDEF_ITEM_TYPE : int
 	{
 		UNKNOWN = 0,
+		NONE = UNKNOWN,
+		NULL = UNKNOWN,
 		AVATAR,
 		AVATAR_COSTUME,
 		MINION,
@@ -534,6 +543,7 @@ namespace Global
 		NORMAL,
 		HARD,
 		VERY_HARD,
+		CHAOS,
 	}
 
 	public enum EQuestType : int

@@ -47,7 +47,7 @@ public class UIFriendList_ReceiveRequest : UIFriendList_Base
 
 		// 기본 정렬
 		List< Sort.SSortValue> sortList = new List<Sort.SSortValue>(2);
-		sortList.Add(new Sort.SSortValue((int)Sort.SortFriendData.ENUM.NAME, true));
+		sortList.Add(new Sort.SSortValue((int)Sort.SortFriendData.SortType.NAME, true));
 
 		List< Sort.SortFriendData.SortData> sortListFriend = new List<Sort.SortFriendData.SortData>(2);
 		for (int i = 0; i < listFriend.Count; i++)

@@ -93,7 +93,7 @@ namespace UIClan
             }
             else
             {
-                if (clanShop.item_type == Global.EDEF_ITEM_TYPE.NONE)
+                if (clanShop.item_type == Global.EDEF_ITEM_TYPE.UNKNOWN)
                 {
                     m_minionSlot.SetActive(true);
                     m_itemCardSlot.SetActive(false);
@@ -142,7 +142,7 @@ namespace UIClan
 
         void OnClickBuy()
         {
-            if (m_data == null || m_data.item_type == Global.EDEF_ITEM_TYPE.NONE)
+            if (m_data == null || m_data.item_type == Global.EDEF_ITEM_TYPE.UNKNOWN)
                 return;
 
             // 구매 여부 체크

@@ -63,7 +63,7 @@ namespace UIClan
 
             m_selectJoinCondition.SetData(GetSelectString_JoinCondition(), 0);
             m_selectJoinType.SetData(GetSelectString_JoinType(), 1);
-            m_createPrice.SetData_Price(Global.EDEF_ITEM_TYPE.GOLD, UIClan.Clan.ClanFunction.GetClanSetupCost(), true);
+            m_createPrice.SetData_Price(Global.EDEF_ITEM_TYPE.GOLD, Clan.ClanFunction.GetClanSetupCost(), true);
         }
 
         protected override void PostOpen()
@@ -141,7 +141,7 @@ namespace UIClan
                 return;
             }
 
-            int needRuby = GlobalFunction.CheckUserResource_GoldLime(UIClan.Clan.ClanFunction.GetClanSetupCost(), 0, true, new EventDelegate(this, "CheckClanCreate"), null);
+            int needRuby = GlobalFunction.CheckUserResource_GoldLime(Clan.ClanFunction.GetClanSetupCost(), 0, true, new EventDelegate(this, "CheckClanCreate"), null);
             if (needRuby > 0)
             {
                 return;

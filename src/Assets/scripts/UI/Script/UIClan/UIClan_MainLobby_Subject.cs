@@ -278,7 +278,7 @@ namespace UIClan
 
         private void RequestClanNoticeEdit()
         {
-            m_inputEditNotice.value = Filter.StringFilter.Instance.Filter(m_inputEditNotice.value, ReplacePattern: '*');
+            m_inputEditNotice.value = Filter.StringFilter.Instance.Filter(m_inputEditNotice.value, '*');
 
             GlobalBase<ClanManager>.Instance.RequestClanNoticeEdit(m_inputEditNotice.value, OnResponseClanNoticeEdit);
         }

@@ -11,6 +11,12 @@ public class UIAttendance_NR_Controller : UIBase, IController
 		Viewer,
 		Close,
 	}
+
+	/// <summary> 하위 페이지에서 보내는 이벤트 값 </summary>
+	public static class EECV
+	{
+		public const int OPEN_LOBBY = (int)EVENT_TYPE.Close;	// 닫고 로비로
+	}
 			
 	bool activated = false;
 	public bool IsFirst{ get{ return !activated; } }

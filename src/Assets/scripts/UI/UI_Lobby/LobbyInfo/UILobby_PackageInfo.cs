@@ -55,7 +55,7 @@ namespace UI_Lobby.LobbyInfo
         /// </summary>
         protected override void SetData()
         {
-            if (currentView == UIPackageManager.Package_Type.CLEAR)
+            if (currentView == UIPackageManager.Package_Type.NONE)
             {
                 currentView = UIPackageManager.Package_Type.LEVEL_UP;
             }

@@ -76,7 +76,7 @@ namespace UIClan.MainLobby
 			//------------------------------------------------------------------
 			// 여러유니티파일에서 찾는다
 			string atlasName		= string.Empty;
-			string spriteName		= Clan.ClanFunction.GetResearch_SpriteName(m_research_type, out atlasName);
+			string spriteName		= Clan.ClanFunction.GetResearch_SpriteName(m_research_type, ref atlasName);
 
 			m_imgIcon.atlas			= SingletonBase<AtlasManager>.Instance.GetAtlas(atlasName);
 			m_imgIcon.spriteName	= spriteName;

@@ -73,6 +73,7 @@ public class AppInitializer : MonoBehaviour
 		IRAN_BAZAAR = 30,
 		OBVIRIA_GOOGLE = 40,
 		OBVIRIA_PAYLETTER = 41,
+		REAL,
 	}
 
 	[Serializable]

@@ -24,7 +24,7 @@ namespace UIClan.Lab
 				base.Init();
 
 
-				List<Clan.EBless_Type> list = new List<Clan.EBless_Type>(Clan.BLESS_MAX_COUNT);
+				List<Clan.EBless_Type> list = new List<Clan.EBless_Type>((int)Clan.EBless_Type.NUM);
 				for (byte i=0; i<(byte)Clan.EBless_Type.NUM; ++i)
 					list.Add((Clan.EBless_Type)i);
 
@@ -40,7 +40,7 @@ namespace UIClan.Lab
 			base.OnClick_Slot(data, go);
 
 			if (m_requestBlessType.Equals(Clan.EBless_Type.NONE) ||
-				(int)m_requestBlessType >= Clan.BLESS_MAX_COUNT)
+				(int)m_requestBlessType >= (int)Clan.EBless_Type.NUM)
 				return;
 
 

@@ -55,7 +55,7 @@ namespace UIClan.Lab
 
 			bool isEnable = false;
 			if (Data.Equals(Clan.EBless_Type.NONE) || 
-				(int)Data >= Clan.BLESS_MAX_COUNT)
+				(int)Data >= (int)Clan.EBless_Type.NUM)
 			{
 				m_objLock.SetActive(true);
 				m_objUnLock.SetActive(false);
@@ -72,7 +72,7 @@ namespace UIClan.Lab
 				//------------------------------------------------------------------
 				// 아이콘 정보
 				string atlasName	= string.Empty;
-				string spriteName	= Clan.ClanFunction.GetBless_SpriteName(Data, out atlasName);
+				string spriteName	= Clan.ClanFunction.GetBless_SpriteName(Data, ref atlasName);
 
 
 				UIAtlas atlas		= SingletonBase<AtlasManager>.Instance.GetAtlas(atlasName);

@@ -71,7 +71,7 @@ namespace UIClan.Lab
 			base.Refresh();
 
 			if (m_currentResearch_type.Equals(Clan.EResearch_Type.NONE) ||
-				(int)m_currentResearch_type >= Clan.RESEARCH_MAX_COUNT)
+				(int)m_currentResearch_type >= (int)Clan.EResearch_Type.NUM)
 			{
 				m_lblResearchLevel.text			= string.Empty;
 				m_lblResearchName.text			= string.Empty;
@@ -132,7 +132,7 @@ namespace UIClan.Lab
 			
 
 			if (m_currentResearch_type.Equals(Clan.EResearch_Type.NONE) ||
-				(int)m_currentResearch_type >= Clan.RESEARCH_MAX_COUNT)
+				(int)m_currentResearch_type >= (int)Clan.EResearch_Type.NUM)
 				return;
 
 

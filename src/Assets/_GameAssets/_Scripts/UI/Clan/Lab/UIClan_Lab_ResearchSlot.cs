@@ -47,7 +47,7 @@ namespace UIClan.Lab
 
 			bool isEnable = false;
 			if (Data.Equals(Clan.EResearch_Type.NONE) || 
-				(int)Data >= Clan.RESEARCH_MAX_COUNT)
+				(int)Data >= (int)Clan.EResearch_Type.NUM)
 			{
 				m_objLock.SetActive(true);
 				m_objUnLock.SetActive(false);
@@ -67,7 +67,7 @@ namespace UIClan.Lab
 				//------------------------------------------------------------------
 				// 여러유니티파일에서 찾는다
 				string atlasName		= string.Empty;
-				string spriteName		= Clan.ClanFunction.GetResearch_SpriteName(Data, out atlasName);
+				string spriteName		= Clan.ClanFunction.GetResearch_SpriteName(Data, ref atlasName);
 
 				UIAtlas atlas			= SingletonBase<AtlasManager>.Instance.GetAtlas(atlasName);
 				if (atlas == null)

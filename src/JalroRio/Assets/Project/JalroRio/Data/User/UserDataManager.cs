@@ -1089,7 +1089,7 @@ public class UserDataManager : GlobalBase<UserDataManager>
 		int num = 0;
 		foreach (KeyValuePair<int, Users_Bldg> users_bldg in users_bldgs)
 		{
-			if (tableBuilding.GetData(users_bldg.Value.Bldg_IDX).bldg_type == Global.DEF_BLDG_TYPE.TOWN_HALL)
+			if (tableBuilding.GetData(users_bldg.Value.Bldg_IDX).bldg_type == Global.DEF_BLDG_TYPE.DEF_BLDG_TYPE_TOWNHALL)
 			{
 				num = users_bldg.Value.Bldg_Level;
 				break;

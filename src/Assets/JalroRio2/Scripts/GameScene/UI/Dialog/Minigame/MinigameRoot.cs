@@ -73,7 +73,7 @@ namespace Minigame
                 else if (SocialManager.Instance.TargetFriendInfo.IsFriend || SocialManager.Instance.TargetFriendInfo.SameClan)
                 {
                     //친구 정보에서 해당 미니게임 쿨타임 확인
-                    double time = SocialManager.Instance.TargetFriendInfo.GetCoolTime((int)minigameData.num);
+                    double time = SocialManager.Instance.TargetFriendInfo.GetCoolTime(minigameData.num);
                     if (time > TimeManager.Instance.ServerTime)
                     {
                         m_objBase.SetActive(false);
@@ -110,7 +110,7 @@ namespace Minigame
 
         void SetRemainTime()
         {
-            double time = SocialManager.Instance.TargetFriendInfo.GetCoolTime((int)Num);
+            double time = SocialManager.Instance.TargetFriendInfo.GetCoolTime(Num);
             m_lblTime.text = UITool.ConvertTimeText((int)(time - TimeManager.Instance.ServerTime), false, 0, UITool.ETIME_BASE_PART.NONE_TWIN);
         }
         #endregion

@@ -12,7 +12,7 @@ namespace UISelect
 		public bool		m_viewIncrease;		// 오름차순 / 내림차순 토글 아이콘 보여줄 껀지
 		public bool		m_isIncrease;		// 초기 설정을 오름차순으로 할껀지. ( m_viewIncrease 가 true 일 경우에만 적용 )
 
-		public SelectData(string title, string[] listString, int selectIndex, bool viewIncrease, bool isIncrease)
+		public SelectData(string title, string[] listString, int selectIndex, bool viewIncrease = false, bool isIncrease = false)
 		{
 			m_title			= title;
 			m_listString	= listString;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Bullet : BulletBase
+{
+}
+
+public enum Bullet_Type
+{
+}
