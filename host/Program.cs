@@ -1,13 +1,11 @@
 // The short example that does Unity's part: it loads the first scene (creates its objects and applies
-// their serialized settings from settings.json), then runs frames and prints the game's log.
+// their serialized settings from settings.json), then runs frames and prints the game's log. The player's
+// part is the settings' "input" list: each step clicks the named object (or types into it, "type:NAME")
+// once it is on screen; the guest's way from the patch popup to the lobby.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Newtonsoft.Json.Serialization;
 using UnityEngine;
 
 public static class Host
@@ -21,38 +19,49 @@ public static class Host
 
 		LoadScene((JArray)settings["scene"]);
 
+		GuestSteps = settings["input"].ToObject<string[]>();
 		int frames = (int?)settings["frames"] ?? 300;
+		int step = 0;
+		object scene = null;
 		for (int i = 0; i < frames; i++)
 		{
 			EngineLoop.RunFrame();
+			GameMain main = UnityEngine.Object.FindObjectOfType<GameMain>();
+			if (main != null && !Equals(scene, main.CurrentScene))
+			{
+				scene = main.CurrentScene;
+				Console.WriteLine("[host] scene " + scene);
+			}
+			if (step < GuestSteps.Length && Input(GuestSteps[step]))
+			{
+				step++;
+			}
 		}
 		return 0;
 	}
 
-	// Unity's serialization: public fields and [SerializeField] private ones.
-	class UnityFields : DefaultContractResolver
+	// The player's steps from the patch popup to the lobby (settings "input"); the tests' Harness walks them too.
+	public static string[] GuestSteps = new string[0];
+
+	static bool Input(string step)
 	{
-		protected override List<MemberInfo> GetSerializableMembers(Type type)
+		bool type = step.StartsWith("type:");
+		GameObject go = GameObject.Find(type ? step.Substring(5) : step);
+		if (go == null)
 		{
-			List<MemberInfo> fields = new List<MemberInfo>();
-			for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
-			{
-				fields.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), true)));
-			}
-			return fields;
+			return false;
 		}
-
-		protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+		Console.WriteLine("[host] " + step);
+		if (type)
 		{
-			JsonProperty property = base.CreateProperty(member, memberSerialization);
-			property.Readable = true;
-			property.Writable = true;
-			return property;
+			go.GetComponent<UIInput>().value = "Guest";
 		}
+		else
+		{
+			UICamera.Notify(go, "OnClick", null);
+		}
+		return true;
 	}
-
-	static readonly JsonSerializer Serializer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new UnityFields() });
 
 	// Creates each object inactive, adds its components with their serialized fields, then activates it,
 	// so that Awake sees the settings as it does in Unity.
@@ -75,12 +84,7 @@ public static class Host
 					Debug.LogWarning("host: " + component.Name + " is not in the build yet");
 					continue;
 				}
-				Component added = go.AddComponent(type);
-				foreach (JProperty field in ((JObject)component.Value).Properties())
-				{
-					FieldInfo info = type.GetField(field.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-					info.SetValue(added, field.Value.ToObject(info.FieldType, Serializer));
-				}
+				JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.AddComponent(type));
 			}
 			go.SetActive(true);
 		}

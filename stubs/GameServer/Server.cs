@@ -1,16 +1,19 @@
 // Plain stand-in for the game's server: answers from files in a data folder on 127.0.0.1 and records every request it gets.
+// Its socket.io endpoint (/socket.io/, engine.io text framing over a websocket) echoes a chat to every socket as the real server broadcasts it.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Text;
 using System.Text.Json;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace GameServer
 {
-	// One request as the server saw it. Params are the fields of the JSON object the client posts in the form field "data"
+	// One request as the server saw it (a socket.io event is Method "SOCKET", Route the event name, Data its payload). Params are the fields of the JSON object the client posts in the form field "data"
 	// (strings as they are, other values as JSON text); a body without that field gives its form fields instead.
 	public class Request
 	{
@@ -28,6 +31,7 @@ namespace GameServer
 		public const string SuccessBody = "{\"error_code\":0,\"result\":\"success\"}";
 
 		readonly List<Request> m_requests = new List<Request>();
+		readonly List<WebSocket> m_sockets = new List<WebSocket>();
 		HttpListener m_listener;
 		string m_dataFolder;
 
@@ -90,6 +94,11 @@ namespace GameServer
 				catch (Exception)
 				{
 					return;
+				}
+				if (context.Request.IsWebSocketRequest && context.Request.Url.AbsolutePath.StartsWith("/socket.io/", StringComparison.Ordinal))
+				{
+					_ = Task.Run(() => SocketIO(context));
+					continue;
 				}
 				_ = Task.Run(() => Answer(context));
 			}
@@ -194,6 +203,120 @@ namespace GameServer
 				}
 			}
 			catch (JsonException)
+			{
+			}
+		}
+
+		// socket.io: open, connect, then events 42["name",{"data":"..."}]. c2s_login keeps the user index; c2s_chat and
+		// c2s_chat_clan go back to every socket as s2c_chat / s2c_chat_clan with {"name", "m"} in "data" (not encrypted).
+		async Task SocketIO(HttpListenerContext context)
+		{
+			WebSocket socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
+			string user = "";
+			// WebSocketSharp, under the client's socket, fails on a message that comes before its open event has returned
+			await Task.Delay(200);
+			Send(socket, "0{\"sid\":\"" + Guid.NewGuid().ToString("N") + "\",\"upgrades\":[],\"pingInterval\":25000,\"pingTimeout\":60000,\"maxPayload\":1000000}");
+			lock (m_sockets)
+			{
+				m_sockets.Add(socket);
+			}
+			try
+			{
+				byte[] buffer = new byte[65536];
+				while (socket.State == WebSocketState.Open)
+				{
+					StringBuilder text = new StringBuilder();
+					WebSocketReceiveResult result;
+					do
+					{
+						result = await socket.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None);
+						text.Append(Encoding.UTF8.GetString(buffer, 0, result.Count));
+					}
+					while (result.EndOfMessage == false);
+					if (result.MessageType == WebSocketMessageType.Close)
+					{
+						break;
+					}
+
+					string packet = text.ToString();
+					if (packet.StartsWith("40", StringComparison.Ordinal))
+					{
+						Send(socket, "40{\"sid\":\"" + Guid.NewGuid().ToString("N") + "\"}");
+					}
+					else if (packet.StartsWith("42", StringComparison.Ordinal))
+					{
+						user = OnEvent(packet.Substring(2), user);
+					}
+				}
+			}
+			catch (Exception e)
+			{
+				Console.WriteLine("[GameServer] socket: " + e.Message);
+			}
+			lock (m_sockets)
+			{
+				m_sockets.Remove(socket);
+			}
+		}
+
+		string OnEvent(string json, string user)
+		{
+			string name;
+			string data = null;
+			using (JsonDocument doc = JsonDocument.Parse(json))
+			{
+				name = doc.RootElement[0].GetString();
+				JsonElement field;
+				if (doc.RootElement.GetArrayLength() > 1 && doc.RootElement[1].ValueKind == JsonValueKind.Object && doc.RootElement[1].TryGetProperty("data", out field))
+				{
+					data = field.ValueKind == JsonValueKind.String ? field.GetString() : field.GetRawText();
+				}
+			}
+
+			Request request = new Request { Method = "SOCKET", Route = name, Body = json, Data = data };
+			if (data != null)
+			{
+				ReadParams(data, request.Params);
+			}
+			lock (m_requests)
+			{
+				m_requests.Add(request);
+			}
+			Console.WriteLine("[GameServer] SOCKET " + name + " " + data);
+
+			if (name == "c2s_login" && request.Params.ContainsKey("u_idx"))
+			{
+				return request.Params["u_idx"];
+			}
+			if (name == "c2s_chat" || name == "c2s_chat_clan")
+			{
+				string chat = JsonSerializer.Serialize(new Dictionary<string, string> { { "name", user }, { "m", data } });
+				string packet = "42[" + JsonSerializer.Serialize("s2c_" + name.Substring(4)) + "," + JsonSerializer.Serialize(new Dictionary<string, string> { { "data", chat } }) + "]";
+				List<WebSocket> sockets;
+				lock (m_sockets)
+				{
+					sockets = new List<WebSocket>(m_sockets);
+				}
+				foreach (WebSocket socket in sockets)
+				{
+					Send(socket, packet);
+				}
+			}
+			return user;
+		}
+
+		// One send at a time on a socket.
+		static void Send(WebSocket socket, string packet)
+		{
+			byte[] bytes = Encoding.UTF8.GetBytes(packet);
+			try
+			{
+				lock (socket)
+				{
+					socket.SendAsync(new ArraySegment<byte>(bytes), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+				}
+			}
+			catch (Exception)
 			{
 			}
 		}

@@ -203,7 +203,7 @@ public class PlayerGroup
         Global.HealTargetRating _type;
 
         int ncost = data.GetAttribute.RecallCost;
-        Global.AttackType eType = data.GetSkill.datas[0].attackType;
+        Global.AttackType eType = (Global.AttackType)(byte)data.GetSkill.datas[0].attackType;
 
         if (eType == Global.AttackType.HEAL)
         {

@@ -509,14 +509,14 @@ public class UnitCreate
                         break;
                     case BattleType.PVP:
                         {
-                            if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REAL ||
+                            if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.PVP ||
                                 BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.CVC ||
                                 BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REVENGE ||
                                 BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REPLAY)
                             {
                                 Get_Expert(ref sunit, sunit.GetAttribute.labAttribute[i].Idx, sunit.GetAttribute.labAttribute[i].Value1, sunit.GetAttribute.labAttribute[i].Value2);
 
-                                if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REAL ||
+                                if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.PVP ||
                                      BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.REVENGE)
                                     CommanderManager.instance.recordManager.Add_LabAttribue(sunit.Get_Idx(), sunit.GetAttribute.labAttribute);
                             }

@@ -144,8 +144,7 @@ namespace UIArmy
                     }
                     else
                     {
-                        m_slotMinion[i].SetData( unitComposeData.unit_idx[i], blockClick: true,
-                            materialCnt: unitComposeData.unit_cnt[i] );
+                        m_slotMinion[i].SetDataAndCount( unitComposeData.unit_idx[i], unitComposeData.unit_cnt[i] );
                         bool compose = GlobalBase<UserDataManager>.Instance.CheckCompose( unitComposeData, i );
                         m_slotMinion[i].SetTweenWidgetValue( compose );
                         if( !compose )

@@ -373,6 +373,10 @@ public enum PlayingStateList
     GAME_OVER_WIN = 512,    // 0010 0000 0000
     GAME_OVER_LOSE = 1024,   // 0100 0000 0000
     MINIONMOVE_STANDBY = 2048,
+    GAME_OVER = GAME_OVER_WIN | GAME_OVER_LOSE,
+    RESULT = 4096,
+    Pause_touchDisabled = 8192,
+    ATAB1_STANDBY = 16384,
 }
 
 public enum eMoveMethod

@@ -240,6 +240,35 @@ namespace UnityEngine
 			return c;
 		}
 
+		// What Unity's serializer puts in a null serialized field that holds no reference: an empty array or
+		// list, or a [Serializable] class with its own such fields made the same way (null for anything else).
+		static object SerializedValue(Type ft, int depth)
+		{
+			if (ft.IsArray)
+			{
+				return Array.CreateInstance(ft.GetElementType(), 0);
+			}
+			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				return Activator.CreateInstance(ft);
+			}
+			if (depth > 6 || !ft.IsClass || ft.IsAbstract || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft)
+				|| !ft.IsDefined(typeof(SerializableAttribute), false) || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+			{
+				return null;
+			}
+			object o = Activator.CreateInstance(ft, true);
+			foreach (FieldInfo f in InstanceFields(ft))
+			{
+				object value = IsSerialized(f) && f.GetValue(o) == null ? SerializedValue(f.FieldType, depth + 1) : null;
+				if (value != null)
+				{
+					f.SetValue(o, value);
+				}
+			}
+			return o;
+		}
+
 		// As Unity's serializer does: null serialized arrays and lists become empty; inside a placeholder,
 		// null references to GameObjects/Components become placeholder children named after the field.
 		void InitSerializedFields(Component c)
@@ -252,13 +281,10 @@ namespace UnityEngine
 					continue;
 				}
 				Type ft = f.FieldType;
-				if (ft.IsArray)
+				object plain = SerializedValue(ft, 0);
+				if (plain != null)
 				{
-					f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
-				}
-				else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
-				{
-					f.SetValue(c, Activator.CreateInstance(ft));
+					f.SetValue(c, plain);
 				}
 				else if (fill && ft == typeof(GameObject))
 				{

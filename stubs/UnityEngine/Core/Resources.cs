@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -62,16 +63,22 @@ namespace UnityEngine
 			}
 			if (type.IsAssignableFrom(typeof(GameObject)))
 			{
-				return Prefab(assetName);
+				return Prefab(path, assetName);
 			}
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				return type.IsAbstract ? null : Prefab(assetName).AddComponent(type);
+				return type.IsAbstract ? null : Prefab(path, assetName).AddComponent(type);
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 			{
+				// An asset's data ships as <path>.json in Unity's serialized form.
 				ScriptableObject so = ScriptableObject.CreateInstance(type);
 				so.name = assetName;
+				string file = FindFile(path);
+				if (file != null)
+				{
+					JsonUtility.FromJsonOverwrite(File.ReadAllText(file), so);
+				}
 				return so;
 			}
 			if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
@@ -83,10 +90,24 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Prefab(string assetName)
+		// A prefab is a placeholder; where <path>.prefab.json ships, it carries the components (and their
+		// serialized fields) that it names: {"components": {"TypeName": {"field": value}}}.
+		static GameObject Prefab(string path, string assetName)
 		{
 			var go = new GameObject(assetName, false);
 			go.IsPlaceholder = true;
+			string file = string.IsNullOrEmpty(Folder) ? null : Path.Combine(Folder, path + ".prefab.json");
+			if (file != null && File.Exists(file))
+			{
+				var components = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["components"] as Newtonsoft.Json.Linq.JObject;
+				foreach (var component in components.Properties())
+				{
+					Type type = AppDomain.CurrentDomain.GetAssemblies()
+						.Select(a => a.GetType(component.Name) ?? a.GetType("UnityEngine." + component.Name))
+						.FirstOrDefault(t => t != null);
+					JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.AddComponent(type));
+				}
+			}
 			return go;
 		}
 

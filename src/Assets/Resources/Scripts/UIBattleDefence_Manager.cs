@@ -401,6 +401,13 @@ public class UIBattleDefence_Manager : UIBase, IBattleController{
 	}
 
 	
+	public Global.BattleState GetBattleState()
+	{
+		if ((PlayingState & PlayingStateList.PLAYING) != 0)
+			return Global.BattleState.PLAYING;
+		return Global.BattleState.NONE;
+	}
+
 	public ObjectBase[]
 		GetAllObjectBase()
 	{

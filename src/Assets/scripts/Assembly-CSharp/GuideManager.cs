@@ -96,7 +96,7 @@ public class GuideManager : SingletonBase<GuideManager>
 
     public void StartCheck()
     {
-        if(GlobalBase<JalroRio.UserDataManager>.Instance.users == null) { return; }
+        if(GlobalBase<UserDataManager>.Instance.users == null) { return; }
         if(GlobalFunction.IsTutorial) { return; }
         
         MainMng.StartCheck();
@@ -346,7 +346,7 @@ public class GuideManager : SingletonBase<GuideManager>
                             if (tb_level_next.bldg_level_next <= 0) { continue; }
 
                             //업그레이드 중이거나.
-                            if (bldg_list[i].Status != Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_NONE) { continue; }
+                            if (bldg_list[i].Status != Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_IDLE) { continue; }
 
                             //재화가 모자라거나.
                             if (tb_level_next.need_gold > GlobalBase<UserDataManager>.Instance.users.Gold ||
@@ -968,12 +968,12 @@ public class GuideManager : SingletonBase<GuideManager>
                 break;
             case Guide.ECheck_Type.GACHA_Free:
                 {
-                    check = GlobalBase<JalroRio.UserDataManager>.Instance.users.Minion_Free_End_Time <= GlobalBase<TimeManager>.Instance.ServerTime;
+                    check = GlobalBase<UserDataManager>.Instance.users.Minion_Free_End_Time <= GlobalBase<TimeManager>.Instance.ServerTime;
                 }
                 break;
             case Guide.ECheck_Type.GACHA_FreeOff:
                 {
-                    check = GlobalBase<JalroRio.UserDataManager>.Instance.users.Minion_Free_End_Time > GlobalBase<TimeManager>.Instance.ServerTime;
+                    check = GlobalBase<UserDataManager>.Instance.users.Minion_Free_End_Time > GlobalBase<TimeManager>.Instance.ServerTime;
                 }
                 break;
         }

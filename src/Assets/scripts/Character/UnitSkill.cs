@@ -223,9 +223,9 @@ public class UnitSkill : MonoBehaviour
                             dragBullet.Create_CircularSectorMesh(Drag_Bullet.DragType.CIRCULARSECTOR
                                              , IsHealType((byte)_info.targetType)
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitRange: datas[skillSlot].attackDistance
-                                             , _lineAngle: 5f
-                                             , _limitAngle: 90);
+                                             , length: datas[skillSlot].attackDistance
+                                             , intervaldregee: 5f
+                                             , degree: 90);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -274,9 +274,9 @@ public class UnitSkill : MonoBehaviour
                             dragBullet.Create_CircularSectorMesh(Drag_Bullet.DragType.CIRCLE
                                              , IsHealType((byte)_info.targetType)
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitAngle: 360
-                                             , _lineAngle: datas[skillSlot].locationRange
-                                             , _limitRange: datas[skillSlot].attackDistance);
+                                             , degree: 360
+                                             , intervaldregee: datas[skillSlot].locationRange
+                                             , length: datas[skillSlot].attackDistance);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -294,9 +294,9 @@ public class UnitSkill : MonoBehaviour
                             dragBullet.Create_CircularSectorMesh(Drag_Bullet.DragType.CIRCLE
                                              , IsHealType(_info.targetType)
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitAngle: 360
-                                             , _lineAngle: datas[skillSlot].locationRange
-                                             , _limitRange: datas[skillSlot].attackDistance); 
+                                             , degree: 360
+                                             , intervaldregee: datas[skillSlot].locationRange
+                                             , length: datas[skillSlot].attackDistance); 
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -324,9 +324,9 @@ public class UnitSkill : MonoBehaviour
                             dragBullet.Create_CircularSectorMesh(Drag_Bullet.DragType.CIRCLE
                                              , IsHealType(_info.targetType)
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitAngle:360
-                                             , _lineAngle: 5
-                                             , _limitRange: datas[skillSlot].attackDistance);
+                                             , degree:360
+                                             , intervaldregee: 5
+                                             , length: datas[skillSlot].attackDistance);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.MINION);
                         }
@@ -344,9 +344,9 @@ public class UnitSkill : MonoBehaviour
                             dragBullet.Create_CircularSectorMesh(Drag_Bullet.DragType.CIRCLE
                                              , IsHealType(_info.targetType)
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitAngle: 360                                             
-                                             , _lineAngle: 5f
-                                             , _limitRange: datas[skillSlot].attackDistance);
+                                             , degree: 360                                             
+                                             , intervaldregee: 5f
+                                             , length: datas[skillSlot].attackDistance);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.MINION);
                         }
@@ -374,8 +374,8 @@ public class UnitSkill : MonoBehaviour
                             float max = CellManager.Instance.CellSizeX;
                             dragBullet.Create_VerticalnHorizon(Drag_Bullet.DragType.HORIZON
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitWidth: max  
-                                             , _limitHeight: _info.attackDistance);
+                                             , width: max  
+                                             , height: _info.attackDistance);
                             dragBullet.ClearTarget();     
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -393,8 +393,8 @@ public class UnitSkill : MonoBehaviour
                             float max = CellManager.Instance.CellSizeX;
                             dragBullet.Create_VerticalnHorizon(Drag_Bullet.DragType.HORIZON
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitWidth: max
-                                             , _limitHeight: _info.attackDistance);
+                                             , width: max
+                                             , height: _info.attackDistance);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -422,8 +422,8 @@ public class UnitSkill : MonoBehaviour
                             float max = CellManager.Instance.CellSizeZ;
                             dragBullet.Create_VerticalnHorizon(Drag_Bullet.DragType.VERTICAL
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitWidth: _info.attackDistance
-                                             , _limitHeight: max);
+                                             , width: _info.attackDistance
+                                             , height: max);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -441,8 +441,8 @@ public class UnitSkill : MonoBehaviour
                             float max = CellManager.Instance.CellSizeZ;
                             dragBullet.Create_VerticalnHorizon(Drag_Bullet.DragType.VERTICAL
                                              , Get_LayerMask(_info.targetType)
-                                             , _limitWidth: _info.attackDistance
-                                             , _limitHeight: max);
+                                             , width: _info.attackDistance
+                                             , height: max);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }

@@ -61,7 +61,7 @@ public class Experience : MonoBehaviour
 		addExp = addexp;
 		maxExp = maxexp;
 
-		nowExpSliderinfo.infoType = (maxexp == 0) ? UISliderInfo.INFOTYPE.CURRENT : UISliderInfo.INFOTYPE.RATIO;
+		nowExpSliderinfo.infoType = (maxexp == 0) ? UISliderInfo.INFOTYPE.NORMAL : UISliderInfo.INFOTYPE.DOUBLE;
 		nowExpSliderinfo.Set(exp - addexp, maxexp);
 		addExpSliderinfo.Set(exp, maxexp);
 		if( addexp.Equals( 0 ) ) {

@@ -30,7 +30,7 @@ public class UIAct_RewardPopup : UIObjectBase
         }
     }
 
-    public void SetSweepResources ( int goldvalue, int limevalue, Global.ItemData item_data )
+    public void SetSweepResources ( int goldvalue, int limevalue, ItemData item_data )
     {
         this.Init ();
         this.m_objHotTime.SetActive ( true );

@@ -295,7 +295,7 @@ public class UIWorldMapManager : UICommonBase
         PlayAnim ( false, false );
 
         // 상단바 UI 닫기.
-        CommonLayer.ChangeLayerType ( UICommonLayer.Layer_Type.NONE );
+        CommonLayer.ChangeLayerType ( UICommonLayer.Layer_Type.NONE, 0 );
 
         SetDragTarget ( battleType, pTarget );
 

@@ -32,6 +32,13 @@ public class UnitManager : SingletonBase<UnitManager>
     };
 	
 	public GameObject[] guideEffect;
+
+	// guideEffect 의 번호 : 지점 이동 0, 목표 이동 1 (BattleModule_MoveUnit 와 같다)
+	public static class GuidEffect
+	{
+		public const int MOVE_TEAM = 0;
+		public const int MOVE_TEAM_TARGET = 1;
+	}
     public float guideDurationTime = 10.0f;
     private GameObject guideEffectObject;
     private bool isGuided = false;
@@ -371,7 +378,7 @@ public class UnitManager : SingletonBase<UnitManager>
 		}
 	}
 
-	public void Defence_NPCUnit(int unitIndex, int level, int layer, Vector3 spawnPosition, Global.SearchType[] searchList)
+	public void Defence_NPCUnit(int unitIndex, int level, int layer, Vector3 spawnPosition, Global.SearchType[] searchList = null)
 	{
 		if(JalroRio.GlobalBase<UserDataManager>.Instance.users.Game_Token > 0)
         {
@@ -1085,7 +1092,7 @@ public class UnitManager : SingletonBase<UnitManager>
         }
     }
 
-	public void Recall_DefenceAvatar(int unitIndex, int layer, Vector3 spawnPosition, int level, Global.SearchType[] searchList, bool showSpawnEffect = true, int[] attrarray = null, string uidx = "")
+	public void Recall_DefenceAvatar(int unitIndex, int layer, Vector3 spawnPosition, int level, Global.SearchType[] searchList = null, bool showSpawnEffect = true, int[] attrarray = null, string uidx = "")
 	{
 		TableUnit.Data data = tableUnit.GetData(unitIndex);
 
@@ -1194,7 +1201,7 @@ public class UnitManager : SingletonBase<UnitManager>
 
 	    if(GlobalBase<GameMain>.Instance.CurrentScene != GameMain.SCENE.RECORD_PLAY)
 	    {
-		    if( GlobalBase<BattleManager>.Instance.battleMode == UIResult_Manager.BattleMode.ATTACK || GlobalBase<BattleManager>.Instance.battleMode == UIResult_Manager.BattleMode.REVENGE )
+		    if( GlobalBase<BattleManager>.Instance.battleMode == UIResult_Manager.BattleMode.PVP || GlobalBase<BattleManager>.Instance.battleMode == UIResult_Manager.BattleMode.REVENGE )
 		    {
 			    BattleModule_Timer timer = UIBattlePVEP_Manager.instance.dicMoudle[ BattleModule_Type.TIMER ] as BattleModule_Timer;
                 string name = spawnedDef.name;

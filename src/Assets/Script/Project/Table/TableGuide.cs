@@ -62,6 +62,8 @@ public class TableGuide : TableBase
         {
             NONE = -1,
             BLDG = 0,
+            ENTER,
+            CLOSE,
 
             Lobby_Avatar = 10,
             Lobby_Minion,

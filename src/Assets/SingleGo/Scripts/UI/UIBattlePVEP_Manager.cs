@@ -434,6 +434,13 @@ public class UIBattlePVEP_Manager : JalroRio.UIBase, IBattleController
         }
     }
 
+    public Global.BattleState GetBattleState()
+    {
+        if ((PlayingState & PlayingStateList.PLAYING) != 0)
+            return Global.BattleState.PLAYING;
+        return Global.BattleState.NONE;
+    }
+
     public ObjectBase[] GetAllObjectBase()
     {
         return ObjectManager.Instance.ObjectBaseArray;

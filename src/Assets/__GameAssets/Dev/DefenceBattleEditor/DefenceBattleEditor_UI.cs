@@ -102,3 +102,81 @@ public class DefObject : MonoBehaviour
 		}
 
 }
+
+/// <summary>
+/// The defence-battle editor's screen: the lists the editor picks from, the selected cell and note,
+/// and the time line where each spawn note stands (same scale as BattleModule_DefenceNote's).
+/// </summary>
+public class DefenceBattleEditor_UI : MonoBehaviour
+{
+	public Transform trsTutorialBattle;
+	public Transform trsDefenceBattle;
+	public Transform trsNoteList;
+	public Transform avatarIcon;
+	public Transform minionIcon;
+	public Transform itemIcon;
+
+	public string[] unitlist;
+	public string[] itemlist;
+	public string[] defecneFileName;
+	public TableItem.Data[] tableitemDataList;
+
+	public int unitarrayIndex = 0;
+	public int itemarrayIndex = 0;
+	public string Cell = string.Empty;
+	public Vector3 CellPosition;
+	public string Level = "1";
+	public float SpawnTimer = 0f;
+	public Global.DEFENCEBATTLE_SUMMONTYPE selectType = Global.DEFENCEBATTLE_SUMMONTYPE.AVATAR;
+	public DefObject defObjSelect = null;
+
+	public float PlayTime = 180f;
+	public float screenviewSecond = 3.0f;
+	public float screenStartPos = -490.0f;
+	public float screenEndPos = 490.0f;
+	public float startendDistance = 0f;
+	public float scrollPercentMovePoint = 0f;
+	public float fullDistance = 0f;
+	public float secondDistance = 0f;
+
+	public void Add_AvatarObject(ref DefenceBattle_Info info, int unitidx, float spawntime, int arrayindex)
+	{
+		TableUnit.Data data = TableManager.Instance.Get<TableUnit>().GetData(unitidx);
+		SetNote(ref info, avatarIcon, data.sprite_name, spawntime, -1, arrayindex);
+		if (arrayindex == -1)
+		{
+			SingletonBase<DefenceBattleEditor>.Instance.listDefenceNote.Add(info);
+		}
+	}
+
+	public void Add_MinionObject(ref DefenceBattle_Info info, int unitidx, float spawntime, int arrayindex)
+	{
+		TableUnit.Data data = TableManager.Instance.Get<TableUnit>().GetData(unitidx);
+		SetNote(ref info, minionIcon, data.sprite_name, spawntime, data.rarity, arrayindex);
+		if (arrayindex == -1)
+		{
+			SingletonBase<DefenceBattleEditor>.Instance.listDefenceNote.Add(info);
+		}
+	}
+
+	public void Add_ItemObject(ref DefenceBattle_Info info, int itemidx, float spawntime, int arrayindex)
+	{
+		TableItem.Data data = TableManager.Instance.Get<TableItem>().GetData(itemidx);
+		SetNote(ref info, itemIcon, data.sprite_name, spawntime, -1, arrayindex);
+	}
+
+	// A new note is a copy of its icon under the time line; a changed one keeps its object.
+	void SetNote(ref DefenceBattle_Info info, Transform icon, string sprite, float spawntime, int rarity, int arrayindex)
+	{
+		if (arrayindex == -1 || info.Defobject == null)
+		{
+			GameObject go = Instantiate(icon.gameObject);
+			go.transform.parent = trsNoteList;
+			go.transform.localScale = Vector3.one;
+			go.SetActive(true);
+			info.Defobject = go.GetComponent<DefObject>() ?? go.AddComponent<DefObject>();
+		}
+		info.Defobject.transform.localPosition = VVector3.GetVec3(screenEndPos - (secondDistance * spawntime), 0f, 0f);
+		info.Defobject.Init(ref info, sprite, spawntime.ToString(), rarity, 1);
+	}
+}

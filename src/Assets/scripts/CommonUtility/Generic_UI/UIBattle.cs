@@ -775,7 +775,7 @@ public class UIBattle : UIBase, IBattleController
         {
             BattleManager.Instance.RequestFinish(true);
         }
-        else if (BattleManager.Instance.battleMode == BattleManager.BATTLE_MODE.STORY_MODE)
+        else if (BattleManager.Instance.battleMode == UIResult_Manager.BattleMode.PVE)
         {
             PopupManager.instance.AddPopup(10130032, 10000047, PopupManager.POPUPTYPE.OK_CANCEL, new EventDelegate(OnClickRetreatConfirm), null, true, UIBackgroundControl.EBackground_Type.COMMON);
         }

@@ -11,6 +11,19 @@ using JalroRio;
 public class TableUnitSkill : TableBase
 {
 	public Dictionary<int, Data> dict = new Dictionary<int, Data>();		// <유닛 스킬 ID, 데이터>
+
+	// attack_type 값 (Global.ATTACKTYPE 의 번호) : 스킬 버튼의 조준 방식을 정한다.
+	public enum AttackType
+	{
+		AT_BEELINE_MOVING = Global.ATTACKTYPE.DRAG_PIERCE,
+		AT_STRAIGHTCURVE = Global.ATTACKTYPE.DRAG_FAN,
+		AT_CIRCLE = Global.ATTACKTYPE.CIRCLE,
+		AT_CURVE_PART_HORIZONTAL = Global.ATTACKTYPE.HORIZON_TIGILIN,
+		AT_CURVE_PART_VERTICAL = Global.ATTACKTYPE.VERTICAL,
+		AT_RAIN_FIXED = Global.ATTACKTYPE.ATTACK_POINT,
+		AT_ALLON_FIXED = Global.ATTACKTYPE.ALLSKILL,
+		AT_ALLON_MOVING = Global.ATTACKTYPE.ALLHEAL,
+	}
 	private Dictionary<int, List<Data> > dicUnitIdx = new Dictionary<int, List<Data>>();	// 유닛 ID
 
 	[Serializable]

@@ -219,7 +219,7 @@ namespace UITutorial
                         }
                         if (NowTutorial.client_step_next > 0) {
                             Controller.RemoveEvent();
-                            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
                             return;
                         }
                     }
@@ -241,12 +241,12 @@ namespace UITutorial
                                 SingletonBase<UnitManager>.Instance.listTutorialUnit.Count > index) {
                                 DefenceBattle_Info info = SingletonBase<UnitManager>.Instance.listTutorialUnit[index];
                                 SingletonBase<UnitManager>.Instance.Record_NPCUnit(int.Parse(info.Idx), int.Parse(info.Value),
-                                    LayerMask.NameToLayer("Offensive"), VVector3.GetVec3(info.SpawnX, 0, info.SpawnZ));
+                                    LayerMask.NameToLayer("Offensive"), VVector3.GetVec3(info.SpawnX, 0, info.SpawnZ), null);
                             }
                         }
                         if (next) {
                             Controller.RemoveEvent();
-                            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
                             return;
                         }
                     }
@@ -263,7 +263,7 @@ namespace UITutorial
                             }
                         }
                         Controller.RemoveEvent();
-                        Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                        Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
                     }
                     return;
 
@@ -279,7 +279,7 @@ namespace UITutorial
                             }
                         }
                         Controller.RemoveEvent();
-                        Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                        Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
                     }
                     return;
 
@@ -569,7 +569,7 @@ namespace UITutorial
 
             GameMain.SCENE scene = ConvertScene(NowTutorial.t_data.t_sub_type);
             if (scene == GlobalBase<GameMain>.Instance.CurrentScene) {
-                Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
             }
         }
 
@@ -588,7 +588,7 @@ namespace UITutorial
             }
 
             if (CheckPageOpen(NowTutorial.t_data)) {
-                Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
             }
         }
 
@@ -604,7 +604,7 @@ namespace UITutorial
 
             if (NowTutorial.t_data.t_type == TableTutorial.ConditionData.T_Type.LOAD && 
                 NowTutorial.t_data.t_sub_type.Equals("PAGE")) {
-                Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
             }
         }
 
@@ -622,7 +622,7 @@ namespace UITutorial
                 return false;
             }
 
-            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
             return true;
         }
 
@@ -643,7 +643,7 @@ namespace UITutorial
             TableDefineConst tDefineConst = SingletonBase<TableManager>.Instance.Get<TableDefineConst>();
             Global.DEF_UNIT_TYPE type = (Global.DEF_UNIT_TYPE)tDefineConst.GetValue(NowTutorial.t_data.t_sub_type);
             if (type == unit_type) {
-                Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
                 return true;
             }
             return false;
@@ -666,7 +666,7 @@ namespace UITutorial
             int value = 0;
             int.TryParse(NowTutorial.t_data.t_sub_type_condition, out value);
             if (summon_value >= value) {
-                Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
             }
         }
 
@@ -684,7 +684,7 @@ namespace UITutorial
                 return false;
             }
 
-            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
             return true;
         }
 
@@ -724,7 +724,7 @@ namespace UITutorial
             int idx = 0;
             int.TryParse(NowTutorial.t_data.t_sub_type_condition, out idx);
             if (idx == objectBLDG.Get_Idx()) {
-                Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+                Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
                 return true;
             }
             return false;
@@ -755,7 +755,7 @@ namespace UITutorial
                 return;
             }
 
-            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
         }
 
         public void SetDefenceAvatar() 
@@ -1026,7 +1026,7 @@ namespace UITutorial
         IEnumerator Coroutine_WaitTime(float time)
         {
             yield return YieldInsturctionCache.WaitForSeconds(time);
-            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
         }
 
         IEnumerator Coroutine_AutoSpawnAll(float wait_time)
@@ -1035,12 +1035,12 @@ namespace UITutorial
             while (i < SingletonBase<UnitManager>.Instance.listTutorialUnit.Count) {
                 DefenceBattle_Info info = SingletonBase<UnitManager>.Instance.listTutorialUnit[i];
                 SingletonBase<UnitManager>.Instance.Record_NPCUnit(int.Parse(info.Idx), int.Parse(info.Value),
-                    LayerMask.NameToLayer("Offensive"), VVector3.GetVec3(info.SpawnX, 0, info.SpawnZ));
+                    LayerMask.NameToLayer("Offensive"), VVector3.GetVec3(info.SpawnX, 0, info.SpawnZ), null);
                 yield return YieldInsturctionCache.WaitForSeconds(wait_time);
                 i++;
             }
             Controller.RemoveEvent();
-            Controller.AddEvent(new EventData((int)UITutorialEventHandler.eUI_TUTORIAL_EVENT.UI_NEXT));
+            Controller.AddEvent(new EventData((int)UITutorialManager.EVENT_TYPE.Next));
         }
         #endregion
     }

@@ -333,6 +333,13 @@ public class UIBattleRecordPlay2_Manager : UIBase, IBattleController
 		{eventTouchModule.OnTabScreen(trSelect, worldPosition);}
 	}
 
+	public Global.BattleState GetBattleState()
+	{
+		if((PlayingState & PlayingStateList.PLAYING) != 0)
+			return Global.BattleState.PLAYING;
+		return Global.BattleState.NONE;
+	}
+
 	public ObjectBase[] GetAllObjectBase () {return SingletonBase<ObjectManager>.Instance.ObjectBaseArray;}
 
 	public List<IUnitTargetInfomation> GetUnitTargetInfomation () {return SingletonBase<ObjectManager>.Instance.GetUnitTargetInfomation();}

@@ -60,7 +60,7 @@ public class UIGachaShop_UI : UIObjectBase
     public void SelectTab(int idx)
     {
         Manager.AddEvent(new UIGachaShop_Manager.EventData(
-            UIGachaShop_Manager.EVENT_TYPE.CardBack + idx));
+            UIGachaShop_Manager.EVENT_TYPE.Tab_0 + idx));
     }
 
     protected override void PostClose()

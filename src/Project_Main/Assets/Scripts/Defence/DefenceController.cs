@@ -261,7 +261,7 @@ public class DefenceController : MonoBehaviour, IConditionInfomation
 	{
 		if(state == DEFENCE_STATE.NONE) return;
 		if(ReferenceEquals(objectBase, null)) return;
-		if(objectBase.State != Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_COMPLETE || objectBase.Attr.HP.NowValue <= 0) return;
+		if(objectBase.State != Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_IDLE || objectBase.Attr.HP.NowValue <= 0) return;
 		
 		if(!ReferenceEquals(DicBulletCondition, null) && DicBulletCondition.ContainsKey(Global.BulletCondition_Type.FREEZING))
 		{

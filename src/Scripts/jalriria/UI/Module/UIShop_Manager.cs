@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using JalroRio;
 using UIComponent;
+using Billing;
 
 public class UIShop_Manager : UIBase
 {
@@ -241,7 +242,7 @@ public class UIShop_Manager : UIBase
 		}
 		else
 		{
-			JalroRio.UIManager.Instance.Activate<UIShop_Manager>(category);
+			UIManager.Instance.Activate<UIShop_Manager>(category);
 		}
 	}
 }

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using JalroRio;
+using Billing;
 
 public class UIShop_UI : UIObjectBase
 {

@@ -359,14 +359,3 @@ namespace Global
 		MinionLilly,
 	}
 }
-
-namespace Global
-{
-	/// <summary>Who a skill condition (buff) applies to: SkillConditionManager and DefenceManager compare it.</summary>
-	public enum SKillCondition_TargetType : int
-	{
-		ALL = 0,
-		UNIT,
-		BLDG,
-	}
-}

@@ -445,6 +445,12 @@ public static class GlobalFunction
 		return false;
 	}
 
+	/// <summary>재화 종류로 부르는 형태 : 같은 이름의 아이템 종류로 확인한다 (MONEY 처럼 없는 것은 확인하지 않는다)</summary>
+	public static bool CheckUserResourceAndLinkShopPopup(Global.EDEF_CASH_TYPE cashType, int value, UIBackgroundControl.EBackground_Type bgType = UIBackgroundControl.EBackground_Type.COMMON)
+	{
+		return CheckUserResourceAndLinkShopPopup(ConvertItemType_ToCashType(cashType), value, bgType);
+	}
+
 	/// <summary>
 	/// 골드/라임이 모자라면 채우는 데 드는 루비를 돌려준다 (충분하면 0).
 	/// isBuyPopup 이면 모자란 만큼을 루비로 사는 팝업을 띄우고, 확인하면 onBuy 를 (첫 인자에 필요 루비를 넣어) 부른다.

@@ -13,7 +13,7 @@ using JalroRio;
 using PathologicalGames;
 using LitJson;
 using CodeStage.AntiCheat.Detectors;
-using RecordHeader;
+using static RecordHeader;
 
 /// <summary>
 /// 배틀 매니저
@@ -163,7 +163,7 @@ public class BattleManager : GlobalBase<BattleManager>
 
             GlobalBase<GameMain>.Instance.ChangeScene(GameMain.SCENE.BATTLE);
          }));
-         ThirdPartySDKManager.Instance.Retention(Global.R_BAT_CLAN);
+         ThirdPartySDKManager.Instance.Retention("R_BAT_CLAN");
       }
       OnDelegate_Request(jsonData, errorCode);
    }

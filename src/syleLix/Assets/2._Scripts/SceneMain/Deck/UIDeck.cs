@@ -197,7 +197,7 @@ public class UIDeck : JalroRio.UIObjectBase
                 {
                     m_minionSlots[i].m_viewStemina = viewStemina;
                     m_minionSlots[i].ResetSetting();
-                    m_minionSlots[i].SetData(decks[i], showInDeck: true, targetUIState: 1);
+                    m_minionSlots[i].SetData(decks[i], true);
                 }
             }
         }

@@ -126,9 +126,9 @@ namespace UI_Result.Reward
                             ItemData item = new ItemData(reward[i]);
 
                             if (item.ItemType == Global.EDEF_ITEM_TYPE.GOLD)
-                                gold = new SLOT_Data(Reward_Type.GOLD, item.ItemCount);
+                                gold = new SLOT_Data(Reward_Type.GOLD, item.ItemCount, 0);
                             else if (item.ItemType == Global.EDEF_ITEM_TYPE.LIME)
-                                lime = new SLOT_Data(Reward_Type.LIME, item.ItemCount);
+                                lime = new SLOT_Data(Reward_Type.LIME, item.ItemCount, 0);
 
                             GlobalFunction.UpdateUserDataForReward(item, true);
                         }

@@ -123,7 +123,7 @@ public class DungeonManager : JalroRio.GlobalBase<DungeonManager>
         {
             JalroRio.GlobalBase<UserDataManager>.Instance.UpdateData(jsonData);
 
-            UIUserResouce_Manager.instance.UpdateMoney(UIUserResouce_Manager.ETarget.Both, false);
+            UIUserResouce_Manager.instance.UpdateMoney();
 
             byte week_type = 0;
             ConvertJson.To(jsonData, "week_type", ref week_type);

@@ -1671,7 +1671,7 @@ public class CommanderManager : MonoBehaviour
     {
         OffensivePlayer.MoveSquad(minionidx, targetPosition, targetTrs);
     }
-    public void OutLine_Minion(int minionIdx, bool value)
+    public void OutLine_Minion(int minionIdx = 0, bool value = true)
     {
         OffensivePlayer.OutLine_Rendering(minionIdx, value);
     }
