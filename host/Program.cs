@@ -22,6 +22,7 @@ public static class Host
 		GuestSteps = settings["input"].ToObject<string[]>();
 		int frames = (int?)settings["frames"] ?? 300;
 		int step = 0;
+		int shown = 0;
 		object scene = null;
 		for (int i = 0; i < frames; i++)
 		{
@@ -32,7 +33,7 @@ public static class Host
 				scene = main.CurrentScene;
 				Console.WriteLine("[host] scene " + scene);
 			}
-			if (step < GuestSteps.Length && Input(GuestSteps[step]))
+			if (step < GuestSteps.Length && Input(GuestSteps[step], ref shown))
 			{
 				step++;
 			}
@@ -43,14 +44,17 @@ public static class Host
 	// The player's steps from the patch popup to the lobby (settings "input"); the tests' Harness walks them too.
 	public static string[] GuestSteps = new string[0];
 
-	static bool Input(string step)
+	// A step is taken once its object has been on screen for half a second, as a player would.
+	static bool Input(string step, ref int shown)
 	{
 		bool type = step.StartsWith("type:");
 		GameObject go = GameObject.Find(type ? step.Substring(5) : step);
-		if (go == null)
+		shown = go == null ? 0 : shown + 1;
+		if (shown < 15)
 		{
 			return false;
 		}
+		shown = 0;
 		Console.WriteLine("[host] " + step);
 		if (type)
 		{
@@ -78,7 +82,7 @@ public static class Host
 			}
 			foreach (JProperty component in ((JObject)entry["components"]).Properties())
 			{
-				Type type = game.GetType(component.Name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + component.Name);
+				Type type = game.GetType(component.Name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + component.Name) ?? typeof(UICamera).Assembly.GetType(component.Name);
 				if (type == null)
 				{
 					Debug.LogWarning("host: " + component.Name + " is not in the build yet");

@@ -1,10 +1,68 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The rules the battle rests on: buff (skill condition) maths, the target search, the unit's mode changes.
+// Job 28 of JOBS.md (a PVE battle started as the stage recon starts it) and the rules the battle rests on:
+// buff (skill condition) maths, the target search, the unit's mode changes.
 public class BattleTests : GameTest
 {
+	static readonly string Data = Path.Combine(Harness.Root, "tests", "data", "battle");
+
+	// Frames with a short real pause each: the server stand-in answers over real HTTP.
+	static bool Wait(Func<bool> condition, int maxFrames = 3000)
+	{
+		for (int i = 0; i < maxFrames && !condition(); i++)
+		{
+			EngineLoop.RunFrame();
+			Thread.Sleep(1);
+		}
+		return condition();
+	}
+
+	// What GameMain.AfterLogin loads once a login is answered: the deck and avatar units, the bullet lists.
+	static IEnumerator AfterLogin(Action done)
+	{
+		yield return UnitPool.Instance.Load_DeckUnit(true);
+		yield return UnitPool.Instance.Load_AvatarUnit(true);
+		BulletPool.Instance.Initialize();
+		done();
+	}
+
+	[Fact]
+	public void StageBattleStartsOnStageStartAndItsTimerRuns()
+	{
+		Harness.StartGame("battle");
+		Assert.True(Wait(() => GameObject.Find("btnYes") != null));
+		Harness.Click("btnYes");
+		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.LOGIN)));
+		UserDataManager.Instance.UpdateData(LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(Data, "login.json"))));
+		GameMain main = UnityEngine.Object.FindObjectOfType<GameMain>();
+		bool loaded = false;
+		main.StartCoroutine(AfterLogin(() => loaded = true));
+		Assert.True(Wait(() => loaded));
+
+		// The stage recon, then its start button's call.
+		main.ChangeScene(GameMain.SCENE.RECON, 1);
+		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.RECON)));
+		BattleManager.Instance.RequestStart(false, 1, null);
+		UIBattlePVEP_Manager battle = UIManager.Instance.Get<UIBattlePVEP_Manager>();
+		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE) && (battle.PlayingState & PlayingStateList.PLAYING) != 0));
+
+		Assert.Equal("1", Harness.Requests("/stage/start").Single().Params["stage_idx"]);
+		Assert.Equal(9, UserDataManager.Instance.users.Wing);
+		Assert.True(BattleManager.Instance.isPlayingBattle);
+		Assert.Equal(UIResult_Manager.BattleMode.PVE, BattleManager.Instance.battleMode);
+		BattleModule_Timer timer = (BattleModule_Timer)battle.dicMoudle[BattleModule_Type.TIMER];
+		float remain = timer.GetRemainTime;
+		RunFrames(60);
+		Assert.True(timer.GetRemainTime < remain);
+	}
+
 	static Sample_Unit MakeUnit(string name, int att)
 	{
 		GameObject go = new GameObject(name);

@@ -9,6 +9,7 @@ public abstract class GameTest : System.IDisposable
 	protected GameTest()
 	{
 		EngineLoop.Reset();
+		Harness.Stop();
 	}
 
 	public void Dispose()

@@ -32,12 +32,53 @@ public static class Harness
 		if (name != null)
 		{
 			CopyInto(Path.Combine(Root, "tests", "data", name), folder);
+			EncodeTables(Path.Combine(folder, "tables"), folder);
 		}
 		Server = new GameServer.Server();
 		Server.Start(0, folder);
 		string version = Path.Combine(folder, "version");
-		File.WriteAllText(version, File.ReadAllText(version).Replace("http://127.0.0.1:8765/", Server.Url).Replace("http://127.0.0.1:8765", Server.Url.TrimEnd('/')));
+		File.WriteAllText(version, File.ReadAllText(version).Replace("127.0.0.1:8765", new Uri(Server.Url).Authority));
 		return Server;
+	}
+
+	// Each plain <table>.csv becomes the patch file the game downloads: its rows join the shipped table's (a row replaces
+	// the shipped one with the same first cell; an empty file makes an empty table), encrypted with the game's CryptoHandle
+	// and the host's rKey/rIV into patch/1.0.0/table/<table>.assetBundle, listed in the patch table (CRLF rows, as
+	// PatchdownLoad splits them) if it is not yet.
+	static void EncodeTables(string tables, string folder)
+	{
+		if (!Directory.Exists(tables))
+		{
+			return;
+		}
+		JObject client = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(Root, "host", "settings.json"))).SelectToken("$..versionDict.list[0].Value");
+		string patchTable = Path.Combine(folder, "patch", "CnC_PatchTable_GOOGLE.csv");
+		List<string> rows = File.ReadAllLines(patchTable).Where(l => l.Trim().Length > 0).ToList();
+		foreach (string csv in Directory.GetFiles(tables, "*.csv"))
+		{
+			string table = Path.GetFileNameWithoutExtension(csv);
+			string target = Path.Combine(folder, "patch", "1.0.0", "table", table + ".assetBundle");
+			List<string> lines = Lines(File.ReadAllText(csv));
+			if (lines.Count > 0 && File.Exists(target))
+			{
+				HashSet<string> keys = lines.Skip(1).Select(l => l.Split(',')[0]).ToHashSet();
+				List<string> shipped = Lines(CryptoHandle.Decode(File.ReadAllText(target), (string)client["rKey"], (string)client["rIV"]));
+				lines.InsertRange(1, shipped.Skip(1).Where(l => !keys.Contains(l.Split(',')[0])));
+			}
+			string encoded = CryptoHandle.Encode(string.Join("\n", lines), (string)client["rKey"], (string)client["rIV"]);
+			File.WriteAllText(target, encoded);
+			if (!rows.Any(r => r.Split(',')[1] == table))
+			{
+				rows.Add(rows.Count + "," + table + ",table,1.0.0,table," + encoded.Length);
+			}
+		}
+		File.WriteAllText(patchTable, string.Join("\r\n", rows) + "\r\n");
+		Directory.Delete(tables, true);
+	}
+
+	static List<string> Lines(string text)
+	{
+		return text.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0).ToList();
 	}
 
 	static void CopyInto(string from, string to)
@@ -96,15 +137,21 @@ public static class Harness
 		UICamera.Notify(go, "OnClick", null);
 	}
 
-	// Runs frames until an active object of that name (or a/b path) shows, then clicks it.
+	// Runs frames until an active object of that name (or a/b path) shows, then, half a second later as a player would, clicks it.
 	public static void Click(string name, int maxFrames = 3000)
+	{
+		Click(Shown(name, maxFrames));
+	}
+
+	static GameObject Shown(string name, int maxFrames = 3000)
 	{
 		GameObject go = null;
 		if (!RunUntil(() => (go = GameObject.Find(name)) != null, maxFrames))
 		{
-			throw new InvalidOperationException("nothing to click: " + name);
+			throw new InvalidOperationException("nothing shows: " + name);
 		}
-		Click(go);
+		RunFrames(15);
+		return GameObject.Find(name) ?? go;
 	}
 
 	public static bool InScene(GameMain.SCENE scene)
@@ -139,7 +186,7 @@ public static class Harness
 				Click(step);
 			}
 		}
-		if (!RunUntil(() => InScene(GameMain.SCENE.LOBBY)))
+		if (!RunUntil(() => InScene(GameMain.SCENE.LOBBY) && UIManager.Instance.Get<UILobby>().ActivateComplete))
 		{
 			throw new InvalidOperationException("the game did not reach SCENE.LOBBY");
 		}
@@ -148,9 +195,7 @@ public static class Harness
 	// Writes into the input field of that name, as a player types.
 	public static void Type(string name, string text)
 	{
-		GameObject go = null;
-		RunUntil(() => (go = GameObject.Find(name)) != null);
-		go.GetComponent<UIInput>().value = text;
+		Shown(name).GetComponent<UIInput>().value = text;
 	}
 
 	// The requests the server stand-in got on that route (all when null), oldest first.

@@ -241,7 +241,8 @@ namespace UnityEngine
 		}
 
 		// What Unity's serializer puts in a null serialized field that holds no reference: an empty array or
-		// list, or a [Serializable] class with its own such fields made the same way (null for anything else).
+		// list, or a [Serializable] class of the game with its own such fields made the same way (null for anything else:
+		// .NET's own classes such as Dictionary are not serialized by Unity).
 		static object SerializedValue(Type ft, int depth)
 		{
 			if (ft.IsArray)
@@ -252,7 +253,7 @@ namespace UnityEngine
 			{
 				return Activator.CreateInstance(ft);
 			}
-			if (depth > 6 || !ft.IsClass || ft.IsAbstract || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft)
+			if (depth > 6 || !ft.IsClass || ft.IsAbstract || ft.Assembly == typeof(object).Assembly || typeof(Object).IsAssignableFrom(ft)
 				|| !ft.IsDefined(typeof(SerializableAttribute), false) || ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
 			{
 				return null;
@@ -294,7 +295,7 @@ namespace UnityEngine
 				{
 					// a type already made further up this placeholder chain is reused, which ends self-referencing chains
 					Component above = null;
-					for (GameObject go = this; go.m_fillDepth > 0 && go.m_transform.parent != null && above == null; )
+					for (GameObject go = this; ft != typeof(Transform) && go.m_fillDepth > 0 && go.m_transform.parent != null && above == null; )
 					{
 						go = go.m_transform.parent.gameObject;
 						above = go.GetComponentRaw(ft);

@@ -37,6 +37,7 @@ namespace UnityEngine
 			ContractResolver = new UnityFields(),
 			ObjectCreationHandling = ObjectCreationHandling.Replace,
 			ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+			Converters = { new Resources.PrefabReference() },
 		};
 
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)

@@ -91,7 +91,10 @@ namespace UnityEngine
 		}
 
 		// A prefab is a placeholder; where <path>.prefab.json ships, it carries the components (and their
-		// serialized fields) that it names: {"components": {"TypeName": {"field": value}}}.
+		// serialized fields) that it names, and children (by a/b path, in order) described the same way:
+		// {"components": {"TypeName": {"field": value}}, "children": {"a/b": {"components": {...}}}}.
+		// A reference field (a GameObject or a component, as in an EventDelegate's mTarget) is given as the
+		// path of an object inside the prefab ("" for the root), "path#TypeName" naming the component.
 		static GameObject Prefab(string path, string assetName)
 		{
 			var go = new GameObject(assetName, false);
@@ -99,16 +102,66 @@ namespace UnityEngine
 			string file = string.IsNullOrEmpty(Folder) ? null : Path.Combine(Folder, path + ".prefab.json");
 			if (file != null && File.Exists(file))
 			{
-				var components = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file))["components"] as Newtonsoft.Json.Linq.JObject;
-				foreach (var component in components.Properties())
-				{
-					Type type = AppDomain.CurrentDomain.GetAssemblies()
-						.Select(a => a.GetType(component.Name) ?? a.GetType("UnityEngine." + component.Name))
-						.FirstOrDefault(t => t != null);
-					JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.AddComponent(type));
-				}
+				s_prefabRoot = go;
+				Describe(go, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
+				s_prefabRoot = null;
 			}
 			return go;
+		}
+
+		[ThreadStatic] static GameObject s_prefabRoot;
+
+		internal class PrefabReference : Newtonsoft.Json.JsonConverter
+		{
+			public override bool CanConvert(Type objectType)
+			{
+				return s_prefabRoot != null && typeof(Object).IsAssignableFrom(objectType);
+			}
+
+			public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
+			{
+				if (reader.TokenType == Newtonsoft.Json.JsonToken.Null)
+				{
+					return null;
+				}
+				string[] parts = ((string)reader.Value).Split('#');
+				GameObject go = parts[0].Length == 0 ? s_prefabRoot : s_prefabRoot.transform.Find(parts[0]).gameObject;
+				Type type = parts.Length > 1 ? FindType(parts[1]) : objectType;
+				return type == typeof(GameObject) ? go : (Object)go.GetComponent(type) ?? go.AddComponent(type);
+			}
+
+			public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer)
+			{
+				throw new NotSupportedException();
+			}
+		}
+
+		static Type FindType(string name)
+		{
+			return AppDomain.CurrentDomain.GetAssemblies()
+				.Select(a => a.GetType(name) ?? a.GetType("UnityEngine." + name))
+				.FirstOrDefault(t => t != null);
+		}
+
+		static void Describe(GameObject go, Newtonsoft.Json.Linq.JObject description)
+		{
+			var components = description["components"] as Newtonsoft.Json.Linq.JObject;
+			if (components != null)
+			{
+				foreach (var component in components.Properties())
+				{
+					Type type = FindType(component.Name);
+					JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.GetComponent(type) ?? go.AddComponent(type));
+				}
+			}
+			var children = description["children"] as Newtonsoft.Json.Linq.JObject;
+			if (children != null)
+			{
+				foreach (var child in children.Properties())
+				{
+					Describe(go.transform.Find(child.Name).gameObject, (Newtonsoft.Json.Linq.JObject)child.Value);
+				}
+			}
 		}
 
 		static string FindFile(string path)
@@ -181,6 +234,12 @@ namespace UnityEngine
 		public byte[] bytes
 		{
 			get { return m_bytes; }
+		}
+
+		// Unity's TextAsset.ToString gives the text.
+		public override string ToString()
+		{
+			return text;
 		}
 	}
 

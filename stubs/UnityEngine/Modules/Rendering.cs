@@ -170,6 +170,7 @@ namespace UnityEngine
 	}
 
 	// A renderer holds its materials; `material` hands out the first one, making a blank one when there is none.
+	// A renderer of a placeholder prefab stands for one whose art material is not here: it holds a blank one.
 	public class Renderer : Component
 	{
 		Material[] m_materials = new Material[0];
@@ -191,7 +192,14 @@ namespace UnityEngine
 
 		public Material sharedMaterial
 		{
-			get { return m_materials.Length > 0 ? m_materials[0] : null; }
+			get
+			{
+				if (m_materials.Length == 0 && gameObject != null && gameObject.IsPlaceholder)
+				{
+					m_materials = new Material[] { new Material((Shader)null) };
+				}
+				return m_materials.Length > 0 ? m_materials[0] : null;
+			}
 			set
 			{
 				if (m_materials.Length == 0)

@@ -6,7 +6,7 @@ namespace JalroRio
 	/// <summary>
 	/// UI 한 덩어리(페이지, 팝업, 리스트)의 기본.
 	/// Open  : Init(한 번) → 활성화 → PrevOpen → 등장 애니 → (애니 시간 후) PostOpen
-	/// Close : PrevClose → 퇴장 애니 → (애니 시간 후) 비활성화 → PostClose
+	/// Close : Init(한 번) → PrevClose → 퇴장 애니 → (애니 시간 후) 비활성화 → PostClose
 	/// 애니는 자식 "Anim" 의 NguiAnimSystem 이다 (없으면 바로 처리).
 	/// </summary>
 	public class UIObjectBase : MonoBehaviour
@@ -62,6 +62,7 @@ namespace JalroRio
 
 		public virtual void Close(bool waitAnim = true)
 		{
+			Init();
 			if (BeginClose(waitAnim) == false)
 			{
 				return;
