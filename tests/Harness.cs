@@ -109,14 +109,20 @@ public static class Harness
 	// The player's steps of host/settings.json "input": the patch popup's OK, then the guest's way to the lobby.
 	static string[] Steps;
 
-	// Runs frames until the condition holds; false when maxFrames passed first.
+	// Runs frames until the condition holds; false when maxFrames passed first. Frames are game time but the server
+	// stand-in answers in real time: on a busy machine, frames past maxFrames go slowly until 10 s have passed.
 	public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
 	{
-		for (int i = 0; i < maxFrames; i++)
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < maxFrames || clock.ElapsedMilliseconds < 10000; i++)
 		{
 			if (condition())
 			{
 				return true;
+			}
+			if (i >= maxFrames)
+			{
+				System.Threading.Thread.Sleep(10);
 			}
 			EngineLoop.RunFrame();
 		}

@@ -5,7 +5,7 @@ namespace JalroRio
 {
 	/// <summary>
 	/// UIManager 가 불러서 켜고 끄는 화면.
-	/// UIManager.Activate&lt;T&gt; → Activate(args) : Init(한 번) → 활성화 → PrevOpen → PostOpen (등장 애니는 화면이 직접 PlayAnim)
+	/// UIManager.Activate&lt;T&gt; → Activate(args) : 활성화 → Init(한 번) → PrevOpen → PostOpen (등장 애니는 화면이 직접 PlayAnim)
 	/// UIManager.Deactivate&lt;T&gt; → Deactivate() : PrevClose → 비활성화 → PostClose
 	/// Close&lt;T&gt; : 퇴장 애니 + CloseAction → 애니 시간 후 UIManager.Deactivate&lt;T&gt;
 	/// </summary>
@@ -40,7 +40,7 @@ namespace JalroRio
 		}
 
 		/// <summary>
-		/// 켜기 : Init(한 번) → 활성화 → PrevOpen → PostOpen. 등장 애니는 화면이 직접 PlayAnim 한다.
+		/// 켜기 : 활성화 → Init(한 번) → PrevOpen → PostOpen. 등장 애니는 화면이 직접 PlayAnim 한다.
 		/// </summary>
 		internal virtual void Activate(params object[] args)
 		{

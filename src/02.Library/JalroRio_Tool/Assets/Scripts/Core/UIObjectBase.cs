@@ -5,7 +5,7 @@ namespace JalroRio
 {
 	/// <summary>
 	/// UI 한 덩어리(페이지, 팝업, 리스트)의 기본.
-	/// Open  : Init(한 번) → 활성화 → PrevOpen → 등장 애니 → (애니 시간 후) PostOpen
+	/// Open  : 활성화 → Init(한 번) → PrevOpen → 등장 애니 → (애니 시간 후) PostOpen
 	/// Close : Init(한 번) → PrevClose → 퇴장 애니 → (애니 시간 후) 비활성화 → PostClose
 	/// 애니는 자식 "Anim" 의 NguiAnimSystem 이다 (없으면 바로 처리).
 	/// </summary>
@@ -82,15 +82,15 @@ namespace JalroRio
 		}
 
 		/// <summary>
-		/// Init(한 번) → 활성화 → PrevOpen
+		/// 활성화 → Init(한 번) → PrevOpen (Init 은 켜진 자식들을 찾는다)
 		/// </summary>
 		internal void BeginOpen()
 		{
-			Init();
 			StopOpenClose();
 
 			m_isActive = true;
 			gameObject.SetActive(true);
+			Init();
 
 			PrevOpen();
 		}
@@ -150,8 +150,10 @@ namespace JalroRio
 		{
 		}
 
+		// a page refreshed before it was ever opened (its owner refreshes every page) sets itself up first
 		public virtual void Refresh()
 		{
+			Init();
 		}
 
 		public virtual void OnClickBack()
