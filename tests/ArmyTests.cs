@@ -136,4 +136,28 @@ public class ArmyTests : GameTest
 		Assert.Equal(900, UserDataManager.Instance.users.GetItemCount(Global.EDEF_ITEM_TYPE.LIME));
 		Assert.Equal(2, UserDataManager.Instance.users_minions[102].Unit_Level);
 	}
+	[Fact]
+	public void AvatarManagementListsTheAvatarsAndChangeSendsItsRouteAndSelectsTheNewOne()
+	{
+		Harness.LoginAsGuest("army");
+		// /shop/list answers the shop's list; the avatar shop's own answer is laid in the server's folder for this step.
+		string folder = (string)typeof(GameServer.Server).GetField("m_dataFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Harness.Server);
+		System.IO.File.Copy(System.IO.Path.Combine(folder, "avatar", "shop_list.json"), System.IO.Path.Combine(folder, "shop", "list.json"), true);
+		UIManager.Instance.Get<UILobby>().OnClickArmyAvatar();
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.AVATARMANAGEMENT)));
+		Assert.Equal("1", Harness.Requests("/shop/list").Last().Params["shop_type"].ToString());
+		AvatarManagement_Manager avatars = UIManager.Instance.Get<AvatarManagement_Manager>();
+		Harness.RunFrames(10);
+		Assert.Equal(new[] { 1001, 1002 }, avatars.AvatarManagementDatas.Select(d => d.idx).ToArray());
+
+		avatars.Model.CAvatarListView.ChangeSelectIndex(1);
+		avatars.Model.OpenPopup_AvatarUsed();
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/avatar/change").Count == 1 && !avatars.IsProcessing));
+
+		Assert.Equal("1002", Harness.Requests("/avatar/change").Single().Params["unit_idx"].ToString());
+		Assert.Equal(1002, UserDataManager.Instance.GetSelectedAvatarIDX());
+		Mode_AvatarSelect mode = (Mode_AvatarSelect)avatars.currentModeDic[AvatarManagement_Manager.Event_Arg.AvatarSelectMode];
+		Assert.True(mode.UsingTransform.gameObject.activeSelf);
+		Assert.False(mode.SelectButton.gameObject.activeSelf);
+	}
 }

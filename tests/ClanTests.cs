@@ -109,4 +109,52 @@ public class ClanTests : GameTest
 		Assert.Equal(0, UserDataManager.Instance.UsersClan.ClanData.m_clanInfo.JoinRequestCount);
 		Assert.Null(Made(requests, "Slot_0"));
 	}
+
+	// Job 14: the lobby's shop button opens the clan shop; its slots are made from Grid/Slot; buying slot 0 (the handler
+	// the confirm popup calls) sends /clan/shop/buy, spends the member's clan points and marks the slot bought.
+	[Fact]
+	public void ClanShopShowsItsSlotAndBuysIt()
+	{
+		OpenClan();
+		LobbyPart().SendMessage("OnClickShop");
+		UIClanShop shop = Page<UIClanShop>(ECLAN_PAGE.SHOP);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/shop").Count == 1 && shop.m_datas != null));
+		Harness.RunFrames(5);
+		Transform grid = shop.m_ClanShopList.transform.FindChild("Grid");
+		Transform slot = grid.GetChild(1);
+		Assert.Equal(1 + ClanShopData.fMaxSlotCount, grid.childCount);
+		Assert.True(slot.FindChild("BuyNo").gameObject.activeSelf);
+		Assert.True(grid.GetChild(2).FindChild("Lock").gameObject.activeSelf);
+
+		shop.SendMessage("OnClickItemBuy", 0);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/shop/buy").Count == 1));
+		Harness.RunFrames(5);
+		Assert.Equal("0", Harness.Requests("/clan/shop/buy")[0].Params["slot_num"]);
+		Assert.Equal(200, UserDataManager.Instance.UsersClan.ClanData.m_clanUsers.ClanContributePoint);
+		Assert.False(shop.m_datas[0].buy_yn);
+		Assert.True(slot.FindChild("BuyYes").gameObject.activeSelf);
+		Assert.False(slot.FindChild("BuyNo").gameObject.activeSelf);
+	}
+
+	// Job 15: the lobby's clan-war button opens the war page; /clan/war/lobby answers a war appointed for later,
+	// so the state shows the schedule (not the empty state), the appointed part and both clans' scores.
+	[Fact]
+	public void ClanWarLobbyShowsTheAppointedWar()
+	{
+		OpenClan();
+		LobbyPart().SendMessage("OnClickClanBattle");
+		UIClan_ClanWar war = Page<UIClan_ClanWar>(ECLAN_PAGE.CLAN_WAR);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/war/lobby").Count == 1));
+		Harness.RunFrames(5);
+		Assert.Equal("7", Harness.Requests("/clan/war/lobby")[0].Params["clan_idx"]);
+		Assert.True(UserDataManager.Instance.UsersClan.ClanData.ClanWar.IsClanWarSchedule);
+		Assert.Equal("Bears", UserDataManager.Instance.UsersClan.ClanData.ClanWar.TargetClanName);
+		Transform state = war.transform.FindChild("Anim/Content/WarState");
+		Assert.False(state.FindChild("Empty").gameObject.activeSelf);
+		Assert.True(state.FindChild("GetSchedule").gameObject.activeSelf);
+		Assert.True(state.FindChild("GetSchedule/Appointed").gameObject.activeSelf);
+		Assert.False(state.FindChild("GetSchedule/During").gameObject.activeSelf);
+		Assert.Equal("500", Label(state, "GetSchedule/Common/TeamInfo01/lblPoint").text);
+		Assert.Equal("1,234", Label(state, "GetSchedule/Common/TeamInfo02/lblPoint").text);
+	}
 }

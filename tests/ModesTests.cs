@@ -107,4 +107,52 @@ public class ModesTests : GameTest
 		Assert.True(Harness.RunUntil(() => GameObject.Find("btnPlay") != null));
 		Assert.Equal(0, DungeonManager.Instance.GetDaily_EntryCount());
 	}
+
+	// Job 25: the lobby's PvP button loads the league (/pvp/league/info) into the world map's PvP lobby; its search pays
+	// the league's gold (/pvp/target/search) and the search screen shows the target found.
+	[Fact]
+	public void PvpLobbySearchesATargetAndTheSearchScreenShowsIt()
+	{
+		Harness.LoginAsGuest("modes");
+		UIManager.Instance.Get<UILobby>().OnClickPVP();
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.WORLD_MAP) && UIManager.Instance.Get<UIPVP_Lobby>().IsActivate));
+		Assert.Single(Harness.Requests("/pvp/league/info"));
+
+		UIManager.Instance.Get<UIPVP_Lobby>().OnClickSearch();
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_SEARCH) && UIManager.Instance.Get<UIBattle_Search>().IsActivate));
+		Assert.Single(Harness.Requests("/pvp/target/search"));
+		Assert.Equal(950, UserDataManager.Instance.users.Gold);
+		UIBattle_Search search = UIManager.Instance.Get<UIBattle_Search>();
+		Assert.Equal("Rival", search.m_transTargetUserInfo.FindChild("lblUserName").GetComponent<UILabel>().text);
+		Assert.Equal("77", UserDataManager.Instance.target.Target_IDX.ToString());
+	}
+
+	// Job 27: the lobby's defence-war button opens DEFENCE_LOBBY with the user's stage (defence_idx 1) selected; the list's
+	// next/prev buttons show each stage's data (its wing price), and the battle button sends /defence/start for stage 1.
+	// (On open the stage data is filled before the list's PostOpen selects the stage, so its price shows after a move.)
+	[Fact]
+	public void DefenceWarShowsTheStageAndStartsItsBattle()
+	{
+		Harness.LoginAsGuest("modes");
+		UIManager.Instance.Get<UILobby>().OnClickDefenceWar();
+		UIDefenceWar_Manager war = UIManager.Instance.Get<UIDefenceWar_Manager>();
+		UIDefenceWar.UIDefenceWar_Viewer viewer = null;
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.DEFENCE_LOBBY) && war.IsActivate && (viewer = (UIDefenceWar.UIDefenceWar_Viewer)war.Viewer()).GetStageIndex() == 1));
+		Transform list = viewer.transform.FindChild("Anchor_Left/Anim");
+		Transform data = viewer.transform.FindChild("Anchor_Right/Anim");
+		UILabel price = data.FindChild("btnBattle/Price").GetComponent<UICard.UIItemInfo>().m_lblPrice;
+
+		Harness.Click(list.FindChild("btnNext").gameObject);
+		Assert.Equal(2, viewer.GetStageIndex());
+		Assert.Equal("6", price.text);
+		Harness.Click(list.FindChild("btnPrev").gameObject);
+		Assert.Equal(1, viewer.GetStageIndex());
+		Assert.Equal("5", price.text);
+		Assert.False(data.FindChild("btnBattle/Lock").gameObject.activeSelf);
+
+		Harness.Click(data.FindChild("btnBattle").gameObject);
+		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users.Wing == 25));
+		Assert.Equal("1", Harness.Requests("/defence/start").Single().Params["defence_idx"].ToString());
+		Assert.Equal(UIResult_Manager.BattleMode.DEFENCE, BattleManager.Instance.battleMode);
+	}
 }

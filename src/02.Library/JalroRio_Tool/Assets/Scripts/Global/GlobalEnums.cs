@@ -280,6 +280,11 @@ namespace Global
 		BGM_dungeon_daily_battle,
 		BGM_dungeon_daily_victory,
 		BGM_dungeon_daily_fail,
+		BGM_CVC_LOBBY,
+		BGM_CVC_RESULT_WIN_PLAYER,
+		BGM_RANKING_RAID_LOBBY,
+		BGM_RANKING_RAID_BATTLE,
+		BGM_RANKING_RAID_RESULT,
 	}
 
 	/// <summary>Sound categories of the sound file table; the names are read with Enum.Parse.</summary>
