@@ -141,7 +141,7 @@ public class ArmyTests : GameTest
 	{
 		Harness.LoginAsGuest("army");
 		// /shop/list answers the shop's list; the avatar shop's own answer is laid in the server's folder for this step.
-		string folder = (string)typeof(GameServer.Server).GetField("m_dataFolder", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Harness.Server);
+		string folder = Harness.Server.DataFolder;
 		System.IO.File.Copy(System.IO.Path.Combine(folder, "avatar", "shop_list.json"), System.IO.Path.Combine(folder, "shop", "list.json"), true);
 		UIManager.Instance.Get<UILobby>().OnClickArmyAvatar();
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.AVATARMANAGEMENT)));

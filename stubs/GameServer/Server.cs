@@ -37,6 +37,12 @@ namespace GameServer
 
 		public int Port { get; private set; }
 
+		// The folder the answers come from, where a test may lay an answer of its own between steps.
+		public string DataFolder
+		{
+			get { return m_dataFolder; }
+		}
+
 		public string Url
 		{
 			get { return "http://127.0.0.1:" + Port + "/"; }
