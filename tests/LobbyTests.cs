@@ -117,6 +117,30 @@ public class LobbyTests : GameTest
 	}
 
 	[Fact]
+	public void UpgradeCancelledAndConfirmedPutsTheBuildingBack()
+	{
+		UILobby lobby = EnterLobby();
+		Select(lobby, 2);
+		lobby.OnClickUpgradeInfo();
+		Harness.RunFrames(30);
+		UIManager.Instance.Get<UILobbyDetail_Manager>().transform.Find("Anim/Content").GetComponent<UILobbyDetail>().OnClickUpgrade();
+		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users_bldgs[2].Status == Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_UPGRADE, 300));
+		Select(lobby, 2);
+
+		lobby.OnClickBuildCancel();
+		Assert.Empty(Harness.Requests("/bldg/cancel"));
+		Harness.Click("btnYes");
+		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users_bldgs[2].Status == Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_IDLE, 300));
+		Harness.RunFrames(10);
+
+		Assert.Equal("2", Harness.Requests("/bldg/cancel").Single().Params["users_bldg_idx"].ToString());
+		Assert.Equal(1, UserDataManager.Instance.users_bldgs[2].Bldg_Level);
+		Assert.Equal(1, ObjectManager.Instance.GetObjectBuilding(2).Level);
+		// The game's cancel answer refreshes no resource bar (ObjectManager.OnResponseBldgCancel), so the refund is read from the user data.
+		Assert.Equal(1200, UserDataManager.Instance.users.Gold);
+	}
+
+	[Fact]
 	public void RemoveAskedAndConfirmedTakesTheBuildingOutOfTheTown()
 	{
 		UILobby lobby = EnterLobby();
