@@ -54,19 +54,13 @@ public class ArmyTests : GameTest
 	{
 		Harness.LoginAsGuest("army");
 		UIGachaShop_Manager gacha = UIManager.Instance.Get<UIGachaShop_Manager>();
-		// What the prefab holds and a placeholder lacks: the box button (ruby, one card) and the card frames by rarity.
-		GameObject box = new GameObject("btnBox");
-		box.transform.parent = gacha.UI.transform;
-		UIGachaShop_ItemButton button = box.AddComponent<UIGachaShop_ItemButton>();
-		button.m_cashType = Global.EDEF_CASH_TYPE.RUBY;
-		button.m_itemCnt = 1;
-		gacha.UI.ItemButtons = new[] { button };
-		gacha.rarityFrames = new Texture2D[4];
+		// the box button of host/resources/UI/GachaShop.prefab.json: ruby, one card
+		UIGachaShop_ItemButton button = gacha.UI.ItemButtons.Single();
 
 		UIManager.Instance.Get<UILobby>().OnClickGachaShop();
 		Assert.True(Harness.RunUntil(() => button.shopData != null && Harness.InScene(GameMain.SCENE.GACHA_SHOP)));
 		Assert.Equal("2", Harness.Requests("/shop/list").Last().Params["shop_type"].ToString());
-		Harness.Click(box);
+		Harness.Click(button.gameObject);
 		Harness.Click("btnPrice");
 
 		Assert.True(Harness.RunUntil(() => gacha.CurrentType == UIGachaShop_Manager.EVENT_TYPE.CardBuyed, 300));
@@ -136,8 +130,7 @@ public class ArmyTests : GameTest
 		Assert.Equal(900, UserDataManager.Instance.users.GetItemCount(Global.EDEF_ITEM_TYPE.LIME));
 		Assert.Equal(2, UserDataManager.Instance.users_minions[102].Unit_Level);
 	}
-	[Fact]
-	public void AvatarManagementListsTheAvatarsAndChangeSendsItsRouteAndSelectsTheNewOne()
+	static AvatarManagement_Manager OpenAvatars()
 	{
 		Harness.LoginAsGuest("army");
 		// /shop/list answers the shop's list; the avatar shop's own answer is laid in the server's folder for this step.
@@ -145,9 +138,27 @@ public class ArmyTests : GameTest
 		System.IO.File.Copy(System.IO.Path.Combine(folder, "avatar", "shop_list.json"), System.IO.Path.Combine(folder, "shop", "list.json"), true);
 		UIManager.Instance.Get<UILobby>().OnClickArmyAvatar();
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.AVATARMANAGEMENT)));
-		Assert.Equal("1", Harness.Requests("/shop/list").Last().Params["shop_type"].ToString());
 		AvatarManagement_Manager avatars = UIManager.Instance.Get<AvatarManagement_Manager>();
 		Harness.RunFrames(10);
+		return avatars;
+	}
+
+	static Mode_AvatarSelect AvatarMode(AvatarManagement_Manager avatars)
+	{
+		return (Mode_AvatarSelect)avatars.currentModeDic[AvatarManagement_Manager.Event_Arg.AvatarSelectMode];
+	}
+
+	static void WaitAnswer(string route)
+	{
+		Assert.True(Harness.RunUntil(() => Harness.Requests(route).Count == 1 && RequestHandler.Instance.GetQueue == 0));
+		Harness.RunFrames(10);
+	}
+
+	[Fact]
+	public void AvatarManagementListsTheAvatarsAndChangeSendsItsRouteAndSelectsTheNewOne()
+	{
+		AvatarManagement_Manager avatars = OpenAvatars();
+		Assert.Equal("1", Harness.Requests("/shop/list").Last().Params["shop_type"].ToString());
 		Assert.Equal(new[] { 1001, 1002 }, avatars.AvatarManagementDatas.Select(d => d.idx).ToArray());
 
 		avatars.Model.CAvatarListView.ChangeSelectIndex(1);
@@ -156,8 +167,189 @@ public class ArmyTests : GameTest
 
 		Assert.Equal("1002", Harness.Requests("/avatar/change").Single().Params["unit_idx"].ToString());
 		Assert.Equal(1002, UserDataManager.Instance.GetSelectedAvatarIDX());
-		Mode_AvatarSelect mode = (Mode_AvatarSelect)avatars.currentModeDic[AvatarManagement_Manager.Event_Arg.AvatarSelectMode];
+		Mode_AvatarSelect mode = AvatarMode(avatars);
 		Assert.True(mode.UsingTransform.gameObject.activeSelf);
 		Assert.False(mode.SelectButton.gameObject.activeSelf);
+	}
+
+	static UIDeckManager OpenDeckPage(UIDeckManager.DeckPage page)
+	{
+		Harness.LoginAsGuest("army");
+		UIManager.Instance.Get<UILobby>().OnClickArmyDeckWithTab(page);
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.DECK)));
+		Harness.RunFrames(30);
+		return UIManager.Instance.Get<UIDeckManager>();
+	}
+
+	[Fact]
+	public void RandomComposeShowsTheChancesOfItsMinionsAndRevealsTheRecruit()
+	{
+		UIDeckManager deck = OpenDeckPage(UIDeckManager.DeckPage.COMPOSE_RANDOM);
+		Transform content = deck.m_composeRandom.m_hideGroup.transform.Find("Content");
+		UIButton compose = content.Find("Buttons/btnCompose").GetComponent<UIButton>();
+		// twice: the regist list's pick of minion 101 (two cards of one slot point), then the minion popup's regist button;
+		// one minion alone makes no recipe
+		for (int i = 0; i < 2; i++)
+		{
+			Assert.False(compose.isEnabled);
+			deck.m_lstRegist.onSelectMinion(101);
+			Harness.Click(deck.m_popupMinion.m_armyRegist.transInfo.Find("Regist/btnRegist").gameObject);
+		}
+		Harness.RunFrames(5);
+		Assert.True(compose.isEnabled);
+		Assert.Equal(new[] { 101, 101, 0 }, content.Find("Victim").GetComponentsInChildren<UIMinionSlot>(true).Select(s => s.UnitIndex));
+		Assert.Equal(new[] { "60%", "30%", "10%", "0%" }, content.Find("ResultPercent").GetComponentsInChildren<UIArmy.RandomFusion.UIArmy_UnitComposeRandom_ResultPercent>(true)
+			.Select(r => r.transform.Find("Active/lblValue").GetComponent<UILabel>().text));
+		Harness.Click(compose.gameObject);
+
+		UIMinionRecruit recruit = UIManager.Instance.Get<UIMinionRecruit>();
+		UICard.UIMinionInfo card = recruit.gachaDirection.transform.Find("Single Card/Card/Front").GetComponent<UICard.UIMinionInfo>();
+		Assert.True(Harness.RunUntil(() => recruit.IsActivate && card.UnitData != null, 300));
+		Assert.Equal(102, card.UnitData.idx);
+		Assert.Equal("[101,101]", Harness.Requests("/minion/compose/random").Single().Params["minions"]);
+		Assert.Equal(800, UserDataManager.Instance.users.GetItemCount(Global.EDEF_ITEM_TYPE.GOLD));
+	}
+
+	[Fact]
+	public void LabAttributeChangeSpendsATicketAndShowsTheNewAttributeInItsRange()
+	{
+		UIDeckManager deck = OpenDeckPage(UIDeckManager.DeckPage.UNIT_LAB_ATTR);
+		deck.m_armyMinion.onSelectMinion(101);
+		Transform hide = deck.m_labAttr.m_hideGroup.transform;
+		Harness.Click(hide.Find("Buttons/btnDevelop").gameObject);
+		WaitAnswer("/minion/attr/change");
+
+		Assert.Equal("101", Harness.Requests("/minion/attr/change").Single().Params["unit_idx"].ToString());
+		Assert.Equal(0, UserDataManager.Instance.users.GetItemCount(Global.EDEF_ITEM_TYPE.ATT_TICKET));
+		UIArmy_UnitLabAttrSlot slot = hide.Find("AttributeSlotPosition").GetComponentInChildren<UIArmy_UnitLabAttrSlot>();
+		Assert.Equal("Hp Over Pct", slot.transform.Find("lblTitle").GetComponent<UILabel>().text);
+		Assert.Equal(new[] { "3%", "1%", "5%" }, new[] { "lblCurrent", "lblMin", "lblMax" }.Select(n => slot.transform.Find("progress/" + n).GetComponent<UILabel>().text));
+		Assert.Equal(0.5f, slot.transform.Find("progress").GetComponent<UIProgressBar>().value, 3);
+	}
+
+	[Fact]
+	public void AttackOrderMovedUpShowsTheNewOrderAndSavesIt()
+	{
+		UIDeckManager deck = OpenDeckPage(UIDeckManager.DeckPage.ATTACK_SEQUENCE);
+		// the minion list's pick
+		deck.m_armyMinion.onSelectMinion(102);
+		Transform screen = deck.m_atkSequence.transform.Find("AttackSequence");
+		UILabel order = screen.Find("Content/lblSequence").GetComponent<UILabel>();
+		Assert.Equal("Center > Battle > Unit", order.text);
+
+		UIArmy.AttackSequence.UIArmy_AttackSequenceList list = screen.Find("Content/List").GetComponent<UIArmy.AttackSequence.UIArmy_AttackSequenceList>();
+		Harness.Click(list.m_ListView.GetItem(1).transform.Find("btnUpper").gameObject);
+		Assert.Equal("Battle > Center > Unit", order.text);
+		Harness.Click(screen.Find("Content/btnSave").gameObject);
+		Harness.Click("btnYes");
+		WaitAnswer("/minion/search/change");
+
+		Assert.Equal("2;0;6", Harness.Requests("/minion/search/change").Single().Params["s_1"].ToString());
+		Assert.Equal(470, UserDataManager.Instance.users.Ruby);
+		Assert.Equal(Global.SearchType.BATTLE, UserDataManager.Instance.users_minions[102].SearchList[0]);
+	}
+
+	[Fact]
+	public void CollectionBuffOfTheOwnedAvatarShowsInTheActiveBuffList()
+	{
+		Harness.LoginAsGuest("army");
+		UIManager.Instance.Get<UILobby>().OnClickUnitCollection();
+		UIUnitCollection collection = UIManager.Instance.Get<UIUnitCollection>();
+		UIArmy.UIUnitCollection.UIUnitCollectionViewer viewer = (UIArmy.UIUnitCollection.UIUnitCollectionViewer)collection.Viewer();
+		Assert.True(Harness.RunUntil(() => viewer.IsActive && !collection.isProcessing, 300));
+
+		Assert.Equal(new[] { 1 }, UserDataManager.Instance.Get_Collection());
+		Assert.Equal(500, (int)UserDataManager.Instance.dicMinionCollectionData[Global.COLLECTIONTYPE.UCol_AtkPct]);
+		Assert.Equal("Minions: Attack +5%", viewer.m_activeBuff.transform.Find("CollectionList").GetComponent<UITextList>().textLabel.text);
+	}
+
+	[Fact]
+	public void AvatarBuyWithRubySendsTheShopItemAndShowsTheAvatarAsOwned()
+	{
+		AvatarManagement_Manager avatars = OpenAvatars();
+		Mode_AvatarSelect mode = AvatarMode(avatars);
+		Harness.Click(avatars.Model.CAvatarListView.m_ListView.GetItem(1));
+		Assert.True(mode.BuyButton.gameObject.activeSelf);
+
+		Harness.Click(mode.BuyButton.gameObject);
+		Harness.Click("btnPrice");
+		WaitAnswer("/avatar/buy");
+
+		Assert.Equal("4002", Harness.Requests("/avatar/buy").Single().Params["shop_idx"].ToString());
+		Assert.Equal(400, UserDataManager.Instance.users.Ruby);
+		Assert.True(UserDataManager.Instance.users_avatars.ContainsKey(1002));
+		Assert.False(mode.BuyButton.gameObject.activeSelf);
+		Assert.True(mode.SelectButton.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void AvatarSkillUpAndResetSendTheirRoutesAndShowTheSkillLevel()
+	{
+		AvatarManagement_Manager avatars = OpenAvatars();
+		AvatarMode(avatars).onClicked_Skill1();
+		Transform popup = avatars.UI.transform.Find("PopUp/SkillPopup/Anim/Content");
+		UILabel name = popup.Find("lblSkillName").GetComponent<UILabel>();
+		Assert.True(Harness.RunUntil(() => name.text.StartsWith("Lv.1"), 300));
+		Assert.False(popup.Find("btnReset").GetComponent<UIButton>().isEnabled);
+
+		Harness.Click(popup.Find("btnLevelUp").gameObject);
+		WaitAnswer("/avatar/skill/up");
+		Assert.Equal("100102", Harness.Requests("/avatar/skill/up").Single().Params["skill_idx"].ToString());
+		Assert.StartsWith("Lv.2", name.text);
+		Assert.False(popup.Find("btnLevelUp").GetComponent<UIButton>().isEnabled);
+
+		Harness.Click(popup.Find("btnReset").gameObject);
+		Harness.Click("btnYes");
+		WaitAnswer("/avatar/skill/reset");
+		Assert.Equal("1001", Harness.Requests("/avatar/skill/reset").Single().Params["unit_idx"].ToString());
+		Assert.StartsWith("Lv.1", name.text);
+		Assert.Equal(1, UserDataManager.Instance.users_avatars[1001].Skill_Point);
+	}
+
+	[Fact]
+	public void AvatarHealWithLimeSendsItsRouteAndTheAvatarIsWholeAgain()
+	{
+		AvatarManagement_Manager avatars = OpenAvatars();
+		Mode_AvatarSelect mode = AvatarMode(avatars);
+		Assert.True(mode.RecoveryButton.gameObject.activeSelf);
+
+		Harness.Click(mode.RecoveryButton.gameObject);
+		UIAvatarHeal heal = UIManager.Instance.Get<UIAvatarHeal>();
+		Assert.True(Harness.RunUntil(() => heal.IsActivate, 300));
+		int lime = UserDataManager.Instance.GetLimeRecoveryHP(1001);
+		Assert.Equal(lime.ToString(), heal.transform.Find("Anim/Content/btnPrice").GetComponent<UICard.UIItemInfo>().m_lblPrice.text);
+		Harness.Click(heal.transform.Find("Anim/Content/btnPrice").gameObject);
+		WaitAnswer("/avatar/hp/recovery");
+
+		GameServer.Request request = Harness.Requests("/avatar/hp/recovery").Single();
+		Assert.Equal("1001", request.Params["unit_idx"].ToString());
+		Assert.Equal("N", request.Params["cash_yn"].ToString());
+		Assert.Equal(0, UserDataManager.Instance.users_avatars[1001].HP_Decrease);
+		Assert.False(mode.RecoveryButton.gameObject.activeSelf);
+		Assert.True(Harness.RunUntil(() => !heal.IsActivate, 300));
+	}
+
+	[Fact]
+	public void DefenceAvatarPickedForTheArmyBuildingSendsItsRouteAndIsSaved()
+	{
+		Harness.LoginAsGuest("army");
+		UILobby lobby = UIManager.Instance.Get<UILobby>();
+		lobby.SetSelectBuilding(1, ObjectManager.Instance.GetObjectBuilding(1));
+		lobby.OnClickArmyDefenceAvatar();
+		UIArmy_DefenceAvatar defence = UIManager.Instance.Get<UIArmy_DefenceAvatar>();
+		UIArmy.UIArmy_DefenceAvatarList list = defence.transform.Find("Anim/Content").GetComponent<UIArmy.UIArmy_DefenceAvatarList>();
+		Assert.True(Harness.RunUntil(() => defence.IsActivate && list.m_ListView.GetItem(0) != null, 300));
+		Assert.Equal(1, list.GetItemCount());
+		Transform slot = list.m_ListView.GetItem(0).transform;
+		Assert.True(slot.Find("ViewType/Select").gameObject.activeSelf);
+
+		Harness.Click(slot.Find("ViewType/Select/btnSelect").gameObject);
+		WaitAnswer("/bldg/avatar/set");
+
+		GameServer.Request request = Harness.Requests("/bldg/avatar/set").Single();
+		Assert.Equal("1", request.Params["users_bldg_idx"].ToString());
+		Assert.Equal("1001", request.Params["avatar_idx"].ToString());
+		Assert.Equal(1001, UserDataManager.Instance.users_bldgs[1].Save_Data);
+		Assert.True(Harness.RunUntil(() => !defence.IsActivate, 300));
 	}
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using JalroRio;
 using UIClan;
 using UnityEngine;
 using Xunit;
@@ -21,10 +22,11 @@ public class ClanTests : GameTest
 		Harness.RunFrames(5);
 	}
 
+	// A page, or a popup page (the manager keeps those apart), once it shows.
 	static T Page<T>(ECLAN_PAGE type) where T : UIClanBase
 	{
 		T page = null;
-		Assert.True(Harness.RunUntil(() => (page = Clan.GetPage(type) as T) != null && page.IsActive, 300));
+		Assert.True(Harness.RunUntil(() => (page = Clan.GetPage(type) as T ?? Clan.GetComponentInChildren<T>(true)) != null && page.IsActive, 300));
 		return page;
 	}
 
@@ -76,6 +78,45 @@ public class ClanTests : GameTest
 		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/info").Count == 1));
 		Harness.RunFrames(5);
 		Assert.Equal("Tester", Label(info, "Anim/Content/ClanInfo/lblMasterName").text);
+	}
+
+	// Job 12: the lobby's search button opens the search page on the clan ranking; recommend and a name search fill the
+	// other list; a found clan chosen shows its details, and its join button sends /clan/join; the answer puts the player
+	// in the clan and the page goes back to the main lobby, which shows the clan.
+	[Fact]
+	public void SearchAClanAndJoinIt()
+	{
+		OpenClan("clan/newcomer");
+		LobbyPart().SendMessage("OnClickSearch");
+		UIClan_Search search = Page<UIClan_Search>(ECLAN_PAGE.SEARCH);
+		Transform right = search.transform.FindChild("Anim/Content/Right");
+		Transform slot = null;
+		Assert.True(Harness.RunUntil(() => (slot = Made(right.FindChild("Drag_Rank/List"), "Slot_0")) != null));
+		Assert.Equal("Bears", Label(slot, "Info/lblClanName").text);
+		Assert.Equal("1", Label(slot, "Info/ClanRank/lblRank").text);
+
+		Harness.Click(right.FindChild("btnRecommend").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/recommend").Count == 1 && Made(right.FindChild("Drag_Normal/List"), "Slot_0") != null));
+		Assert.Equal("1", Harness.Requests("/clan/recommend")[0].Params["townhall_level"]);
+		Assert.Equal("Owls", Label(right, "Drag_Normal/List/Slot_0/Info/lblClanName").text);
+
+		right.FindChild("Input").GetComponent<UIInput>().value = "Wolves";
+		Harness.Click(right.FindChild("btnSearch").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/search").Count == 1));
+		Harness.RunFrames(5);
+		Assert.Equal("Wolves", Harness.Requests("/clan/search")[0].Params["clan_name"]);
+		Harness.Click(Made(right.FindChild("Drag_Normal/List"), "Slot_0").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/search/info").Count == 1));
+		Harness.RunFrames(5);
+		Transform left = search.transform.FindChild("Anim/Content/Left");
+		Assert.Equal("Alice", Label(left, "lblMasterName").text);
+
+		Harness.Click(left.FindChild("Join/btnJoinRequest").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/join").Count == 1 && Clan.GetPage(ECLAN_PAGE.MAIN_LOBBY).IsActive));
+		Assert.Equal("7", Harness.Requests("/clan/join")[0].Params["clan_idx"]);
+		Assert.Equal(7, UserDataManager.Instance.UsersClan.ClanIdx);
+		Harness.RunFrames(5);
+		Assert.Contains("Wolves", Label(LobbyPart().transform, "ClanInfo/lblClanLevelName").text);
 	}
 
 	// The master raises a member's grade, then allows a join request (Members prefab: tabs and the two lists' slots).
@@ -136,6 +177,89 @@ public class ClanTests : GameTest
 		Assert.False(slot.FindChild("BuyNo").gameObject.activeSelf);
 	}
 
+	// Job 14: the lobby's board button opens the board on /clan/bbs/select's posts; a comment written and submitted
+	// sends /clan/bbs/write and the list shows the answer's posts, the new one first.
+	[Fact]
+	public void BoardShowsItsPostsAndWritesOne()
+	{
+		OpenClan();
+		LobbyPart().SendMessage("OnClickBoard");
+		UIClanBoard board = Page<UIClanBoard>(ECLAN_PAGE.BOARD);
+		Transform list = board.transform.FindChild("Anim/Content/List/Grid");
+		Assert.True(Harness.RunUntil(() => Made(list, "Slot_0") != null));
+		Assert.Equal("Hello", Label(list, "Slot_0/Info/lblComment").text);
+		Assert.Equal("Bob", Label(list, "Slot_0/Info/lblUserName").text);
+
+		board.transform.FindChild("Anim/Content/BoardSubmit/Input").GetComponent<UIInput>().value = "Attack at dawn";
+		Harness.Click(board.transform.FindChild("Anim/Content/BoardSubmit/btnSubmit").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/bbs/write").Count == 1 && Made(list, "Slot_1") != null));
+		Assert.Equal("Attack at dawn", Harness.Requests("/clan/bbs/write")[0].Params["comment"]);
+		Assert.Equal("Attack at dawn", Label(list, "Slot_0/Info/lblComment").text);
+		Assert.Equal("Hello", Label(list, "Slot_1/Info/lblComment").text);
+	}
+
+	// Job 14: a buff slot of the lobby opens the buff page: the attack buff that the login reports runs (its member shows),
+	// the attack-speed slot's exercise button sends /clan/buff/enable and the answer's buff turns that slot on.
+	[Fact]
+	public void BuffPageShowsTheRunningBuffAndEnablesAnother()
+	{
+		OpenClan();
+		Harness.Click(LobbyPart().GetComponentInChildren<UIClan.MainLobby.UIClan_MainLobby_BuffSlot>().gameObject);
+		UIClan_Buff buff = Page<UIClan_Buff>(ECLAN_PAGE.BUFF);
+		UIClan.MainLobby.UIClan_MainLobby_BuffSlot[] slots = buff.GetComponentsInChildren<UIClan.MainLobby.UIClan_MainLobby_BuffSlot>(true);
+		Assert.Equal(4, slots.Length);
+		Assert.True(slots[0].transform.FindChild("Activate").gameObject.activeSelf);
+		Assert.Equal("Bob", Label(slots[0], "Activate/lblActuator").text);
+		Assert.Equal("Attack +10%", Label(slots[0], "lblDesc").text);
+		Assert.False(slots[1].transform.FindChild("Activate").gameObject.activeSelf);
+
+		Harness.Click(slots[1].transform.FindChild("Deactivate/btnExercise").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/buff/enable").Count == 1));
+		Harness.RunFrames(5);
+		Assert.Equal("1", Harness.Requests("/clan/buff/enable")[0].Params["slot_num"]);
+		Assert.True(slots[1].transform.FindChild("Activate").gameObject.activeSelf);
+		Assert.Equal("Guest", Label(slots[1], "Activate/lblActuator").text);
+		Assert.Equal(50, UserDataManager.Instance.users.Ruby);
+	}
+
+	// Job 14: donation then lab. The donation page lists clan__donation's gold row; its slot and the price popup's button send
+	// /clan/donation/resource and the count left shows 2. The lab lists the researches at /clan/lab's levels; gold bonus chosen,
+	// its upgrade (clan__lab's cap price) sends /clan/lab/upgrade and the detail shows the answer's new level.
+	[Fact]
+	public void DonateGoldThenUpgradeTheGoldBonusInTheLab()
+	{
+		OpenClan();
+		LobbyPart().SendMessage("OnClickDonation");
+		UIClan_Donation donation = Page<UIClan_Donation>(ECLAN_PAGE.DONATION);
+		Transform slot = null;
+		Assert.True(Harness.RunUntil(() => (slot = Made(donation.transform.FindChild("Anim/Content/Resource/List"), "Slot_0")) != null));
+		Assert.Equal("100", slot.FindChild("Price").GetComponent<UICard.UIItemInfo>().m_lblPrice.text);
+		Harness.Click(slot.gameObject);
+		Harness.Click("btnPrice");
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/donation/resource").Count == 1));
+		Harness.RunFrames(5);
+		Assert.Equal("1", Harness.Requests("/clan/donation/resource")[0].Params["donation_idx"]);
+		Assert.Equal("2", donation.transform.FindChild("Anim/Content/DonationCount").GetComponent<UISliderInfo>().label.text);
+		Assert.Equal(520, UserDataManager.Instance.UsersClan.CAP);
+
+		donation.OnClickBack();
+		LobbyPart().SendMessage("OnClickLab");
+		UIClan_Lab lab = Page<UIClan_Lab>(ECLAN_PAGE.LAB);
+		Transform list = lab.transform.FindChild("Anim/Content/Center/List");
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/lab").Count == 1 && Made(list, "Slot_0") != null));
+		Harness.RunFrames(5);
+		Assert.Equal(UITool.GetLevelString(1), Label(list, "Slot_0/UnLock/lblResearchLevel").text);
+		Harness.Click(Made(list, "Slot_0").gameObject);
+		Transform detail = lab.transform.FindChild("Anim/Content/Right");
+		Assert.True(detail.FindChild("btnUpgrade").gameObject.activeSelf);
+		Harness.Click(detail.FindChild("btnUpgrade").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/lab/upgrade").Count == 1));
+		Harness.RunFrames(5);
+		Assert.Equal("0", Harness.Requests("/clan/lab/upgrade")[0].Params["slot_num"]);
+		Assert.Equal(UITool.GetLevelString(2), Label(detail, "Top/lblResearchLevel").text);
+		Assert.Equal(UITool.GetLevelString(2), Label(list, "Slot_0/UnLock/lblResearchLevel").text);
+	}
+
 	// Job 15: the lobby's clan-war button opens the war page; /clan/war/lobby answers a war appointed for later,
 	// so the state shows the schedule (not the empty state), the appointed part and both clans' scores.
 	[Fact]
@@ -156,5 +280,50 @@ public class ClanTests : GameTest
 		Assert.False(state.FindChild("GetSchedule/During").gameObject.activeSelf);
 		Assert.Equal("500", Label(state, "GetSchedule/Common/TeamInfo01/lblPoint").text);
 		Assert.Equal("1,234", Label(state, "GetSchedule/Common/TeamInfo02/lblPoint").text);
+	}
+
+	// Job 15: the war page's users button opens its pop-up, listing /clan/war/enter_user's members with the count of the
+	// clan's places; its records button opens the records pop-up, listing /clan/war/record's wars.
+	[Fact]
+	public void ClanWarUsersAndRecordsShowTheirLists()
+	{
+		OpenClan();
+		LobbyPart().SendMessage("OnClickClanBattle");
+		Transform buttons = Page<UIClan_ClanWar>(ECLAN_PAGE.CLAN_WAR).transform.FindChild("Anim/Content/LeftButtons/Grid");
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/war/lobby").Count == 1 && RequestHandler.Instance.GetQueue == 0));
+		Harness.Click(buttons.FindChild("btnUsers").gameObject);
+		UIClan_ClanWar_Users users = Page<UIClan_ClanWar_Users>(ECLAN_PAGE.CLAN_WAR_USERS);
+		Transform list = users.transform.FindChild("Anim/Content/List/Grid");
+		Assert.True(Harness.RunUntil(() => Made(list, "Slot_1") != null));
+		Assert.Equal("7", Harness.Requests("/clan/war/enter_user")[0].Params["clan_idx"]);
+		Assert.Equal("2/20", Label(users, "Anim/Content/lblUserCount").text);
+		Assert.Equal("Bob", Label(list, "Slot_1/Info/lblUserName").text);
+		Assert.Equal("5", Label(list, "Slot_1/Info/lblMaxStage").text);
+
+		Harness.Click(buttons.FindChild("btnRecord").gameObject);
+		list = Page<UIClan_ClanWar_Record>(ECLAN_PAGE.CLAN_WAR_RECORD).transform.FindChild("Anim/Content/List/Grid");
+		Assert.True(Harness.RunUntil(() => Made(list, "Slot_0") != null));
+		Assert.Equal("7", Harness.Requests("/clan/war/record")[0].Params["clan_idx"]);
+		Assert.Equal("Owls Lv4: 1200 to 900", Label(list, "Slot_0/Info/lblDesc").text);
+	}
+
+	// Job 15: the master's declaration button opens the declaration page; after its search animation it sends
+	// /clan/war/target_match and shows the matched clan with the confirm button.
+	[Fact]
+	public void ClanWarDeclarationMatchesATarget()
+	{
+		OpenClan();
+		LobbyPart().SendMessage("OnClickClanBattle");
+		UIClan_ClanWar war = Page<UIClan_ClanWar>(ECLAN_PAGE.CLAN_WAR);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/war/lobby").Count == 1 && RequestHandler.Instance.GetQueue == 0));
+		Harness.Click(war.transform.FindChild("Anim/Content/RightButtons/btnDeclaration").gameObject);
+		UIClan.ClanWar.UIClan_ClanWar_Declaration declaration = Page<UIClan.ClanWar.UIClan_ClanWar_Declaration>(ECLAN_PAGE.CLAN_WAR_DECLARATION);
+		Transform content = declaration.transform.FindChild("Anim/Content");
+		Assert.False(content.FindChild("btnConfirm").gameObject.activeSelf);
+
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/war/target_match").Count == 1 && content.FindChild("btnConfirm").gameObject.activeSelf));
+		Assert.Equal("7", Harness.Requests("/clan/war/target_match")[0].Params["clan_idx"]);
+		Assert.Equal(UITool.GetLevelString(4, 0) + " Owls", Label(content, "Team02/lblLevelName").text);
+		Assert.False(content.FindChild("Progress").gameObject.activeSelf);
 	}
 }

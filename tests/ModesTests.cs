@@ -2,8 +2,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 24, 26 and 29 of JOBS.md on the answers in tests/data/modes: the PvE world map, act, recon, sweep and act
-// reward; the daily dungeon's entries and reset; the PvE battle result and its next-action buttons.
+// Jobs 24 to 27 and 29 of JOBS.md on the answers in tests/data/modes: the PvE world map, act, recon, sweep and act reward;
+// PvP search, records, revenge and replay request; the daily dungeon's entries, reset and start; the defence war; each
+// mode's battle result and its next-action buttons.
 public class ModesTests : GameTest
 {
 	// The lobby's stage button (wired to UILobby.OnClickStage in its prefab) to the act screen of act 1.
@@ -90,13 +91,13 @@ public class ModesTests : GameTest
 
 	// The lobby's seven-gate button opens the daily dungeon on the world map; its entries are used up, so reset shows.
 	[Fact]
-	public void DailyDungeonShowsEntriesAndResetsThem()
+	public void DailyDungeonResetsItsEntriesAndStartsItsBattle()
 	{
 		Harness.LoginAsGuest("modes");
 		UIManager.Instance.Get<UILobby>().OnClickSevenGate();
 		GameObject reset = null;
 		Assert.True(Harness.RunUntil(() => (reset = GameObject.Find("btnEntryReset")) != null));
-		Assert.Equal(1, Harness.Requests("/dungeon/daily/info").Count);
+		Assert.Single(Harness.Requests("/dungeon/daily/info"));
 		Assert.Null(GameObject.Find("btnPlay"));
 
 		Harness.Click(reset);
@@ -104,8 +105,17 @@ public class ModesTests : GameTest
 		Assert.True(Harness.RunUntil(() => DungeonManager.Instance.GetDaily_ResetCount() == 1));
 		Assert.Single(Harness.Requests("/dungeon/daily/entry.reset"));
 		Assert.Equal(80, UserDataManager.Instance.users.Ruby);
-		Assert.True(Harness.RunUntil(() => GameObject.Find("btnPlay") != null));
+		GameObject play = null;
+		Assert.True(Harness.RunUntil(() => (play = GameObject.Find("btnPlay")) != null));
 		Assert.Equal(0, DungeonManager.Instance.GetDaily_EntryCount());
+
+		// Job 26: the user's Seven Gate (level 1) opens the dungeon; play sends its difficulty and reaches the daily battle.
+		Assert.True(play.GetComponent<UIButton>().isEnabled);
+		Harness.Click(play);
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DAILY) && UIManager.Instance.Get<UIBattleDaily_Manager>().IsActivate));
+		Assert.Equal("1", Harness.Requests("/dungeon/daily/start").Single().Params["difficult"].ToString());
+		Assert.Equal(27, UserDataManager.Instance.users.Wing);
+		Assert.Equal(UIResult_Manager.BattleMode.DAILY, BattleManager.Instance.battleMode);
 	}
 
 	// Job 25: the lobby's PvP button loads the league (/pvp/league/info) into the world map's PvP lobby; its search pays
@@ -129,7 +139,9 @@ public class ModesTests : GameTest
 
 	// Job 27: the lobby's defence-war button opens DEFENCE_LOBBY with the user's stage (defence_idx 1) selected; the list's
 	// next/prev buttons show each stage's data (its wing price), and the battle button sends /defence/start for stage 1.
-	// (On open the stage data is filled before the list's PostOpen selects the stage, so its price shows after a move.)
+	// (On open the stage data is filled before the list's PostOpen selects the stage, so its price shows after a move: the
+	// viewer opens the list then the data panel in one PrevOpen, and UIObjectBase.Open runs PostOpen a frame later, which
+	// the option page's toggles rely on.)
 	[Fact]
 	public void DefenceWarShowsTheStageAndStartsItsBattle()
 	{
@@ -151,8 +163,91 @@ public class ModesTests : GameTest
 		Assert.False(data.FindChild("btnBattle/Lock").gameObject.activeSelf);
 
 		Harness.Click(data.FindChild("btnBattle").gameObject);
-		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users.Wing == 25));
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DEFENCE)));
+		Assert.Equal(25, UserDataManager.Instance.users.Wing);
 		Assert.Equal("1", Harness.Requests("/defence/start").Single().Params["defence_idx"].ToString());
 		Assert.Equal(UIResult_Manager.BattleMode.DEFENCE, BattleManager.Instance.battleMode);
+	}
+
+	// The lobby's record button to the records screen with its defence tab's first row shown.
+	static UIBattleRecord_Manager OpenRecords()
+	{
+		Harness.LoginAsGuest("modes");
+		UIManager.Instance.Get<UILobby>().OnClickRecode();
+		UIBattleRecord_Manager records = UIManager.Instance.Get<UIBattleRecord_Manager>();
+		Assert.True(Harness.RunUntil(() => records.GetComponentInChildren<UIBattleRecord.List.UIBattleRecord_ListDefence>(true).GetSlotObject(0)?.activeInHierarchy == true));
+		return records;
+	}
+
+	// Job 25: the records' attack tab lists the user's attack; its replay button asks /pvp/replay for the record and plays it.
+	[Fact]
+	public void ARecordReplayPlaysItsRecord()
+	{
+		UIBattleRecord_Manager records = OpenRecords();
+		Harness.Click(records.transform.FindChild("UI/Anim/Base/Top/Tab/Attack Tab").gameObject);
+		GameObject row = null;
+		Assert.True(Harness.RunUntil(() => (row = records.GetComponentInChildren<UIBattleRecord.List.UIBattleRecord_ListAttack>(true).GetSlotObject(0))?.activeInHierarchy == true));
+		Assert.Equal("Victim", row.transform.FindChild("data/User/Table/target/Label").GetComponent<UILabel>().text);
+
+		Harness.Click(row.transform.FindChild("data/Buttons/btnReplay").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/pvp/replay").Count == 1 && RequestHandler.Instance.GetQueue == 0));
+		Assert.Equal("r1", Harness.Requests("/pvp/replay")[0].Params["replay_idx"].ToString());
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECORD_PLAY)));
+	}
+
+	// Job 25: the lobby's record button opens the records (/pvp/log/attack, then /pvp/log/defence); the defence tab lists the
+	// raid of its route; its revenge button searches the raider (/pvp/target/search.revenge) into the revenge recon, whose
+	// attack starts the revenge battle (/pvp/start) and reaches the battle scene.
+	[Fact]
+	public void RecordsListTheRaidAndItsRevengeReachesTheBattle()
+	{
+		GameObject row = OpenRecords().GetComponentInChildren<UIBattleRecord.List.UIBattleRecord_ListDefence>(true).GetSlotObject(0);
+		Assert.Equal(new[] { "/pvp/log/attack", "/pvp/log/defence" }, Harness.Requests().Select(r => r.Route).Where(r => r.StartsWith("/pvp/log")));
+		Assert.Equal("Raider", row.transform.FindChild("data/User/Table/target/Label").GetComponent<UILabel>().text);
+
+		Harness.Click(row.transform.FindChild("data/Buttons/btnRevenge").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_REVENGE_RECON) && UIManager.Instance.Get<UIBattleRevengeRecon>().IsActivate));
+		GameServer.Request search = Harness.Requests("/pvp/target/search.revenge").Single();
+		Assert.Equal("55", search.Params["target_idx"].ToString());
+		Assert.Equal("9001", search.Params["revenge_game_token"].ToString());
+		UIBattleRevengeRecon recon = UIManager.Instance.Get<UIBattleRevengeRecon>();
+		Assert.Equal("Raider", recon.m_transTargetUserInfo.FindChild("lblUserName").GetComponent<UILabel>().text);
+
+		Harness.Click(recon.btnAttack.gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE)));
+		Assert.Single(Harness.Requests("/pvp/start"));
+		Assert.Equal(29, UserDataManager.Instance.users.Wing);
+		Assert.Equal(UIResult_Manager.BattleMode.REVENGE, BattleManager.Instance.battleMode);
+	}
+
+	// Job 29: each mode's battle, reached as its test above reaches it, reports its end (BattleManager.RequestFinish) on the
+	// mode's finish route; the result screen opens for that mode and its menu shows that mode's next-action buttons.
+	[Theory]
+	[InlineData(UIResult_Manager.BattleMode.PVP, false, "btnPVPLobby btnPVPSearch", "btnRevengeAgain", "/pvp/finish/failure", "result_pvp")]
+	[InlineData(UIResult_Manager.BattleMode.REVENGE, false, "btnRevengeAgain", "btnPVPLobby btnPVPSearch", "/pvp/finish/failure", "result_pvp")]
+	[InlineData(UIResult_Manager.BattleMode.DAILY, true, "btnDungeonLobby", "", "/dungeon/daily/success", "result_daily")]
+	[InlineData(UIResult_Manager.BattleMode.DEFENCE, true, "btnDefenceLobby btnDefenceRetry btnDefenceNextStage", "", "/defence/finish/success", "result_defence")]
+	public void EachModesResultShowsItsNextActionButtons(UIResult_Manager.BattleMode mode, bool win, string shown, string hidden, string route, string panel)
+	{
+		switch (mode)
+		{
+			case UIResult_Manager.BattleMode.PVP:
+				PvpLobbySearchesATargetAndTheSearchScreenShowsIt();
+				Harness.Click(UIManager.Instance.Get<UIBattle_Search>().btnAttack.gameObject);
+				Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE)));
+				break;
+			case UIResult_Manager.BattleMode.REVENGE: RecordsListTheRaidAndItsRevengeReachesTheBattle(); break;
+			case UIResult_Manager.BattleMode.DAILY: DailyDungeonResetsItsEntriesAndStartsItsBattle(); break;
+			case UIResult_Manager.BattleMode.DEFENCE: DefenceWarShowsTheStageAndStartsItsBattle(); break;
+		}
+		BattleManager.Instance.RequestFinish(win);
+		Assert.True(Harness.RunUntil(() => GameObject.Find("btnTown") != null));
+		Assert.Single(Harness.Requests(route));
+		Assert.Equal(mode, UIResult_Manager.instance.battleMode);
+		Assert.All(shown.Split(' '), name => Assert.NotNull(GameObject.Find(name)));
+		Assert.All(hidden.Split(' ', System.StringSplitOptions.RemoveEmptyEntries), name => Assert.Null(GameObject.Find(name)));
+		UI_Result.Result.Result_Base result = UIResult_Manager.instance.GetComponentInChildren<UI_Result.Result.Result_Base>(true);
+		Assert.True(result.gameObject.activeInHierarchy);
+		Assert.Equal(panel, result.name);
 	}
 }

@@ -226,7 +226,7 @@ namespace UnityEngine
 					}
 				}
 			}
-			var c = (Component)Activator.CreateInstance(componentType, true);
+			var c = NewComponent(componentType);
 			AttachRaw(c);
 			InitSerializedFields(c);
 			if (m_registered && c is MonoBehaviour mb)
@@ -347,15 +347,44 @@ namespace UnityEngine
 			return null;
 		}
 
-		// In a placeholder hierarchy a missing concrete component is added on request.
+		// In a placeholder hierarchy a missing concrete component is added on request, unless the object
+		// already holds a sibling of it (a component of the same game base class): one object carries one
+		// controller of a kind, so a loop that asks each child for its own module finds none on the others.
 		Component GetOrAddPlaceholder(Type type)
 		{
 			Component c = GetComponentRaw(type);
-			if (c == null && !m_destroyed && IsPlaceholder && Addable(type))
+			if (c == null && !m_destroyed && IsPlaceholder && Addable(type) && !HoldsSibling(type))
 			{
 				c = AddComponent(type);
 			}
 			return c;
+		}
+
+		// Unity makes a script that has no parameterless constructor all the same: the nearest base's one runs.
+		internal static Component NewComponent(Type type)
+		{
+			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			{
+				return (Component)Activator.CreateInstance(type, true);
+			}
+			object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+			for (Type t = type.BaseType; t != null; t = t.BaseType)
+			{
+				ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				if (ctor != null)
+				{
+					ctor.Invoke(c, null);
+					break;
+				}
+			}
+			return (Component)c;
+		}
+
+		bool HoldsSibling(Type type)
+		{
+			Type family = type.BaseType;
+			return family != null && family != typeof(MonoBehaviour) && family.Assembly != typeof(GameObject).Assembly
+				&& !family.Assembly.GetName().Name.Equals("Plugins") && GetComponentRaw(family) != null;
 		}
 
 		public T GetComponent<T>()

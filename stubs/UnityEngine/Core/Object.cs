@@ -190,7 +190,7 @@ namespace UnityEngine
 				{
 					continue;
 				}
-				Component nc = (Component)Activator.CreateInstance(c.GetType(), true);
+				Component nc = GameObject.NewComponent(c.GetType());
 				go.AttachRaw(nc);
 				if (c is Behaviour b)
 				{

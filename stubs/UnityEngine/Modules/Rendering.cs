@@ -180,7 +180,14 @@ namespace UnityEngine
 
 		public Material[] sharedMaterials
 		{
-			get { return (Material[])m_materials.Clone(); }
+			get
+			{
+				if (m_materials.Length == 0 && gameObject != null && gameObject.IsPlaceholder)
+				{
+					m_materials = new Material[] { new Material((Shader)null) };
+				}
+				return (Material[])m_materials.Clone();
+			}
 			set { m_materials = value != null ? (Material[])value.Clone() : new Material[0]; }
 		}
 

@@ -18,7 +18,22 @@ public class RecordManager
 	{
 		TypeNameHandling = TypeNameHandling.Auto,
 		ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+		ContractResolver = new BlankCreator(),
 	};
+
+	// 기록 클래스들은 인자 없는 생성자가 없다 (AvatarInfo 등): 읽을 때는 빈 오브젝트를 만들어 필드를 채운다.
+	private class BlankCreator : Newtonsoft.Json.Serialization.DefaultContractResolver
+	{
+		protected override Newtonsoft.Json.Serialization.JsonObjectContract CreateObjectContract(Type objectType)
+		{
+			var contract = base.CreateObjectContract(objectType);
+			if (contract.DefaultCreator == null && !objectType.IsAbstract)
+			{
+				contract.DefaultCreator = () => System.Runtime.Serialization.FormatterServices.GetUninitializedObject(objectType);
+			}
+			return contract;
+		}
+	}
 
 	public RecordGroup recordGroup;
 	public bool IsPlay;

@@ -107,7 +107,7 @@ namespace Global
 	/// <summary>Tab of the unit table's GetDataIdxArray.</summary>
 	public enum UNIT_VIEW_TAP : int
 	{
-		MINION = 0,
+		MINION = 2,		// Global.DEF_UNIT_TYPE.DEF_UNIT_TYPE_MINION, as UIBarrack_ListMinion asks for it
 	}
 
 	public enum SkillCondition_BuffType : int

@@ -242,7 +242,8 @@ public class RequestHandler : JalroRio.SingletonBase<RequestHandler>
 
 namespace JalroRio
 {
-	/// <summary> JalroRio.RequestHandler 로 부르는 곳을 위한 이름. Instance 와 EERROR_SHOW_TYPE 은 위의 RequestHandler 것이다. </summary>
+	/// <summary> JalroRio.RequestHandler 로 부르는 곳을 위한 이름. Instance 와 EERROR_SHOW_TYPE 은 위의 RequestHandler 것이다.
+	/// 씬의 RequestHandler 오브젝트가 이 컴포넌트를 가지므로 SingletonBase&lt;JalroRio.RequestHandler&gt; 도 같은 오브젝트를 찾는다. </summary>
 	public class RequestHandler : global::RequestHandler
 	{
 	}

@@ -148,7 +148,7 @@ public class BattleModule_Minion : BattleModule_Base, IBattle_Module
             case BattleType.CLAN:
             case BattleType.REVENGE:
             case BattleType.DAILY:
-                NguiAnim[] info = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, false);
+                NguiAnim[] info = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, true); // the screen is not active yet when its modules initialise
                 if (info != null)
                 {
                     toggleMinions = new ToggleMinion[info.Length];
