@@ -84,6 +84,11 @@ public class ModesTests : GameTest
 		Assert.Equal(3, UserDataManager.Instance.users.Stage_IDX);
 		Assert.NotNull(GameObject.Find("btnPVERetry"));
 		Assert.NotNull(GameObject.Find("btnTown"));
+		// The result shows the stars the finish sent and the answer's fixed gold.
+		Transform result = UIResult_Manager.instance.transform.FindChild("result");
+		int stars = new[] { "1", "2", "3" }.Count(n => result.FindChild("LeftGroup/result_pve/infomation/Star Grid/" + n).GetComponent<UISprite>().spriteName == "Icon_Star_big");
+		Assert.Equal(Harness.Requests("/stage/finish/success").Single().Params["star"].ToString(), stars.ToString());
+		Assert.Equal("200", result.FindChild("RightGroup/reward_pve/infomation/reward/gold/lblValue").GetComponent<UILabel>().text);
 
 		Harness.Click(next);
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECON) && UIManager.Instance.Get<UIStageRecon>().StageIdx == 3));
@@ -221,13 +226,15 @@ public class ModesTests : GameTest
 	}
 
 	// Job 29: each mode's battle, reached as its test above reaches it, reports its end (BattleManager.RequestFinish) on the
-	// mode's finish route; the result screen opens for that mode and its menu shows that mode's next-action buttons.
+	// mode's finish route; the result screen opens for that mode, shows the gold its answer gives (the PvP plunder, nothing
+	// on a loss, the defence repeat reward; the daily reward item in the treasure box that replaces the panels) and its
+	// menu shows that mode's next-action buttons.
 	[Theory]
-	[InlineData(UIResult_Manager.BattleMode.PVP, false, "btnPVPLobby btnPVPSearch", "btnRevengeAgain", "/pvp/finish/failure", "result_pvp")]
-	[InlineData(UIResult_Manager.BattleMode.REVENGE, false, "btnRevengeAgain", "btnPVPLobby btnPVPSearch", "/pvp/finish/failure", "result_pvp")]
-	[InlineData(UIResult_Manager.BattleMode.DAILY, true, "btnDungeonLobby", "", "/dungeon/daily/success", "result_daily")]
-	[InlineData(UIResult_Manager.BattleMode.DEFENCE, true, "btnDefenceLobby btnDefenceRetry btnDefenceNextStage", "", "/defence/finish/success", "result_defence")]
-	public void EachModesResultShowsItsNextActionButtons(UIResult_Manager.BattleMode mode, bool win, string shown, string hidden, string route, string panel)
+	[InlineData(UIResult_Manager.BattleMode.PVP, true, "btnPVPLobby btnPVPSearch", "btnRevengeAgain", "/pvp/finish/success", "result_pvp", "150")]
+	[InlineData(UIResult_Manager.BattleMode.REVENGE, false, "btnRevengeAgain", "btnPVPLobby btnPVPSearch", "/pvp/finish/failure", "result_pvp", "-")]
+	[InlineData(UIResult_Manager.BattleMode.DAILY, true, "btnDungeonLobby", "", "/dungeon/daily/success", "result_daily", "x 300")]
+	[InlineData(UIResult_Manager.BattleMode.DEFENCE, true, "btnDefenceLobby btnDefenceRetry btnDefenceNextStage", "", "/defence/finish/success", "result_defence", "100")]
+	public void EachModesResultShowsItsNextActionButtons(UIResult_Manager.BattleMode mode, bool win, string shown, string hidden, string route, string panel, string gold)
 	{
 		switch (mode)
 		{
@@ -247,7 +254,11 @@ public class ModesTests : GameTest
 		Assert.All(shown.Split(' '), name => Assert.NotNull(GameObject.Find(name)));
 		Assert.All(hidden.Split(' ', System.StringSplitOptions.RemoveEmptyEntries), name => Assert.Null(GameObject.Find(name)));
 		UI_Result.Result.Result_Base result = UIResult_Manager.instance.GetComponentInChildren<UI_Result.Result.Result_Base>(true);
-		Assert.True(result.gameObject.activeInHierarchy);
+		Assert.Equal(mode != UIResult_Manager.BattleMode.DAILY, result.gameObject.activeInHierarchy);
 		Assert.Equal(panel, result.name);
+		Transform reward = mode == UIResult_Manager.BattleMode.DAILY ? UIResult_Manager.instance.UI.tresurebox.transform.FindChild("Slot_0/Item/count Label")
+			: UIResult_Manager.instance.GetComponentInChildren<UI_Result.Reward.Reward_Base>().transform.FindChild("infomation/reward/gold/lblValue");
+		Assert.True(reward.gameObject.activeInHierarchy);
+		Assert.Equal(gold, reward.GetComponent<UILabel>().text);
 	}
 }
