@@ -33,25 +33,33 @@ public class BattleTests : GameTest
 		done();
 	}
 
-	[Fact]
-	public void StageBattleStartsOnStageStartAndItsTimerRuns()
+	// The login as GameMain's answer handler applies it, then stage `stage` started as the recon's start button
+	// does; returns the battle screen once it plays.
+	static UIBattlePVEP_Manager StartStageBattle(int stage)
 	{
 		Harness.StartGame("battle");
 		Assert.True(Wait(() => GameObject.Find("btnYes") != null));
 		Harness.Click("btnYes");
 		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.LOGIN)));
 		UserDataManager.Instance.UpdateData(LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(Data, "login.json"))));
+		UserDataManager.Instance.Collection_Refresh(false);
 		GameMain main = UnityEngine.Object.FindObjectOfType<GameMain>();
 		bool loaded = false;
 		main.StartCoroutine(AfterLogin(() => loaded = true));
 		Assert.True(Wait(() => loaded));
 
-		// The stage recon, then its start button's call.
-		main.ChangeScene(GameMain.SCENE.RECON, 1);
+		main.ChangeScene(GameMain.SCENE.RECON, stage);
 		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.RECON)));
-		BattleManager.Instance.RequestStart(false, 1, null);
+		BattleManager.Instance.RequestStart(false, stage, null);
 		UIBattlePVEP_Manager battle = UIManager.Instance.Get<UIBattlePVEP_Manager>();
 		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE) && (battle.PlayingState & PlayingStateList.PLAYING) != 0));
+		return battle;
+	}
+
+	[Fact]
+	public void StageBattleStartsOnStageStartAndItsTimerRuns()
+	{
+		UIBattlePVEP_Manager battle = StartStageBattle(1);
 
 		Assert.Equal("1", Harness.Requests("/stage/start").Single().Params["stage_idx"]);
 		Assert.Equal(9, UserDataManager.Instance.users.Wing);
@@ -61,6 +69,53 @@ public class BattleTests : GameTest
 		float remain = timer.GetRemainTime;
 		RunFrames(60);
 		Assert.True(timer.GetRemainTime < remain);
+	}
+
+	// Stage 1 holds one townhall (300 HP); the deck's minion (AP 20, a hit a second, 5 per call) destroys it.
+	[Fact]
+	public void DeckMinionsPlacedInTheSpawnAreaDestroyTheTownhallAndTheWinIsReported()
+	{
+		UIBattlePVEP_Manager battle = StartStageBattle(1);
+		BattleModule_Minion minion = (BattleModule_Minion)battle.dicMoudle[BattleModule_Type.MINION];
+		BattleModule_Summon summon = (BattleModule_Summon)battle.dicMoudle[BattleModule_Type.SUMMONGAUGE];
+		ObjectBuilding townhall = UnityEngine.Object.FindObjectOfType<ObjectBuilding>();
+		RunFrames(30);
+
+		Harness.Click(minion.GetToggleMinions[0].trs.gameObject);
+		Assert.NotEqual(PlayingStateList.NONE, battle.PlayingState & PlayingStateList.MINION_STANDBY);
+		// The tap as TouchProcessor hands it on, with a ground point inside the map's SpawnArea (the stand-in camera has none).
+		UIManager.Instance.OnTabScreen(null, new Vector3(20f, 0f, 5f));
+
+		Sample_Unit[] units = UnityEngine.Object.FindObjectsOfType<Sample_Unit>();
+		Assert.Equal(5, units.Length);
+		Assert.Equal(18, (int)summon.summonCurEnergy);
+		Assert.True(Wait(() => townhall.Attr.HP.NowValue < 300));
+		Assert.Contains(units, u => u.ThisMode == Global.UNIT_MODE.ATTACK);
+		Assert.Equal(0, (300 - (int)townhall.Attr.HP.NowValue) % 20);
+		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
+
+		Assert.Equal(Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_DESTROY, townhall.State);
+		GameServer.Request finish = Harness.Requests("/stage/finish/success").Single();
+		Assert.Equal("1", finish.Params["stage_idx"]);
+		Assert.Equal("3", finish.Params["star"]);
+		Assert.True(UIManager.Instance.Get<UIResult_Manager>().IsActivate);
+		Assert.Equal(2, UserDataManager.Instance.users.Stage_IDX);
+	}
+
+	// A PVE battle lasts 180 s (the timer module's Reset sets it): nobody attacks, the time runs out, the stage is lost with one star.
+	[Fact]
+	public void TimeOutLosesTheStageWithOneStar()
+	{
+		StartStageBattle(1);
+
+		RunFrames(180 * 30);
+		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
+
+		GameServer.Request finish = Harness.Requests("/stage/finish/failure").Single();
+		Assert.Equal("1", finish.Params["stage_idx"]);
+		Assert.Equal("1", finish.Params["star"]);
+		Assert.Empty(Harness.Requests("/stage/finish/success"));
+		Assert.Equal(1, UserDataManager.Instance.users.Stage_IDX);
 	}
 
 	static Sample_Unit MakeUnit(string name, int att)
@@ -78,6 +133,21 @@ public class BattleTests : GameTest
 	static SkillConditionBase.ConditionData Buff(string type, int value, int increase, int level)
 	{
 		return new SkillConditionBase.ConditionData(type, "SKILL", "ALL", value, increase, 0, 0, 0, 0, 0, level);
+	}
+
+	// A hit first empties the absorb shield; the damage reduction (REDUCE_DAMAGE's percentage, as a defence buff sets it) cuts the rest.
+	[Fact]
+	public void HitIsAbsorbedByTheShieldThenCutByTheDamageReduction()
+	{
+		UnitAttribute attribute = MakeUnit("minion", 10).GetAttribute;
+		attribute.REDUCE_DAMAGE.Init(0);
+		attribute.REDUCE_DAMAGE.PctValue = -0.3f;
+		attribute.SendMessage("SetArbsorbDamage", 30);
+
+		Assert.Equal(70, attribute.SetHit(130));
+		Assert.Equal(430, (int)attribute.HP.NowValue);
+		Assert.Equal(35, attribute.SetHit(50));
+		Assert.Equal(395, (int)attribute.HP.NowValue);
 	}
 
 	[Fact]

@@ -192,7 +192,8 @@ public static class Harness
 				Click(step);
 			}
 		}
-		if (!RunUntil(() => InScene(GameMain.SCENE.LOBBY) && UIManager.Instance.Get<UILobby>().ActivateComplete))
+		// The lobby's own requests (/user/lobby) answered too: a player waits them out behind the waiting indicator.
+		if (!RunUntil(() => InScene(GameMain.SCENE.LOBBY) && UIManager.Instance.Get<UILobby>().ActivateComplete && RequestHandler.Instance.GetQueue == 0))
 		{
 			throw new InvalidOperationException("the game did not reach SCENE.LOBBY");
 		}

@@ -151,7 +151,13 @@ namespace UnityEngine
 				foreach (var component in components.Properties())
 				{
 					Type type = FindType(component.Name);
-					JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.GetComponent(type) ?? go.AddComponent(type));
+					Component described = go.GetComponent(type) ?? go.AddComponent(type);
+					JsonUtility.FromJsonOverwrite(component.Value.ToString(), described);
+					// a renderer a prefab carries has its material: a described one holds a blank one
+					if (described is Renderer renderer && renderer.sharedMaterials.Length == 0)
+					{
+						renderer.sharedMaterial = new Material((Shader)null);
+					}
 				}
 			}
 			var children = description["children"] as Newtonsoft.Json.Linq.JObject;

@@ -180,14 +180,7 @@ namespace UnityEngine
 
 		public Material[] sharedMaterials
 		{
-			get
-			{
-				if (m_materials.Length == 0 && gameObject != null && gameObject.IsPlaceholder)
-				{
-					m_materials = new Material[] { new Material((Shader)null) };
-				}
-				return (Material[])m_materials.Clone();
-			}
+			get { return (Material[])m_materials.Clone(); }
 			set { m_materials = value != null ? (Material[])value.Clone() : new Material[0]; }
 		}
 
