@@ -184,7 +184,8 @@ public class ModesTests : GameTest
 		return records;
 	}
 
-	// Job 25: the records' attack tab lists the user's attack; its replay button asks /pvp/replay for the record and plays it.
+	// Job 25: the records' attack tab lists the user's attack; its replay button asks /pvp/replay for the record and plays it
+	// (the record: the attacker's avatar with its skills and five minion slots, as the battle start writes it).
 	[Fact]
 	public void ARecordReplayPlaysItsRecord()
 	{
@@ -198,6 +199,7 @@ public class ModesTests : GameTest
 		Assert.True(Harness.RunUntil(() => Harness.Requests("/pvp/replay").Count == 1 && RequestHandler.Instance.GetQueue == 0));
 		Assert.Equal("r1", Harness.Requests("/pvp/replay")[0].Params["replay_idx"].ToString());
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECORD_PLAY)));
+		Assert.True(Harness.RunUntil(() => CommanderManager.instance.recordManager.IsPlay));
 	}
 
 	// Job 25: the lobby's record button opens the records (/pvp/log/attack, then /pvp/log/defence); the defence tab lists the

@@ -176,7 +176,7 @@ public class BattleModule_Minion : BattleModule_Base, IBattle_Module
                 break;
 
             case BattleType.RECORD:
-                NguiAnim[] info2 = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, false);
+                NguiAnim[] info2 = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, true); // as above
                 RecordHeader.UnitBuilding.MinionInfo[] TempInfo = CommanderManager.instance.recordManager.recordGroup.Header.Offensive.minions;
 
                 toggleMinions = new ToggleMinion[info2.Length];
