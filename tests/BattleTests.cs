@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -12,17 +11,6 @@ using Xunit;
 public class BattleTests : GameTest
 {
 	static readonly string Data = Path.Combine(Harness.Root, "tests", "data", "battle");
-
-	// Frames with a short real pause each: the server stand-in answers over real HTTP.
-	static bool Wait(Func<bool> condition, int maxFrames = 3000)
-	{
-		for (int i = 0; i < maxFrames && !condition(); i++)
-		{
-			EngineLoop.RunFrame();
-			Thread.Sleep(1);
-		}
-		return condition();
-	}
 
 	// What GameMain.AfterLogin loads once a login is answered: the deck and avatar units, the bullet lists.
 	static IEnumerator AfterLogin(Action done)
@@ -37,22 +25,19 @@ public class BattleTests : GameTest
 	// does; returns the battle screen once it plays.
 	static UIBattlePVEP_Manager StartStageBattle(int stage)
 	{
-		Harness.StartGame("battle");
-		Assert.True(Wait(() => GameObject.Find("btnYes") != null));
-		Harness.Click("btnYes");
-		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.LOGIN)));
+		Harness.ReachLogin("battle");
 		UserDataManager.Instance.UpdateData(LitJson.JsonMapper.ToObject(File.ReadAllText(Path.Combine(Data, "login.json"))));
 		UserDataManager.Instance.Collection_Refresh(false);
 		GameMain main = UnityEngine.Object.FindObjectOfType<GameMain>();
 		bool loaded = false;
 		main.StartCoroutine(AfterLogin(() => loaded = true));
-		Assert.True(Wait(() => loaded));
+		Assert.True(Harness.RunUntil(() => loaded));
 
 		main.ChangeScene(GameMain.SCENE.RECON, stage);
-		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.RECON)));
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECON)));
 		BattleManager.Instance.RequestStart(false, stage, null);
 		UIBattlePVEP_Manager battle = UIManager.Instance.Get<UIBattlePVEP_Manager>();
-		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE) && (battle.PlayingState & PlayingStateList.PLAYING) != 0));
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE) && (battle.PlayingState & PlayingStateList.PLAYING) != 0));
 		return battle;
 	}
 
@@ -89,10 +74,10 @@ public class BattleTests : GameTest
 		Sample_Unit[] units = UnityEngine.Object.FindObjectsOfType<Sample_Unit>();
 		Assert.Equal(5, units.Length);
 		Assert.Equal(18, (int)summon.summonCurEnergy);
-		Assert.True(Wait(() => townhall.Attr.HP.NowValue < 300));
+		Assert.True(Harness.RunUntil(() => townhall.Attr.HP.NowValue < 300));
 		Assert.Contains(units, u => u.ThisMode == Global.UNIT_MODE.ATTACK);
 		Assert.Equal(0, (300 - (int)townhall.Attr.HP.NowValue) % 20);
-		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
 
 		Assert.Equal(Global.DEF_BLDG_STATUS.DEF_BLDG_STATUS_DESTROY, townhall.State);
 		GameServer.Request finish = Harness.Requests("/stage/finish/success").Single();
@@ -109,7 +94,7 @@ public class BattleTests : GameTest
 		StartStageBattle(1);
 
 		RunFrames(180 * 30);
-		Assert.True(Wait(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
 
 		GameServer.Request finish = Harness.Requests("/stage/finish/failure").Single();
 		Assert.Equal("1", finish.Params["stage_idx"]);
