@@ -360,15 +360,12 @@ namespace UnityEngine
 			return c;
 		}
 
-		// Unity makes a script that has no parameterless constructor all the same: the nearest base's one runs.
+		// The type's own parameterless constructor runs; Unity makes a script that has none all the same, and
+		// the nearest base's one runs.
 		internal static Component NewComponent(Type type)
 		{
-			if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-			{
-				return (Component)Activator.CreateInstance(type, true);
-			}
 			object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
-			for (Type t = type.BaseType; t != null; t = t.BaseType)
+			for (Type t = type; t != null; t = t.BaseType)
 			{
 				ConstructorInfo ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
 				if (ctor != null)
