@@ -103,6 +103,34 @@ public class BattleTests : GameTest
 		Assert.Equal(1, UserDataManager.Instance.users.Stage_IDX);
 	}
 
+	// Stage 2 holds a tower (DefenceModel_Normal, range 8, 30 a shot, one shot a second, bullet 1) by the spawn area:
+	// it takes a minion that enters its range and its bullets take the tower's damage off that minion's HP.
+	[Fact]
+	public void TowerShootsAMinionInItsRangeSlowsItAndTakesTheNextOnceItDies()
+	{
+		UIBattlePVEP_Manager battle = StartStageBattle(2);
+		BattleModule_Minion minion = (BattleModule_Minion)battle.dicMoudle[BattleModule_Type.MINION];
+		ObjectBuilding tower = UnityEngine.Object.FindObjectsOfType<ObjectBuilding>().Single(b => b.Attr.bulletIdx == 1);
+		RunFrames(30);
+
+		Harness.Click(minion.GetToggleMinions[0].trs.gameObject);
+		UIManager.Instance.OnTabScreen(null, new Vector3(20f, 0f, 5f));
+
+		Sample_Unit[] units = UnityEngine.Object.FindObjectsOfType<Sample_Unit>();
+		Assert.True(Harness.RunUntil(() => units.Any(u => u.Get_TargetHP() < 100)));
+		Assert.NotEmpty(tower.DefenceController.listTarget);
+		Sample_Unit hit = units.First(u => u.Get_TargetHP() < 100);
+		Assert.Equal(70, hit.Get_TargetHP());
+		// the bullet's condition (bullet_condition 1: SLOW, 50 %) slows the minion it hits
+		Assert.NotNull(hit.BulletConditionGroup.Get_BulletCondition<BulletCondition_Slow>(Global.BulletCondition_Type.SLOW));
+		Assert.Equal(0.5f, (float)hit.GetAttribute.ATT_SPEED.NowValue);
+		Assert.Equal(1f, (float)units.First(u => u != hit).GetAttribute.ATT_SPEED.NowValue);
+		// four shots kill it; once dead it leaves the tower's targets and the tower takes the next minion
+		Assert.True(Harness.RunUntil(() => hit.ThisMode == Global.UNIT_MODE.DIE));
+		Assert.True(Harness.RunUntil(() => !tower.DefenceController.listTarget.Contains(hit)));
+		Assert.True(Harness.RunUntil(() => units.Any(u => u != hit && u.Get_TargetHP() < 100)));
+	}
+
 	static Sample_Unit MakeUnit(string name, int att)
 	{
 		GameObject go = new GameObject(name);

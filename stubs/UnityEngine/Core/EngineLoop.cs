@@ -115,11 +115,15 @@ namespace UnityEngine
 		/// <summary>Destroys every object, clears the scene and pending work, and resets Time, PlayerPrefs and Resources (for tests).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in GameObject.s_scene.ToArray())
+			// what the teardown itself makes (a singleton an OnDisable asks for) goes with the scene too
+			for (int pass = 0; pass < 8 && GameObject.s_scene.Count > 0; pass++)
 			{
-				if (go.transform.parent == null)
+				foreach (GameObject go in GameObject.s_scene.ToArray())
 				{
-					Object.DestroyNow(go);
+					if (go.transform.parent == null)
+					{
+						Object.DestroyNow(go);
+					}
 				}
 			}
 			GameObject.s_scene.Clear();

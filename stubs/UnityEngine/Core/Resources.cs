@@ -92,7 +92,7 @@ namespace UnityEngine
 
 		// A prefab is a placeholder; where <path>.prefab.json ships, it carries the components (and their
 		// serialized fields) that it names, and children (by a/b path, in order) described the same way:
-		// {"components": {"TypeName": {"field": value}}, "children": {"a/b": {"components": {...}}}}.
+		// {"tag": "Tag", "components": {"TypeName": {"field": value}}, "children": {"a/b": {"components": {...}}}}.
 		// A reference field (a GameObject or a component, as in an EventDelegate's mTarget) is given as the
 		// path of an object inside the prefab ("" for the root), "path#TypeName" naming the component.
 		static GameObject Prefab(string path, string assetName)
@@ -145,6 +145,10 @@ namespace UnityEngine
 
 		static void Describe(GameObject go, Newtonsoft.Json.Linq.JObject description)
 		{
+			if (description["tag"] != null)
+			{
+				go.tag = (string)description["tag"];
+			}
 			var components = description["components"] as Newtonsoft.Json.Linq.JObject;
 			if (components != null)
 			{

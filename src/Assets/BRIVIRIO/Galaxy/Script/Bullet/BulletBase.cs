@@ -46,7 +46,7 @@ public class BulletBase : MonoBehaviour
     protected int bulletIndex;                              //
     protected byte movementType;                               //TableBullet에서의 발사체의 이동 방식
     protected float bulletSpeed;                            //날아가는 속도
-    protected Transform tr { get; set; }                              //캐싱용 트랜스폼
+    protected Transform tr { get { return transform; } }              //캐싱용 트랜스폼
     protected bool isGuided;                                //유도탄인지
     protected int conditionIdx;                             //상태 이상
     protected Vector3 muzzlePosition;                       //발사체의 포신 위치
