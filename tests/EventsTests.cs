@@ -248,6 +248,10 @@ public class EventsTests : GameTest
 		Assert.Equal("1001: hello town", chat.textList.textLabel.text);
 		Assert.Equal("hello town", Harness.Requests("c2s_chat").Single().Data);
 		Assert.Equal("", chat.inputMsg.value);
+
+		// The server going down with the socket open closes it cleanly: the client logs no fatal frame error.
+		Harness.Stop();
+		System.Threading.Thread.Sleep(500);
 	}
 
 	[Fact]

@@ -82,6 +82,30 @@ namespace GameServer
 		{
 			if (m_listener != null)
 			{
+				// The open sockets are closed first (close frames both ways): closing the listener under them writes an HTTP answer into the websocket.
+				List<WebSocket> sockets;
+				lock (m_sockets)
+				{
+					sockets = new List<WebSocket>(m_sockets);
+				}
+				foreach (WebSocket socket in sockets)
+				{
+					try
+					{
+						socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None).Wait(1000);
+					}
+					catch (Exception)
+					{
+					}
+				}
+				for (int i = 0; i < 100 && sockets.Count > 0; i++)
+				{
+					Thread.Sleep(20);
+					lock (m_sockets)
+					{
+						sockets = new List<WebSocket>(m_sockets);
+					}
+				}
 				m_listener.Close();
 				m_listener = null;
 			}
@@ -219,13 +243,13 @@ namespace GameServer
 		{
 			WebSocket socket = (await context.AcceptWebSocketAsync(null)).WebSocket;
 			string user = "";
-			// WebSocketSharp, under the client's socket, fails on a message that comes before its open event has returned
-			await Task.Delay(200);
-			Send(socket, "0{\"sid\":\"" + Guid.NewGuid().ToString("N") + "\",\"upgrades\":[],\"pingInterval\":25000,\"pingTimeout\":60000,\"maxPayload\":1000000}");
 			lock (m_sockets)
 			{
 				m_sockets.Add(socket);
 			}
+			// WebSocketSharp, under the client's socket, fails on a message that comes before its open event has returned
+			await Task.Delay(200);
+			Send(socket, "0{\"sid\":\"" + Guid.NewGuid().ToString("N") + "\",\"upgrades\":[],\"pingInterval\":25000,\"pingTimeout\":60000,\"maxPayload\":1000000}");
 			try
 			{
 				byte[] buffer = new byte[65536];
@@ -241,6 +265,10 @@ namespace GameServer
 					while (result.EndOfMessage == false);
 					if (result.MessageType == WebSocketMessageType.Close)
 					{
+						if (socket.State == WebSocketState.CloseReceived)
+						{
+							await socket.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+						}
 						break;
 					}
 
