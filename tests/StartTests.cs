@@ -35,6 +35,16 @@ public class StartTests : GameTest
 		Assert.Equal("Guest", UserDataManager.Instance.users.User_Name);
 		Assert.Equal(1001, UserDataManager.Instance.GetSelectedAvatarIDX());
 		Assert.True(UIManager.Instance.Get<UILobby>().IsActivate);
+		// The shipped new player's town: its town hall, a gold mine to build (2 allowed at town hall level 1), its resources
+		Assert.Equal(1001, ObjectManager.Instance.Get_TownHall().Bldgidx);
+		Assert.True(UIManager.Instance.Get<UILobby>().bottomLeftAnim.transform.Find("Pocus/BtnConstruct/imgNew").gameObject.activeSelf);
+		Assert.Equal(2, UserDataManager.Instance.ShopBldgList[501].maxCnt);
+		Transform bar = UIUserResouce_Manager.instance.transTop;
+		Assert.Equal("1,000", bar.Find("Grid/Gold").GetComponent<UISliderInfo>().label.text);
+		// Its wing is below the maximum: the next one comes WING_CREATE_SEC (600 s) after the last
+		double next = UserDataManager.Instance.users.Wing_Create_Time - TimeManager.Instance.ServerTime;
+		Assert.InRange(next, 1, 600);
+		Assert.Matches(@"^0\d:\d\d$", bar.Find("Grid/Change/Wing/Timer").GetComponentInChildren<UILabel>().text);
 	}
 
 	[Fact]
