@@ -149,6 +149,19 @@ public class ClanTests : GameTest
 		Assert.Equal("3003", Harness.Requests("/clan/join/allow")[0].Params["target_idx"]);
 		Assert.Equal(0, UserDataManager.Instance.UsersClan.ClanData.m_clanInfo.JoinRequestCount);
 		Assert.Null(Made(requests, "Slot_0"));
+
+		// the manage tab shows the join settings of /clan/join/info; auto join turned on and a new introduction are applied
+		tabs.GetChild(2).GetComponent<UIToggle>().value = true;
+		Transform manage = members.transform.FindChild("Anim/Content/Manage");
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/join/info").Count == 1 && manage.gameObject.activeInHierarchy));
+		UIInput introduce = manage.FindChild("ClanIntroduce/Input").GetComponent<UIInput>();
+		Assert.Equal("Hunters", introduce.value);
+		Harness.Click(manage.FindChild("JoinType/SelectList/btnNext").gameObject);
+		introduce.value = "We hunt";
+		Harness.Click(manage.FindChild("btnApply").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/join/edit").Count == 1));
+		GameServer.Request edit = Harness.Requests("/clan/join/edit")[0];
+		Assert.Equal(new[] { "We hunt", "10", "Y" }, new[] { "introduce", "condition", "auto_join_yn" }.Select(k => edit.Params[k].ToString()));
 	}
 
 	// Job 14: the lobby's shop button opens the clan shop; its slots are made from Grid/Slot; buying slot 0 (the handler

@@ -100,9 +100,14 @@ public class EventsTests : GameTest
 		Assert.Equal(gold + 100, UserDataManager.Instance.users.Gold);
 		Assert.Single(mailbox.mailList.GetComponentsInChildren<MailBox.UIMailBoxSlot_Mail>());
 
-		Harness.Click(Child(mailbox, "btnReceiveAll"));
+		GameObject all = Child(mailbox, "BtnReceiveAll");
+		Harness.Click(all);
 		Assert.True(Harness.RunUntil(() => GiftManager.Instance.GiftCount == 0 && Harness.Requests("/gift/receive/all").Count == 1, 300));
 		Assert.Empty(GiftManager.Instance.MailIdxData);
+		// the empty box's receive-all button is off: a click sends nothing
+		Harness.Click(all);
+		Harness.RunFrames(10);
+		Assert.Single(Harness.Requests("/gift/receive/all"));
 	}
 
 	[Fact]
@@ -131,6 +136,15 @@ public class EventsTests : GameTest
 		Assert.True(Harness.RunUntil(() => friends.GetComponentsInChildren<UIFriendSlot>().Length == 0, 300));
 		Assert.Equal("2002", Harness.Requests("/friend/receive/allow").Single().Params["request_idx"]);
 		Assert.Equal(0, SocialManager.Instance.Friend_Receive_Cnt);
+
+		// the manage list (the fifth tab) deletes a friend once its popup is confirmed
+		Harness.Click(Child(friends, "button 5"));
+		UIFriendSlot manage = null;
+		Assert.True(Harness.RunUntil(() => (manage = friends.GetComponentsInChildren<UIFriendSlot>().FirstOrDefault(s => s.Data.Name == "Alice")) != null && RequestHandler.Instance.GetQueue == 0, 300));
+		Harness.Click(Child(manage, "btn_DeleteFriend"));
+		Harness.Click("btnYes");
+		Assert.True(Harness.RunUntil(() => !friends.GetComponentsInChildren<UIFriendSlot>().Any(s => s.Data.Name == "Alice"), 300));
+		Assert.Equal("2001", Harness.Requests("/friend/delete").Single().Params["request_idx"]);
 	}
 
 	[Fact]
@@ -165,6 +179,7 @@ public class EventsTests : GameTest
 		Assert.Equal("1", finish.Params["star"]);
 		Assert.Equal("77", finish.Params["game_token"]);
 		Assert.Equal(new[] { "Icon_Star_big", "Icon_Star_big_Back", "Icon_Star_big_Back" }, reward.GetComponentsInChildren<UISprite>(true).Where(i => i.name.StartsWith("Star")).Select(i => i.spriteName));
+		Assert.Equal("+50", reward.transform.Find("RewardGroup/Slot/Item/lblCount").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

@@ -174,11 +174,7 @@ public class LobbyTests : GameTest
 	{
 		UILobby lobby = EnterLobby();
 		UIBarrack barrack = UIManager.Instance.Get<UIBarrack>();
-		// What the Barrack prefab's list holds: its slot item carries UIBarrack_SlotMinion, its card an attribute button of its own.
 		UIBarrack_ListMinion list = barrack.transform.Find("Anim/Content/ListMinion").GetComponent<UIBarrack_ListMinion>();
-		Transform item = list.m_ListView.m_Item.transform;
-		item.gameObject.AddComponent<UIBarrack_SlotMinion>();
-		item.Find("MinionInfo_Slot").gameObject.AddComponent<UICard.UIMinionInfo>().m_btnAttribute = item.Find("MinionInfo_Slot/Attribute").GetComponent<UIButton>();
 		Select(lobby, 3);
 
 		lobby.OnClickBarrack();

@@ -65,6 +65,13 @@ public class ModesTests : GameTest
 		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users_acts[1].IsReward1));
 		Assert.Equal("1", Harness.Requests("/stage/act/reward").Single().Params["act_idx"].ToString());
 		Assert.Equal(gold + 500, UserDataManager.Instance.users.Gold);
+
+		// its recon shows the stage's three stars
+		Harness.Click(Stage(act, 1).gameObject);
+		Harness.Click(act.m_uiActReward.BtnRecon.gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECON) && UIManager.Instance.Get<UIStageRecon>().IsActivate));
+		Assert.Equal(1, UIManager.Instance.Get<UIStageRecon>().StageIdx);
+		Assert.Equal(Enumerable.Repeat("Icon_Star_big", 3), UIManager.Instance.Get<UIStageRecon>().stageStars.Select(s => s.spriteName));
 	}
 
 	// The battle's end (job 28) reports a win; the result shows and its next-stage button opens the next recon.
@@ -89,6 +96,9 @@ public class ModesTests : GameTest
 		int stars = new[] { "1", "2", "3" }.Count(n => result.FindChild("LeftGroup/result_pve/infomation/Star Grid/" + n).GetComponent<UISprite>().spriteName == "Icon_Star_big");
 		Assert.Equal(Harness.Requests("/stage/finish/success").Single().Params["star"].ToString(), stars.ToString());
 		Assert.Equal("200", result.FindChild("RightGroup/reward_pve/infomation/reward/gold/lblValue").GetComponent<UILabel>().text);
+		// five seconds on, the victory title's effect is paused
+		Harness.RunFrames(160);
+		Assert.True(UIResult_Manager.instance.UI.transform.FindChild("TitleEffectVictory").GetComponentInChildren<ParticleSystem>(true).isPaused);
 
 		Harness.Click(next);
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECON) && UIManager.Instance.Get<UIStageRecon>().StageIdx == 3));
