@@ -109,6 +109,16 @@ public class ArmyTests : GameTest
 		Assert.Equal(new[] { 0, 0, 101, 0, 0 }, DeckShown(deck));
 		Assert.Equal(101, UserDataManager.Instance.users_minion_decks[0][2].Unit_IDX);
 		Assert.Single(UserDataManager.Instance.users_minion_decks[0]);
+
+		// the second deck's tab turns the first off and shows its empty deck; select makes it the deck in use
+		Transform tabs = deck.m_armyDeck.m_transToggle;
+		Harness.Click(tabs.Find("Deck2").gameObject);
+		Assert.False(tabs.Find("Deck1").GetComponent<UIToggle>().value);
+		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, DeckShown(deck));
+		Harness.Click(deck.m_armyDeck.m_btnSelect.gameObject);
+		WaitAnswer("/minion/deck/change");
+		Assert.Equal("1", Harness.Requests("/minion/deck/change").Single().Params["deck_num"].ToString());
+		Assert.Equal(1, UserDataManager.Instance.users.Unit_Deck_Select_Num);
 	}
 
 	[Fact]
@@ -208,6 +218,27 @@ public class ArmyTests : GameTest
 		Assert.Equal(102, card.UnitData.idx);
 		Assert.Equal("[101,101]", Harness.Requests("/minion/compose/random").Single().Params["minions"]);
 		Assert.Equal(800, UserDataManager.Instance.users.GetItemCount(Global.EDEF_ITEM_TYPE.GOLD));
+	}
+
+	// A minion picked on the home page opens its training: two rare stones fill its experience, then level up sends them.
+	[Fact]
+	public void MinionTrainedWithStonesLevelsUp()
+	{
+		UIDeckManager deck = OpenDeckPage(UIDeckManager.DeckPage.HOME);
+		deck.m_armyMinion.onSelectMinion(102);
+		Transform training = deck.m_popupMinion.m_armyMinionTraining.transform;
+		Assert.True(Harness.RunUntil(() => deck.m_popupMinion.m_armyMinionTraining.IsActive, 300));
+		GameObject stone = training.Find("HaveGem/Stone1").gameObject;
+		Harness.Click(stone);
+		Assert.Equal("+2", training.Find("EXP/lblAddEXP").GetComponent<UILabel>().text);
+		Harness.Click(stone);
+		Harness.Click(training.Find("btnLevelup").gameObject);
+		WaitAnswer("/minion/level/up");
+
+		GameServer.Request up = Harness.Requests("/minion/level/up").Single();
+		Assert.Equal(new[] { "102", "0", "2" }, new[] { "unit_idx", "stone_0_cnt", "stone_1_cnt" }.Select(k => up.Params[k].ToString()));
+		Assert.Equal(2, UserDataManager.Instance.users_minions[102].Unit_Level);
+		Assert.EndsWith("+10", training.Find("m_effLevelup/Anim/AddStatus/Hp").GetComponent<UILabel>().text);
 	}
 
 	[Fact]

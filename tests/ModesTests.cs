@@ -210,6 +210,12 @@ public class ModesTests : GameTest
 		Assert.Equal("r1", Harness.Requests("/pvp/replay")[0].Params["replay_idx"].ToString());
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.RECORD_PLAY)));
 		Assert.True(Harness.RunUntil(() => CommanderManager.instance.recordManager.IsPlay));
+
+		// its back button ends the replay: the town, and the records screen again, asking for the records anew
+		BattleModule_BackButton back = (BattleModule_BackButton)UIBattleRecordPlay2_Manager.instance.dicMoudle[BattleModule_Type.BACKBUTTON];
+		Harness.Click(back.transform.Find("Anim/BtnRetreat").gameObject);
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.LOBBY) && records.IsActivate && Harness.Requests("/pvp/log/defence").Count == 2));
+		Assert.False(records.isProcessing);
 	}
 
 	// Job 25: the lobby's record button opens the records (/pvp/log/attack, then /pvp/log/defence); the defence tab lists the
