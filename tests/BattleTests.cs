@@ -131,16 +131,29 @@ public class BattleTests : GameTest
 		Assert.True(Harness.RunUntil(() => units.Any(u => u != hit && u.Get_TargetHP() < 100)));
 	}
 
+	// A minion as the battle spawns one: the project's minion prefab, its attribute given these stats, its unit set up with it.
 	static Sample_Unit MakeUnit(string name, int att)
 	{
-		GameObject go = new GameObject(name);
-		UnitAttribute attribute = go.AddComponent<UnitAttribute>();
+		Resources.Folder = Path.Combine(Harness.Root, "host", "resources");
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Unit/MinionGoblin01"));
+		go.name = name;
+		UnitAttribute attribute = go.GetComponent<UnitAttribute>();
 		attribute.ATT.Init(att);
 		attribute.HP_MAX.Init(500);
 		attribute.HP.Init(500);
-		Sample_Unit unit = go.AddComponent<Sample_Unit>();
+		Sample_Unit unit = go.GetComponent<Sample_Unit>();
 		unit.Set_Infomation(ref attribute);
 		return unit;
+	}
+
+	// The unit's modes as CommanderManager has UnitCreate give them to a minion of that name.
+	static void SetModes(Sample_Unit unit, Global.UnitName name)
+	{
+		UnitAttribute attribute = unit.GetAttribute;
+		TableAI.Data ai = new TableAI.Data();
+		Global.DEF_UNIT_TYPE type = Global.DEF_UNIT_TYPE.DEF_UNIT_TYPE_MINION;
+		Global.SearchType[] order = { Global.SearchType.BATTLE };
+		new UnitCreate().Set_Mode(ref name, ref unit, ref attribute, ref ai, ref type, ref order);
 	}
 
 	static SkillConditionBase.ConditionData Buff(string type, int value, int increase, int level)
@@ -167,8 +180,6 @@ public class BattleTests : GameTest
 	public void AttackBuffAddsItsLevelValueKeepsTheStrongerAndIsTakenBackOnRelease()
 	{
 		Sample_Unit unit = MakeUnit("minion", 100);
-		// The effect manager's serialized settings, as a prefab without buff effects gives them.
-		JalroRio.SingletonBase<EffectManager>.Instance.SkillConditionEffects = new SkillConditions { ATTACK = new EffectData[0] };
 
 		SkillConditionManager.instance.Add_BuffCondition(Buff("ATTACK", 10, 5, 3), unit);
 		Assert.Equal(120, (int)unit.Attribute.ATT.NowValue);
@@ -198,7 +209,9 @@ public class BattleTests : GameTest
 		{
 			{ Global.BldgType.BATTLE, new List<IUnitTargetInfomation> { far, dead, near } },
 		};
-		UnitMode_TargetSearch search = new GameObject("searcher").AddComponent<UnitMode_TargetSearch>();
+		Sample_Unit searcher = MakeUnit("searcher", 1);
+		SetModes(searcher, Global.UnitName.MinionGoblin01);
+		UnitMode_TargetSearch search = searcher.GetComponent<UnitMode_TargetSearch>();
 
 		IUnitTargetInfomation found = search.Find_BuildingTarget(Vector3.zero, ref enemy, Global.SearchType.BATTLE);
 
@@ -211,9 +224,8 @@ public class BattleTests : GameTest
 	{
 		Sample_Unit unit = MakeUnit("minion", 10);
 		Sample_Unit target = MakeUnit("enemy", 10);
-		unit.Add_Condition(Global.UNIT_MODE.TARGETSEARCH, unit.gameObject.AddComponent<UnitMode_NoneSearch>(), Global.DEF_UNIT_TYPE.DEF_UNIT_TYPE_MINION);
-		unit.Add_Condition(Global.UNIT_MODE.TARGETMOVE, unit.gameObject.AddComponent<UnitMode_StraightMove>(), Global.DEF_UNIT_TYPE.DEF_UNIT_TYPE_MINION);
-		unit.Add_Condition(Global.UNIT_MODE.ATTACK, unit.gameObject.AddComponent<UnitMode_MinionAttack>(), Global.DEF_UNIT_TYPE.DEF_UNIT_TYPE_MINION);
+		// a rolling bug's modes: no search of its own, a straight move, an attack
+		SetModes(unit, Global.UnitName.MinionWrollingbuga);
 		unit.Spawn(Global.UNIT_MODE.TARGETSEARCH);
 
 		unit.TargetObject = target.transform;
