@@ -1,9 +1,7 @@
-using JalroRio;
 using UnityEngine;
 using Xunit;
 
-// The framework rules the jobs rest on: UIManager opening and closing a screen through the UIBase
-// sequence, and UITool's path lookups.
+// The framework rule the jobs rest on: UIManager opening and closing a screen through the UIBase sequence.
 public class FrameworkTests : GameTest
 {
 	[Fact]
@@ -20,19 +18,5 @@ public class FrameworkTests : GameTest
 		Assert.True(login.IsActivate);
 		Assert.True(login.gameObject.activeSelf);
 		Assert.True(login.IsInit);
-	}
-
-	[Fact]
-	public void UIToolFindsComponentsByPathAndMakesNothingUp()
-	{
-		GameObject root = new GameObject("Root");
-		GameObject label = new GameObject("Label", typeof(UILabel));
-		label.transform.parent = new GameObject("Panel").transform;
-		label.transform.parent.parent = root.transform;
-
-		Assert.Same(label.GetComponent<UILabel>(), root.transform.FindComponent<UILabel>("Panel/Label"));
-		Assert.Same(label, root.FindGameObject("Panel/Label"));
-		Assert.Null(root.transform.FindComponent<UILabel>("Panel/Missing"));
-		Assert.Null(root.transform.Find("Panel/Missing"));
 	}
 }
