@@ -1,12 +1,15 @@
-// The short example that does Unity's part: it loads the first scene (creates its objects and applies
-// their serialized settings from settings.json), then runs frames and prints the game's log. The player's
-// part is the settings' "input" list: each step clicks the named object (or types into it, "type:NAME")
-// once it is on screen; the guest's way from the patch popup to the lobby.
+// The short example that does Unity's part: it hands the scenes of settings.json to the engine and loads the
+// first one (or the one named after the settings file: `Host settings.json MapEditor`), then runs frames and prints
+// the game's log. The player's part is the settings' "input" list: each step clicks the named object (or types
+// into it, "type:NAME") once it is on screen; the guest's way from the patch popup to the lobby.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 public static class Host
 {
@@ -17,7 +20,7 @@ public static class Host
 		string dir = Path.GetDirectoryName(Path.GetFullPath(path));
 		Resources.Folder = Path.GetFullPath(Path.Combine(dir, (string)settings["resources"] ?? "resources"));
 
-		LoadScene((JArray)settings["scene"]);
+		LoadScenes((JObject)settings["scenes"], args.Length > 1 ? args[1] : null);
 
 		GuestSteps = settings["input"].ToObject<string[]>();
 		int frames = (int?)settings["frames"] ?? 300;
@@ -67,30 +70,83 @@ public static class Host
 		return true;
 	}
 
-	// Creates each object inactive, adds its components with their serialized fields, then activates it,
-	// so that Awake sees the settings as it does in Unity.
-	public static void LoadScene(JArray scene)
+	// Hands the scenes to the engine (SceneManager.LoadScene makes them by name) and loads the first one, or the named one.
+	public static void LoadScenes(JObject scenes, string first = null)
 	{
-		Assembly game = Assembly.Load("Assembly-CSharp");
-		foreach (JObject entry in scene)
+		SceneManager.sceneLoader = name =>
 		{
-			GameObject go = new GameObject((string)entry["name"]);
-			go.SetActive(false);
-			if (entry["tag"] != null)
+			Console.WriteLine("[host] load scene " + name);
+			LoadScene((JArray)scenes[name]);
+		};
+		SceneManager.LoadScene(first ?? scenes.Properties().First().Name);
+	}
+
+	// Makes a scene's objects as Unity loads them: each entry (its "children" are entries too) is made inactive with
+	// its tag and components; then the components take their serialized fields, where a field holding an object of the
+	// scene names it by its path ("Root/child") and "enabled": false turns a behaviour off; then each root is
+	// activated in order, so that Awake sees the settings as it does in Unity.
+	static void LoadScene(JArray scene)
+	{
+		List<KeyValuePair<Component, JObject>> fields = new List<KeyValuePair<Component, JObject>>();
+		List<GameObject> roots = scene.Select(entry => Make((JObject)entry, null, fields)).ToList();
+		foreach (KeyValuePair<Component, JObject> pair in fields)
+		{
+			JObject plain = new JObject();
+			foreach (JProperty field in pair.Value.Properties())
 			{
-				go.tag = (string)entry["tag"];
-			}
-			foreach (JProperty component in ((JObject)entry["components"]).Properties())
-			{
-				Type type = game.GetType(component.Name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + component.Name) ?? typeof(UICamera).Assembly.GetType(component.Name);
-				if (type == null)
+				FieldInfo info = pair.Key.GetType().GetField(field.Name);
+				if (field.Name == "enabled")
 				{
-					Debug.LogWarning("host: " + component.Name + " is not in the build yet");
-					continue;
+					((Behaviour)pair.Key).enabled = (bool)field.Value;
 				}
-				JsonUtility.FromJsonOverwrite(component.Value.ToString(), go.AddComponent(type));
+				else if (info != null && typeof(UnityEngine.Object).IsAssignableFrom(info.FieldType) && field.Value.Type == JTokenType.String)
+				{
+					string[] path = ((string)field.Value).Split(new[] { '/' }, 2);
+					Transform target = roots.First(root => root.name == path[0]).transform;
+					target = path.Length > 1 ? target.Find(path[1]) : target;
+					info.SetValue(pair.Key, info.FieldType == typeof(GameObject) ? (object)target.gameObject : target.GetComponent(info.FieldType));
+				}
+				else
+				{
+					plain[field.Name] = field.Value;
+				}
 			}
+			JsonUtility.FromJsonOverwrite(plain.ToString(), pair.Key);
+		}
+		foreach (GameObject go in roots)
+		{
 			go.SetActive(true);
 		}
+	}
+
+	static readonly Assembly Game = Assembly.Load("Assembly-CSharp");
+
+	static GameObject Make(JObject entry, Transform parent, List<KeyValuePair<Component, JObject>> fields)
+	{
+		GameObject go = new GameObject((string)entry["name"]);
+		if (parent == null)
+		{
+			go.SetActive(false);
+		}
+		go.transform.parent = parent;
+		if (entry["tag"] != null)
+		{
+			go.tag = (string)entry["tag"];
+		}
+		foreach (JProperty component in ((JObject)entry["components"] ?? new JObject()).Properties())
+		{
+			Type type = Game.GetType(component.Name) ?? typeof(GameObject).Assembly.GetType("UnityEngine." + component.Name) ?? typeof(UICamera).Assembly.GetType(component.Name);
+			if (type == null)
+			{
+				Debug.LogWarning("host: " + component.Name + " is not in the build yet");
+				continue;
+			}
+			fields.Add(new KeyValuePair<Component, JObject>(go.AddComponent(type), (JObject)component.Value));
+		}
+		foreach (JObject child in (JArray)entry["children"] ?? new JArray())
+		{
+			Make(child, go.transform, fields);
+		}
+		return go;
 	}
 }

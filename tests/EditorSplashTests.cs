@@ -1,109 +1,74 @@
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 31 and 32 of JOBS.md: the map and defence-battle editors (dev scenes) and the splash scenes.
-// Each test makes the objects its scene holds, as Unity would load them, and drives them.
+// Jobs 31 and 32 of JOBS.md: the splash scenes, and the map and defence-battle editors (dev scenes), each started
+// from its scene in host/settings.json as the host starts it.
 public class EditorSplashTests : GameTest
 {
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
 	[Fact]
-	public void SplashFadesBothLogosThenLoadsTheGameSceneAndItsStrings()
+	public void SplashFadesBothLogosThenLoadsTheGameSceneThatGoesOnToTheLogin()
 	{
-		// The Splash_Other scene: the two logos (fade in 1 s, out 0.5 s), the loading gauge.
-		GameObject splash = new GameObject("Splash_Other");
-		splash.SetActive(false);
-		NguiAnim[] logos = new NguiAnim[2];
-		string[] names = { "Other", "Jalrorio" };
-		for (int i = 0; i < 2; i++)
-		{
-			logos[i] = Child(splash, names[i]).AddComponent<NguiAnim>();
-			JsonUtility.FromJsonOverwrite("{\"nGUIFadeIn\":{\"Enable\":true,\"Time\":1,\"Alpha\":1},\"nGUIFadeOut\":{\"Enable\":true,\"Time\":0.5}}", logos[i]);
-		}
-		GameObject loading = Child(splash, "Loading");
-		UILabel progress = Child(Child(loading, "Anchor"), "ProgressLabel").AddComponent<UILabel>();
-		splash.AddComponent<Splash_Other>();
-		splash.SetActive(true);
-
-		Assert.True(Harness.RunUntil(() => logos[0].isState, 60));
-		Assert.False(loading.activeSelf);
-		Assert.True(Harness.RunUntil(() => logos[1].isState, 120));
-		Assert.False(logos[0].isState);
-		Assert.True(Harness.RunUntil(() => SceneManager.GetSceneByName("Game").isLoaded, 120));
-		Assert.True(loading.activeSelf);
-
-		// The Game scene is the host's first scene: its objects wake as the scene loads.
+		// The host's first scene: the two logos (fade in 1 s, out 0.5 s), the loading gauge.
 		Harness.StartGame();
-		Assert.True(Harness.RunUntil(() => progress.text == "100" && TableManager.Instance.IsLoaded<TableDefineStringLocal>(), 60));
-		Assert.NotNull(Object.FindObjectOfType<GameMain>());
+		Harness.RunFrames(1);
+		Splash_Other splash = Object.FindObjectOfType<Splash_Other>();
+		Assert.True(Harness.RunUntil(() => splash.OTHER_CI.isState, 60));
+		Assert.False(splash.loadingImg.activeSelf);
+		Assert.True(Harness.RunUntil(() => splash.JALRORIO_CI.isState, 120));
+		Assert.False(splash.OTHER_CI.isState);
+
+		// The Game scene loads beside it; the game's version check unloads the splash, and the game goes on.
+		Assert.True(Harness.RunUntil(() => splash.lblProgress.text == "100" && Object.FindObjectOfType<GameMain>() != null, 120));
+		Harness.Click("btnYes");
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.LOGIN)));
+		Assert.Null(GameObject.Find("Splash_Other"));
 	}
 
 	[Fact]
-	public void LogoSplashHandsOnToTheGameSceneAsItsLoadIsNeverHeld()
+	public void LogoAndCIScenesHandOnToTheGameScene()
 	{
-		// The logo scene: its controller with the two logo textures. Nothing holds the Game scene's activation,
-		// so it replaces the splash as soon as it loads (the logo clip's event that calls RunCI again is not needed).
-		GameObject splash = new GameObject("Splash");
-		splash.SetActive(false);
-		SplashSceneController controller = splash.AddComponent<SplashSceneController>();
-		controller.m_ciJalrorio = Child(splash, "Jalrorio").AddComponent<UITexture>();
-		controller.m_ciDorviren = Child(splash, "Dorviren").AddComponent<UITexture>();
-		splash.SetActive(true);
-
-		Assert.False(controller.m_ciJalrorio.gameObject.activeSelf);
-		Assert.True(Harness.RunUntil(() => SceneManager.GetSceneByName("Game").isLoaded, 30));
-		Assert.Null(GameObject.Find("Splash"));
+		// Nothing holds the Game scene's activation, so it replaces the logo as soon as it loads (the logo clip's event
+		// that calls RunCI again is not needed); the CI scene plays its movie (not shown) and loads it after 2.8 s.
+		foreach (string scene in new[] { "Logo", "CI" })
+		{
+			Harness.StartGame(scene: scene);
+			Harness.RunFrames(1);
+			GameObject splash = GameObject.Find(scene);
+			Assert.True(Harness.RunUntil(() => splash == null && Object.FindObjectOfType<GameMain>() != null, 120));
+		}
 	}
 
-	// A dev scene reads its tables from Resources/Table: the game's resources with the shipped tables laid beside them
-	// and the test's own (tests/data/editor/tables, encoded as the patch is), decoded with the host's keys as AppInitializer sets them.
-	static void DevSceneResources()
+	// A dev scene reads its tables from Resources/Table: the game's resources with the test's own tables
+	// (tests/data/editor/tables) encoded beside them with the game scene's keys, as the patch is.
+	static void StartDevScene(string scene)
 	{
-		var client = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Harness.Root, "host", "settings.json"))).SelectToken("$..versionDict.list[0].Value");
-		string key = (string)client["rKey"], iv = (string)client["rIV"];
+		Harness.StartGame(scene: scene);
+		string resources = Resources.Folder;
 		string folder = Path.Combine(Path.GetTempPath(), "devres-" + System.Guid.NewGuid().ToString("N"));
-		foreach (string file in Directory.GetFiles(Path.Combine(Harness.Root, "host", "resources"), "*", SearchOption.AllDirectories))
+		foreach (string file in Directory.GetFiles(resources, "*", SearchOption.AllDirectories))
 		{
-			string target = Path.Combine(folder, Path.GetRelativePath(Path.Combine(Harness.Root, "host", "resources"), file));
+			string target = Path.Combine(folder, Path.GetRelativePath(resources, file));
 			Directory.CreateDirectory(Path.GetDirectoryName(target));
 			File.Copy(file, target);
 		}
-		foreach (string file in Directory.GetFiles(Path.Combine(Harness.Root, "stubs", "GameServer", "data", "patch", "1.0.0", "table")))
-		{
-			File.Copy(file, Path.Combine(folder, "Table", Path.GetFileNameWithoutExtension(file) + ".txt"), true);
-		}
+		Newtonsoft.Json.Linq.JToken client = Harness.Client();
 		foreach (string csv in Directory.GetFiles(Path.Combine(Harness.Root, "tests", "data", "editor", "tables")))
 		{
-			File.WriteAllText(Path.Combine(folder, "Table", Path.GetFileNameWithoutExtension(csv) + ".txt"), CryptoHandle.Encode(File.ReadAllText(csv), key, iv));
+			File.WriteAllText(Path.Combine(folder, "Table", Path.GetFileNameWithoutExtension(csv) + ".txt"), CryptoHandle.Encode(File.ReadAllText(csv), (string)client["rKey"], (string)client["rIV"]));
 		}
 		Resources.Folder = folder;
-		TableManager.Instance.EncodeKey = key;
-		TableManager.Instance.EncodeIV = iv;
+		Harness.RunFrames(1);
 	}
 
 	[Fact]
 	public void MapEditorSavesTheEditedGridAndAiZoneAndLoadsItBack()
 	{
-		DevSceneResources();
-		// The editor scene: camera, the editor, its UI with the palette tabs.
-		GameObject camera = new GameObject("Main Camera");
-		camera.AddComponent<Camera>();
-		camera.AddComponent<CameraMove>();
-		// The scene's cell manager holds a material per cell type: none, base, two kinds of ground, blocks 1 to 4.
-		CellManager.Instance.cellMaterials = new Material[8];
-		MapEditorUI ui = ((GameObject)Object.Instantiate(Resources.Load("MapEditorUI"))).AddComponent<MapEditorUI>();
-		UIButton tab = Child(new GameObject("TabGrid"), "Building").AddComponent<UIButton>();
-		MapEditorMain editor = ((GameObject)Object.Instantiate(Resources.Load("MapEditor"))).AddComponent<MapEditorMain>();
-		ui.mapEditorMain = editor;
-		Assert.True(Harness.RunUntil(() => !tab.isEnabled, 300));
+		StartDevScene("MapEditor");
+		MapEditorMain editor = Object.FindObjectOfType<MapEditorMain>();
+		MapEditorUI ui = Object.FindObjectOfType<MapEditorUI>();
+		Assert.True(Harness.RunUntil(() => !GameObject.Find("TabGrid/Building").GetComponent<UIButton>().isEnabled, 300));
 
 		// The inspector's grid size and AI zone, its "reset cell"; then the mode button to the AI zones.
 		editor.size_x = 10;
@@ -134,21 +99,13 @@ public class EditorSplashTests : GameTest
 	[Fact]
 	public void DefenceBattleEditorSetsAnItemNoteOnTheTimeLineAndSelectsIt()
 	{
-		DevSceneResources();
-		// The town map prefab holds the spawn area the editor marks.
-		Transform map = ((GameObject)Resources.Load("Map/Map_Town")).transform;
-		map.Find("SpawnArea").GetComponent<BoxCollider>();
-		map.Find("InvasionPosition");
-		map.Find("SpawnAreaEffect");
-		DefenceBattleEditor editor = ((GameObject)Object.Instantiate(Resources.Load("DefenceBattleEditor"))).AddComponent<DefenceBattleEditor>();
-		// The editor screen's parts, as its scene references them (the stand-in would point Transform fields at the parent).
+		StartDevScene("DefenceBattleEditor");
+		DefenceBattleEditor editor = Object.FindObjectOfType<DefenceBattleEditor>();
 		DefenceBattleEditor_UI ui = editor.UI;
-		ui.trsTutorialBattle = Child(ui.gameObject, "TutorialBattle").transform;
-		ui.trsDefenceBattle = Child(ui.gameObject, "DefenceBattle").transform;
-		ui.trsNoteList = Child(ui.gameObject, "NoteList").transform;
-		ui.itemIcon = Child(ui.gameObject, "ItemIcon").transform;
 		Assert.True(Harness.RunUntil(() => ui.defecneFileName.Length > 0, 300));
 		Assert.Equal(new[] { "Bomb" }, ui.itemlist);
+		// The scene's GameMain is there for what the editor reads of it; it does not start: no request went out.
+		Assert.Empty(Harness.Requests());
 
 		// The editor window's steps: defence mode, the time line's scale, an item at 1.5 s.
 		editor.editMode = DefenceBattleEditor.EDITMODE.DEFENCE;

@@ -51,7 +51,7 @@ public static class Harness
 		{
 			return;
 		}
-		JObject client = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(Root, "host", "settings.json"))).SelectToken("$..versionDict.list[0].Value");
+		JToken client = Client();
 		string patchTable = Path.Combine(folder, "patch", "CnC_PatchTable_GOOGLE.csv");
 		List<string> rows = File.ReadAllLines(patchTable).Where(l => l.Trim().Length > 0).ToList();
 		foreach (string csv in Directory.GetFiles(tables, "*.csv"))
@@ -91,8 +91,15 @@ public static class Harness
 		}
 	}
 
-	// Loads the first scene of host/settings.json with its URLs pointed at the server stand-in (started first if needed).
-	public static void StartGame(string name = null)
+	// The game scene's client data in host/settings.json (its table keys rKey and rIV).
+	public static JToken Client()
+	{
+		return JObject.Parse(File.ReadAllText(Path.Combine(Root, "host", "settings.json"))).SelectTokens("$..versionDict.list[0].Value").First();
+	}
+
+	// Hands the scenes of host/settings.json, their URLs pointed at the server stand-in (started first if needed), to the
+	// engine as the host does and loads the first (the splash, which loads the game's scene) or the named one.
+	public static void StartGame(string name = null, string scene = null)
 	{
 		if (Server == null || name != null)
 		{
@@ -103,7 +110,7 @@ public static class Harness
 		Resources.Folder = Path.Combine(Root, "host", (string)settings["resources"]);
 		Application.rootFolder = Path.Combine(Path.GetTempPath(), "unity-test-" + Guid.NewGuid().ToString("N"));
 		Steps = settings["input"].ToObject<string[]>();
-		Host.LoadScene((JArray)settings["scene"]);
+		Host.LoadScenes((JObject)settings["scenes"], scene);
 	}
 
 	// The player's steps of host/settings.json "input": the patch popup's OK, then the guest's way to the lobby.

@@ -12,11 +12,6 @@ public class ModesTests : GameTest
 	{
 		Harness.LoginAsGuest("modes");
 		UIActManager act = UIManager.Instance.Get<UIActManager>();
-		// The first scene's UI root holds its NGUI camera as the child "Camera"; the host's scene has no children yet.
-		if (UIManager.Instance.transform.FindChild("Camera") == null)
-		{
-			new GameObject("Camera", typeof(UICamera)).transform.parent = UIManager.Instance.transform;
-		}
 		UIManager.Instance.Get<UILobby>().OnClickStage();
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.WORLD_MAP) && UIManager.Instance.Get<UIWorldMapManager>().IsActivate && !UIManager.Instance.Get<UIWorldMapManager>().isDisableBackButton));
 		UIWorldMap.UIWorldMap_ActSlot slot = UIManager.Instance.Get<UIWorldMapManager>().GetComponentsInChildren<UIWorldMap.UIWorldMap_ActSlot>().Single(s => s.m_act == 1);

@@ -409,10 +409,16 @@ namespace UnityEngine.SceneManagement
 		}
 	}
 
-	// Stand-in for Unity's SceneManager: scenes hold nothing here; loading one (at the end of the frame) clears the old scene's objects.
+	// Stand-in for Unity's SceneManager: the host hands it its scenes (sceneLoader makes the named scene's objects).
+	// A load happens at the end of the frame: a single load first destroys the loaded scenes' objects (not those kept
+	// by DontDestroyOnLoad), then the scene's objects are made; unloading a scene destroys the objects it made.
 	public static class SceneManager
 	{
+		/// <summary>Makes the named scene's objects; set by the host from its settings.</summary>
+		public static Action<string> sceneLoader;
+
 		internal static readonly List<string> s_loaded = new List<string>();
+		static readonly Dictionary<string, List<GameObject>> s_objects = new Dictionary<string, List<GameObject>>();
 
 		public static void LoadScene(string sceneName)
 		{
@@ -451,7 +457,11 @@ namespace UnityEngine.SceneManagement
 						}
 					}
 					s_loaded.Clear();
+					s_objects.Clear();
 				}
+				var before = new HashSet<GameObject>(GameObject.s_scene);
+				sceneLoader?.Invoke(sceneName);
+				s_objects[sceneName] = GameObject.s_scene.Where(go => go.transform.parent == null && !before.Contains(go)).ToList();
 				s_loaded.Add(sceneName);
 				op.m_isDone = true;
 			};
@@ -461,6 +471,15 @@ namespace UnityEngine.SceneManagement
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
+			List<GameObject> objects;
+			if (s_objects.TryGetValue(sceneName, out objects))
+			{
+				foreach (GameObject go in objects.Where(go => !go.m_dontDestroy))
+				{
+					Object.Destroy(go);
+				}
+				s_objects.Remove(sceneName);
+			}
 			s_loaded.Remove(sceneName);
 			return new AsyncOperation();
 		}
@@ -473,6 +492,7 @@ namespace UnityEngine.SceneManagement
 		internal static void ResetScenes()
 		{
 			s_loaded.Clear();
+			s_objects.Clear();
 		}
 	}
 }
