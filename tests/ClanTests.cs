@@ -81,8 +81,8 @@ public class ClanTests : GameTest
 	}
 
 	// Job 12: the lobby's search button opens the search page on the clan ranking; recommend and a name search fill the
-	// other list; a found clan chosen shows its details, and its join button sends /clan/join; the answer puts the player
-	// in the clan and the page goes back to the main lobby, which shows the clan.
+	// other list; a found clan chosen shows its details, and its join button sends /clan/join; the answer is a waiting
+	// request (status 0) and the page goes back to the main lobby, which shows the request as waiting.
 	[Fact]
 	public void SearchAClanAndJoinIt()
 	{
@@ -114,9 +114,9 @@ public class ClanTests : GameTest
 		Harness.Click(left.FindChild("Join/btnJoinRequest").gameObject);
 		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/join").Count == 1 && Clan.GetPage(ECLAN_PAGE.MAIN_LOBBY).IsActive));
 		Assert.Equal("7", Harness.Requests("/clan/join")[0].Params["clan_idx"]);
-		Assert.Equal(7, UserDataManager.Instance.UsersClan.ClanIdx);
+		Assert.True(UserDataManager.Instance.UsersClan.IsHaveRequestJoin);
 		Harness.RunFrames(5);
-		Assert.Contains("Wolves", Label(LobbyPart().transform, "ClanInfo/lblClanLevelName").text);
+		Assert.Equal("Wolves waiting", Label(LobbyPart().transform, "ClanInfo/lblRequestState").text);
 	}
 
 	// The master raises a member's grade, then allows a join request (Members prefab: tabs and the two lists' slots).

@@ -184,7 +184,8 @@ namespace UsersClanData
 	/// <summary>State of the user's clan join request, as the server sends it ("status").</summary>
 	public enum ECLAN_ACCEPT_TYPE : int
 	{
-		Cancel = 0,
+		Wait = 0,
+		Cancel = 1,
 	}
 
 	/// <summary>How a clan takes members.</summary>
