@@ -127,8 +127,7 @@ public class EditorSplashTests : GameTest
 		editor.aiZoneDataList.Clear();
 		editor.LoadData(json);
 		Assert.Equal(new Vector2(2, 3), editor.aiZoneDataList[0].position);
-		// Loading reads the size from p0 and p3 (the older lists' corner), so the zone keeps its depth, not its width.
-		Assert.Equal(new Vector2(1, 2), editor.aiZoneDataList[0].size);
+		Assert.Equal(new Vector2(4, 2), editor.aiZoneDataList[0].size);
 	}
 
 	[Fact]

@@ -637,7 +637,7 @@ public class MapEditorMain : SingletonBase<MapEditorMain> {
         List<Vector2> cs = new List<Vector2>();
         // 예전 리스트 하위 호훼용
         cs.Add(p0);
-        cs.Add(p3 - p0 + VVector2.GetVec2(1, 1));
+        cs.Add(p2 - p0 + VVector2.GetVec2(1, 1));
 
         return cs;
     }
