@@ -106,6 +106,7 @@ public class LobbyTests : GameTest
 		Select(lobby, 2);
 		lobby.OnClickBuildTimeDecrease01();
 		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users_bldgs[2].Speed_Up_Cnt == 1, 300));
+		Assert.Equal("200", Bar("Change/FP"));
 		lobby.OnClickDirectComplete();
 		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.users_bldgs[2].Bldg_Level == 2, 300));
 

@@ -1181,7 +1181,7 @@ public class ObjectManager : SingletonBase<ObjectManager> {
 		requestParam.Add("u_idx", GlobalBase<UserDataManager>.Instance.User_IDX);
 		requestParam.Add("user_token", GlobalBase<UserDataManager>.Instance.users.User_Token);
 		requestParam.Add("users_bldg_idx", users_bldg_idx);
-		SingletonBase<RequestHandler>.Instance.Request("/bldg/speed_up", requestParam, OnResponseBldgCancel, true);
+		SingletonBase<RequestHandler>.Instance.Request("/bldg/speed_up", requestParam, OnResponseBldgSpeedUp, true);
 	}
 
 	private void OnResponseBldgSpeedUp(JsonData jsonData, int errorCode)
