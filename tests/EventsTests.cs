@@ -151,6 +151,11 @@ public class EventsTests : GameTest
 		UIMinigameManager minigame = UIManager.Instance.Get<UIMinigameManager>();
 		Minigame.UIMinigame_Select select = Shown<Minigame.UIMinigame_Select>(minigame);
 		Assert.Equal("Cloud shower", Child(select, "Slot0", "m_lblName").GetComponent<UILabel>().text);
+		// the arrows show the next building's games, and back
+		Harness.Click(Child(select, "btnNext"));
+		Assert.Equal("Balloon pop", Child(select, "Slot0", "m_lblName").GetComponent<UILabel>().text);
+		Harness.Click(Child(select, "btnPrev"));
+		Assert.Equal("Cloud shower", Child(select, "Slot0", "m_lblName").GetComponent<UILabel>().text);
 		Harness.Click(Child(select, "Slot0"));
 		Minigame.UIMinigame_Explain explain = Shown<Minigame.UIMinigame_Explain>(minigame);
 		Assert.Equal("Pop the clouds", Child(explain, "lblDescGoal").GetComponent<UILabel>().text);

@@ -306,6 +306,7 @@ public class UIMinigameManager : UICommonBase
     void OnDel_SelectBLDG(int bldg)
     {
         m_targetBLDG = bldg;
+        (this.Get<UIMinigame_Select>() as UIMinigame_Select).SetData();
     }
 
     void OnDel_SelectMinigame(int game_Idx)
