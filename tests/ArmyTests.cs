@@ -161,6 +161,20 @@ public class ArmyTests : GameTest
 		Assert.Equal("1", Harness.Requests("/shop/list").Last().Params["shop_type"].ToString());
 		Assert.Equal(new[] { 1001, 1002 }, avatars.AvatarManagementDatas.Select(d => d.idx).ToArray());
 
+		// the costume page lists the avatar's costumes; another owned one picked and selected is sent and worn
+		avatars.UI.onClicked_Costume();
+		GameObject costume = null;
+		Assert.True(Harness.RunUntil(() => (costume = avatars.Model.CCostumeListView.m_ListView.GetItem(1)) != null && !avatars.IsProcessing));
+		Assert.Equal("costume_1011", costume.GetComponent<CostumeSlot>().IconSprite.spriteName);
+		Harness.Click(costume);
+		Mode_CostumeSelect costumes = (Mode_CostumeSelect)avatars.currentModeDic[AvatarManagement_Manager.Event_Arg.CostumeMode];
+		Harness.Click(costumes.SelectButton.gameObject);
+		Harness.Click("btnYes");
+		WaitAnswer("/avatar/costume/change");
+		Assert.Equal("1011", Harness.Requests("/avatar/costume/change").Single().Params["costume_idx"].ToString());
+		Assert.Equal(1011, UserDataManager.Instance.GetSelectedAvatarCostumeIdx());
+		Assert.True(costumes.UsingTransform.gameObject.activeSelf);
+
 		avatars.Model.CAvatarListView.ChangeSelectIndex(1);
 		avatars.Model.OpenPopup_AvatarUsed();
 		Assert.True(Harness.RunUntil(() => Harness.Requests("/avatar/change").Count == 1 && !avatars.IsProcessing));

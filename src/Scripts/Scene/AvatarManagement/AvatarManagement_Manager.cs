@@ -147,6 +147,7 @@ public class AvatarManagement_Manager : JalroRio.UICommonBase
 			currentModeDic = new Dictionary<Event_Arg, ModeBase>(new FastEnumIntEqualityComparer<Event_Arg>());
 			currentModeDic.Add( Event_Arg.AvatarBase, this.transform.FindChild("UI/AvatarBase Mode").GetComponent<Mode_AvatarBase>() );
 			currentModeDic.Add( Event_Arg.AvatarSelectMode, this.transform.FindChild("UI/AvatarSelect Mode").GetComponent<Mode_AvatarSelect>() );
+			currentModeDic.Add( Event_Arg.CostumeMode, this.transform.FindChild("UI/CostumeSelect Mode").GetComponent<Mode_CostumeSelect>() );
 		}
 
 		this.Push( Event_Arg.AvatarBase );

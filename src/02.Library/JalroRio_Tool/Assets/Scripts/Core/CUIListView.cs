@@ -43,7 +43,16 @@ public class CUIListView : MonoBehaviour
 		get { return false; }
 	}
 
+	/// <summary>
+	/// 리스트를 준비하고 지금 항목 수만큼 채운다. 항목 수가 바뀐 리스트는 다시 부른다 (CostumeListView.Reset).
+	/// </summary>
 	public void Init()
+	{
+		Prepare();
+		Refresh();
+	}
+
+	private void Prepare()
 	{
 		if (m_isInit)
 		{
@@ -63,7 +72,7 @@ public class CUIListView : MonoBehaviour
 	/// </summary>
 	public void Reset()
 	{
-		Init();
+		Prepare();
 		Refresh();
 
 		if (ScrollView != null)
@@ -77,7 +86,7 @@ public class CUIListView : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		Init();
+		Prepare();
 
 		int count = (OnGetItemCount != null) ? OnGetItemCount() : 0;
 
