@@ -403,9 +403,7 @@ public class UIBattleDefence_Manager : UIBase, IBattleController{
 	
 	public Global.BattleState GetBattleState()
 	{
-		if ((PlayingState & PlayingStateList.PLAYING) != 0)
-			return Global.BattleState.PLAYING;
-		return Global.BattleState.NONE;
+		return default(Global.BattleState);
 	}
 
 	public ObjectBase[]

@@ -436,9 +436,7 @@ public class UIBattlePVEP_Manager : JalroRio.UIBase, IBattleController
 
     public Global.BattleState GetBattleState()
     {
-        if ((PlayingState & PlayingStateList.PLAYING) != 0)
-            return Global.BattleState.PLAYING;
-        return Global.BattleState.NONE;
+        return default(Global.BattleState);
     }
 
     public ObjectBase[] GetAllObjectBase()

@@ -335,9 +335,7 @@ public class UIBattleRecordPlay2_Manager : UIBase, IBattleController
 
 	public Global.BattleState GetBattleState()
 	{
-		if((PlayingState & PlayingStateList.PLAYING) != 0)
-			return Global.BattleState.PLAYING;
-		return Global.BattleState.NONE;
+		return default(Global.BattleState);
 	}
 
 	public ObjectBase[] GetAllObjectBase () {return SingletonBase<ObjectManager>.Instance.ObjectBaseArray;}

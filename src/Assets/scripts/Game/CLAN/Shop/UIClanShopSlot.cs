@@ -93,7 +93,7 @@ namespace UIClan
             }
             else
             {
-                if (clanShop.item_type == Global.EDEF_ITEM_TYPE.UNKNOWN)
+                if (clanShop.item_type == Global.EDEF_ITEM_TYPE.NONE)
                 {
                     m_minionSlot.SetActive(true);
                     m_itemCardSlot.SetActive(false);
@@ -142,7 +142,7 @@ namespace UIClan
 
         void OnClickBuy()
         {
-            if (m_data == null || m_data.item_type == Global.EDEF_ITEM_TYPE.UNKNOWN)
+            if (m_data == null || m_data.item_type == Global.EDEF_ITEM_TYPE.NONE)
                 return;
 
             // 구매 여부 체크
