@@ -1,4 +1,8 @@
-// Namespaces of outside packages that the game imports and never uses; compiled with the game, not with Plugins.csproj.
+// Namespaces of outside packages (and of Unity) that the game imports and never uses; compiled with the game, not with Plugins.csproj.
+namespace UnityEngine.UI { }
+namespace UnityEngine.Events { }
+namespace UnityEngine.EventSystems { }
+namespace UnityEngine.Assertions { }
 namespace Spine { }
 namespace Smooth.Slinq { }
 namespace Google2u { }

@@ -67,10 +67,6 @@ namespace LitJson
 		public bool IsArray { get { return m_type == JsonType.Array; } }
 		public bool IsObject { get { return m_type == JsonType.Object; } }
 		public bool IsString { get { return m_type == JsonType.String; } }
-		public bool IsInt { get { return m_type == JsonType.Int; } }
-		public bool IsLong { get { return m_type == JsonType.Long; } }
-		public bool IsDouble { get { return m_type == JsonType.Double; } }
-		public bool IsBoolean { get { return m_type == JsonType.Boolean; } }
 
 		public int Count
 		{

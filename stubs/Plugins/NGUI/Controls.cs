@@ -492,12 +492,6 @@ public class UIInput : MonoBehaviour
 			label.text = inputType == InputType.Password ? new string('*', mValue.Length) : mValue;
 		}
 	}
-
-	// What pressing Enter does: tells onSubmit.
-	public void Submit()
-	{
-		EventDelegate.Execute(onSubmit);
-	}
 }
 
 public class UIProgressBar : MonoBehaviour

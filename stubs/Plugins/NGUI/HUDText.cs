@@ -17,11 +17,6 @@ public class HUDText : MonoBehaviour
 	public float fadeDuration = 1f;
 	readonly List<Entry> mList = new List<Entry>();
 
-	public List<Entry> entries
-	{
-		get { return mList; }
-	}
-
 	public bool isVisible
 	{
 		get { return mList.Count != 0; }

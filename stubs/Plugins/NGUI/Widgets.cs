@@ -289,12 +289,6 @@ public class UISprite : UIBasicSprite
 		set { mSpriteName = value; }
 	}
 
-	// The game's own addition to NGUI's sprite: shown in grey (true) or in colour (false).
-	public bool isGrayScale
-	{
-		get { return mGray; }
-	}
-
 	public void GrayScale(bool gray = true)
 	{
 		mGray = gray;
@@ -427,12 +421,6 @@ public class UIAtlas : MonoBehaviour
 {
 	[SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
 
-	public List<UISpriteData> spriteList
-	{
-		get { return mSprites; }
-		set { mSprites = value; }
-	}
-
 	public UISpriteData GetSprite(string name)
 	{
 		return string.IsNullOrEmpty(name) ? null : mSprites.Find(s => s.name == name);
@@ -471,13 +459,6 @@ public class UIPanel : UIRect
 	{
 		get { return mClipOffset; }
 		set { mClipOffset = value; }
-	}
-
-	// Centre x, y and size z, w of the clipping rectangle, before the offset.
-	public Vector4 baseClipRegion
-	{
-		get { return mClipRange; }
-		set { mClipRange = value; }
 	}
 
 	public Vector4 finalClipRegion
@@ -541,7 +522,6 @@ public class UIRoot : MonoBehaviour
 	public int manualWidth = 1280;
 	public int manualHeight = 720;
 	public bool fitWidth;
-	public bool fitHeight = true;
 }
 
 // Add-on widget that puts a plain Unity renderer (a particle system) among the NGUI widgets by depth.

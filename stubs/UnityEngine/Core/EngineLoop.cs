@@ -44,7 +44,6 @@ namespace UnityEngine
 				Time.s_inFixed = true;
 				Call("FixedUpdate");
 				Time.s_inFixed = false;
-				ResumeCoroutines(Coroutine.Wait.FixedUpdate);
 			}
 
 			Call("Update");
@@ -262,10 +261,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -285,63 +280,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		readonly float m_wait;
-		float m_until = -1f;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			m_wait = time;
-		}
-
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (m_until < 0f)
-				{
-					m_until = Time.realtimeSinceStartup + m_wait;
-				}
-				if (Time.realtimeSinceStartup < m_until)
-				{
-					return true;
-				}
-				m_until = -1f;
-				return false;
-			}
-		}
-	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-
-		public WaitUntil(Func<bool> predicate)
-		{
-			m_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return !m_predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_predicate;
-
-		public WaitWhile(Func<bool> predicate)
-		{
-			m_predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_predicate(); }
-		}
-	}
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -366,7 +304,6 @@ namespace UnityEngine
 		internal enum Wait
 		{
 			Frame,
-			FixedUpdate,
 			EndOfFrame,
 		}
 
@@ -453,10 +390,6 @@ namespace UnityEngine
 				{
 					m_phase = Wait.EndOfFrame;
 					m_readyFrame = EngineLoop.s_inEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
-				}
-				else if (y is WaitForFixedUpdate)
-				{
-					m_phase = Wait.FixedUpdate;
 				}
 				else if (y is Coroutine || y is CustomYieldInstruction || y is AsyncOperation)
 				{

@@ -354,11 +354,6 @@ namespace UnityEngine
 			LogWarning(message);
 		}
 
-		public static void LogWarningFormat(string format, params object[] args)
-		{
-			LogWarning(string.Format(format, args));
-		}
-
 		public static void LogError(object message)
 		{
 			Console.WriteLine("Error: " + message);

@@ -322,9 +322,4 @@ namespace UnityEngine
 	{
 		public float intensity = 1f;
 	}
-
-	// uGUI's transform; here only the object a plug-in line hangs on (a second transform component beside the plain one).
-	public class RectTransform : Transform
-	{
-	}
 }
