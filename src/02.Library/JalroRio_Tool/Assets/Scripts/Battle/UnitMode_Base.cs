@@ -296,7 +296,7 @@ public class UnitMode_DropdownMove : UnitMode_Base, IUnitMode_Base
 }
 
 /// <summary>
-/// 예전 방식의 유닛 AI (tk2d 스프라이트 유닛) : 상태, 길 찾기로 목표까지 가서 공격을 시작/멈춘다.
+/// 예전 방식의 유닛 AI (tk2d 스프라이트 유닛, MinionAI 의 바탕) : 상태와 목표, 공격 시작/멈춤 자리.
 /// </summary>
 public class UnitAI : MonoBehaviour
 {
@@ -313,28 +313,14 @@ public class UnitAI : MonoBehaviour
 	public bool canMove = true;
 	public bool targetReached;
 	public Path pathNode;
-	public float attackRange = 1f;
-	public float speed = 1f;
 
 	protected Transform tr;
 	protected UnitSkill unitSkill;
-	private int m_waypoint;
-
-	protected virtual void Awake()
-	{
-		tr = transform;
-		unitSkill = GetComponent<UnitSkill>();
-	}
 
 	protected virtual void OnEnable()
 	{
-		if (tr == null)
-		{
-			Awake();
-		}
-		state = State.IDLE;
-		targetReached = false;
-		pathNode = null;
+		tr = transform;
+		unitSkill = GetComponent<UnitSkill>();
 	}
 
 	public virtual void OnDisable()
@@ -342,45 +328,8 @@ public class UnitAI : MonoBehaviour
 		StopAttack();
 	}
 
-	// 목표가 생기면 길을 찾고, 길을 따라가서 사거리에 닿으면 공격한다.
 	public virtual void Update()
 	{
-		if (targetTransform == null)
-		{
-			if (targetReached)
-			{
-				targetReached = false;
-				StopAttack();
-			}
-			return;
-		}
-		if (pathNode == null)
-		{
-			pathNode = new Path();
-			pathNode.vectorPath.Add(tr.position);
-			pathNode.vectorPath.Add(targetTransform.position);
-			m_waypoint = 1;
-		}
-		if (targetReached)
-		{
-			return;
-		}
-		Vector3 dir = targetTransform.position - tr.position;
-		dir.y = 0f;
-		if (dir.magnitude <= attackRange)
-		{
-			targetReached = true;
-			StartAttack();
-			return;
-		}
-		if (canMove)
-		{
-			Vector3 waypoint = pathNode.vectorPath[m_waypoint];
-			Vector3 step = waypoint - tr.position;
-			step.y = 0f;
-			tr.position += step.normalized * Mathf.Min(step.magnitude, speed * Time.deltaTime);
-			tr.forward = dir.normalized;
-		}
 	}
 
 	protected virtual void StartAttack()
