@@ -38,7 +38,7 @@ public class ArmyTests : GameTest
 	}
 
 	[Fact]
-	public void RealMoneyBuyIsAnsweredUnpaidByTheStoreAndNothingIsBought()
+	public void RealMoneyBuyIsAnsweredUnpaidByTheStoreThenOncePaidTheRubyIsCredited()
 	{
 		UIShop_Manager shop = OpenShop();
 
@@ -47,6 +47,12 @@ public class ArmyTests : GameTest
 		Assert.Empty(Harness.Requests("/shop/ruby/buy"));
 		Assert.Equal(500, UserDataManager.Instance.users.Ruby);
 		Assert.False(shop.isProcessing);
+
+		Billing.StoreManagerBase.SetTestPurchase(1.1);
+		BuyItem(shop, 1);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/shop/ruby/buy").Count == 1 && RequestHandler.Instance.GetQueue == 0));
+		Assert.Equal("1001", Harness.Requests("/shop/ruby/buy").Single().Params["shop_idx"].ToString());
+		Assert.Equal(600, UserDataManager.Instance.users.Ruby);
 	}
 
 	[Fact]
