@@ -38,7 +38,7 @@ public class ArmyTests : GameTest
 	}
 
 	[Fact]
-	public void RealMoneyBuyIsAnsweredUnpaidByTheStoreAndNothingIsBought()
+	public void RealMoneyBuyIsAnsweredUnpaidByTheStoreThenOncePaidTheRubyIsCredited()
 	{
 		UIShop_Manager shop = OpenShop();
 
@@ -47,6 +47,12 @@ public class ArmyTests : GameTest
 		Assert.Empty(Harness.Requests("/shop/ruby/buy"));
 		Assert.Equal(500, UserDataManager.Instance.users.Ruby);
 		Assert.False(shop.isProcessing);
+
+		Billing.StoreManagerBase.SetTestPurchase(1.1);
+		BuyItem(shop, 1);
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/shop/ruby/buy").Count == 1 && RequestHandler.Instance.GetQueue == 0));
+		Assert.Equal("1001", Harness.Requests("/shop/ruby/buy").Single().Params["shop_idx"].ToString());
+		Assert.Equal(600, UserDataManager.Instance.users.Ruby);
 	}
 
 	[Fact]
@@ -170,6 +176,20 @@ public class ArmyTests : GameTest
 		AvatarManagement_Manager avatars = OpenAvatars();
 		Assert.Equal("1", Harness.Requests("/shop/list").Last().Params["shop_type"].ToString());
 		Assert.Equal(new[] { 1001, 1002 }, avatars.AvatarManagementDatas.Select(d => d.idx).ToArray());
+
+		// the costume page lists the avatar's costumes; another owned one picked and selected is sent and worn
+		avatars.UI.onClicked_Costume();
+		GameObject costume = null;
+		Assert.True(Harness.RunUntil(() => (costume = avatars.Model.CCostumeListView.m_ListView.GetItem(1)) != null && !avatars.IsProcessing));
+		Assert.Equal("costume_1011", costume.GetComponent<CostumeSlot>().IconSprite.spriteName);
+		Harness.Click(costume);
+		Mode_CostumeSelect costumes = (Mode_CostumeSelect)avatars.currentModeDic[AvatarManagement_Manager.Event_Arg.CostumeMode];
+		Harness.Click(costumes.SelectButton.gameObject);
+		Harness.Click("btnYes");
+		WaitAnswer("/avatar/costume/change");
+		Assert.Equal("1011", Harness.Requests("/avatar/costume/change").Single().Params["costume_idx"].ToString());
+		Assert.Equal(1011, UserDataManager.Instance.GetSelectedAvatarCostumeIdx());
+		Assert.True(costumes.UsingTransform.gameObject.activeSelf);
 
 		avatars.Model.CAvatarListView.ChangeSelectIndex(1);
 		avatars.Model.OpenPopup_AvatarUsed();
