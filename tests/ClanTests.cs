@@ -229,7 +229,7 @@ public class ClanTests : GameTest
 		Harness.Click(slots[1].transform.FindChild("Deactivate/btnExercise").gameObject);
 		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/buff/enable").Count == 1));
 		Harness.RunFrames(5);
-		Assert.Equal("1", Harness.Requests("/clan/buff/enable")[0].Params["slot_num"]);
+		Assert.Equal("1", Assert.Single(Harness.Requests("/clan/buff/enable")).Params["slot_num"]);
 		Assert.True(slots[1].transform.FindChild("Activate").gameObject.activeSelf);
 		Assert.Equal("Guest", Label(slots[1], "Activate/lblActuator").text);
 		Assert.Equal(50, UserDataManager.Instance.users.Ruby);

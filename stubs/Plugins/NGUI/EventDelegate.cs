@@ -28,7 +28,7 @@ public class EventDelegate
 	[SerializeField] string mMethodName;
 	[NonSerialized] Callback mCallback;
 	[NonSerialized] MethodInfo mMethod;
-	[NonSerialized] Parameter[] mParameters;
+	[SerializeField] Parameter[] mParameters;
 	public bool oneShot;
 
 	public EventDelegate()
@@ -115,8 +115,7 @@ public class EventDelegate
 
 	public bool Execute()
 	{
-		// A copied delegate (Instantiate) keeps the cloned target: call through it, not the original.
-		if (mCallback != null && (mTarget == null || ReferenceEquals(mCallback.Target, mTarget)))
+		if (mCallback != null)
 		{
 			mCallback();
 			return true;
@@ -151,9 +150,9 @@ public class EventDelegate
 		EventDelegate del = obj as EventDelegate;
 		if (del != null)
 		{
-			if (mCallback != null || del.mCallback != null)
+			if (mCallback != null && del.mCallback != null)
 			{
-				return mCallback != null && mCallback.Equals(del.mCallback);
+				return mCallback.Equals(del.mCallback);
 			}
 			return ReferenceEquals(mTarget, del.mTarget) && mMethodName == del.mMethodName;
 		}

@@ -305,15 +305,21 @@ namespace UnityEngine
 				copy = list;
 				return true;
 			}
+			// A serializable class comes back as Unity deserializes it: a new instance (its parameterless constructor run, if it
+			// has one) with the serialized fields copied; the rest (cached delegates, lookups) keep the new instance's values.
 			if (type.IsSerializable && !(value is IEnumerable))
 			{
-				copy = RuntimeHelpers.GetUninitializedObject(type);
+				ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+				copy = ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type);
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType)
 				{
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 					{
-						object v = f.GetValue(value), c;
-						f.SetValue(copy, IsSerialized(f) && TryCopyValue(v, map, depth + 1, out c) ? c : v);
+						object c;
+						if (IsSerialized(f) && TryCopyValue(f.GetValue(value), map, depth + 1, out c))
+						{
+							f.SetValue(copy, c);
+						}
 					}
 				}
 				return true;
