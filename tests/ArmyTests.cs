@@ -355,6 +355,12 @@ public class ArmyTests : GameTest
 		Assert.Equal("1001", Harness.Requests("/avatar/skill/reset").Single().Params["unit_idx"].ToString());
 		Assert.StartsWith("Lv.1", name.text);
 		Assert.Equal(1, UserDataManager.Instance.users_avatars[1001].Skill_Point);
+
+		// back closes the popup, and the screen takes the next tap: the skill opens it again
+		avatars.OnClickBack();
+		Assert.True(Harness.RunUntil(() => !popup.gameObject.activeInHierarchy, 300));
+		AvatarMode(avatars).onClicked_Skill1();
+		Assert.True(Harness.RunUntil(() => popup.gameObject.activeInHierarchy, 300));
 	}
 
 	[Fact]

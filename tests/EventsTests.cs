@@ -61,18 +61,13 @@ public class EventsTests : GameTest
 		Assert.False(Child(page, "Slot_01", "Activate").activeSelf);
 	}
 
+	// Not yet received today, the lobby's pop-up queue opens the monthly page; closed after the reward, the queue goes on to
+	// the daily ruby. The event page opens it again from its own button.
 	[Fact]
 	public void MonthlyAttendanceOpensFromTheEventPageAndTodaysRewardIsReceived()
 	{
 		Harness.LoginAsGuest("events");
-		Lobby.OnClickEvent();
 		UIAttendance_Controller page = UIManager.Instance.Get<UIAttendance_Controller>();
-		UIAttendance.Sub.UIAttendance_Main main = Shown<UIAttendance.Sub.UIAttendance_Main>(page);
-		Assert.Single(Harness.Requests("/event/attendance/list.term"));
-		UIButton[] pages = main.GetComponentsInChildren<UIButton>().Where(b => b.transform.parent.name == "Grid").ToArray();
-		Assert.Equal(3, pages.Length);
-
-		Harness.Click(pages[0].gameObject);
 		UIAttendance.Sub.UIAttendance_Monthly monthly = Shown<UIAttendance.Sub.UIAttendance_Monthly>(page);
 		Assert.True(Harness.RunUntil(() => monthly.GetComponentsInChildren<UIAttendance.Sub.UIAttendance_Slot>().Length == 4, 300));
 		GameObject today = Child(monthly, "Slot_02", "Activate");
@@ -81,6 +76,18 @@ public class EventsTests : GameTest
 
 		Assert.True(Harness.RunUntil(() => UserDataManager.Instance.UsersEvent.AttendanceYN, 300));
 		Assert.Single(Harness.Requests("/event/attendance/reward"));
+		Assert.False(Child(monthly, "Slot_02", "Activate").activeSelf);
+		Assert.Empty(Harness.Requests("/user/ruby_pkg/receive"));
+		monthly.OnClickBack();
+		Assert.True(Harness.RunUntil(() => Harness.Requests("/user/ruby_pkg/receive").Count == 1 && !page.IsActivate, 300));
+
+		Lobby.OnClickEvent();
+		UIAttendance.Sub.UIAttendance_Main main = Shown<UIAttendance.Sub.UIAttendance_Main>(page);
+		Assert.Single(Harness.Requests("/event/attendance/list.term"));
+		UIButton[] pages = main.GetComponentsInChildren<UIButton>().Where(b => b.transform.parent.name == "Grid").ToArray();
+		Assert.Equal(3, pages.Length);
+		Harness.Click(pages[0].gameObject);
+		Assert.Same(monthly, Shown<UIAttendance.Sub.UIAttendance_Monthly>(page));
 		Assert.False(Child(monthly, "Slot_02", "Activate").activeSelf);
 	}
 

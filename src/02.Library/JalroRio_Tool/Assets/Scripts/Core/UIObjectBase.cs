@@ -7,6 +7,7 @@ namespace JalroRio
 	/// UI 한 덩어리(페이지, 팝업, 리스트)의 기본.
 	/// Open  : 활성화 → Init(한 번) → PrevOpen → 등장 애니 → (애니 시간 후) PostOpen
 	/// Close : Init(한 번) → PrevClose → 퇴장 애니 → (애니 시간 후) 비활성화 → PostClose
+	/// 켜져 있음(IsActive)은 오브젝트가 켜져 있고 닫히는 중이 아닌 것이다 (gameObject.SetActive 로 직접 켠 것도 열려 있다).
 	/// 애니는 자식 "Anim" 의 NguiAnimSystem 이다 (없으면 바로 처리).
 	/// </summary>
 	public class UIObjectBase : MonoBehaviour
@@ -18,7 +19,7 @@ namespace JalroRio
 		public System.Action onClose;
 
 		private bool m_isInit = false;
-		private bool m_isActive = false;
+		private bool m_isClosing = false;
 		private bool m_isFindAnim = false;
 		private NguiAnimSystem m_anim = null;
 		private IEnumerator m_etorOpenClose = null;
@@ -30,7 +31,7 @@ namespace JalroRio
 
 		public bool IsActive
 		{
-			get { return m_isActive; }
+			get { return m_isClosing == false && gameObject.activeSelf; }
 		}
 
 		#region Sequence
@@ -70,10 +71,11 @@ namespace JalroRio
 
 			PlayAnim(false);
 
-			if (waitAnim && gameObject.activeInHierarchy)
+			float animTime = GetAnimTime(false);
+			if (waitAnim && animTime > 0f && gameObject.activeInHierarchy)
 			{
-				m_etorOpenClose = WaitPostClose(GetAnimTime(false));
-				StartCoroutine(m_etorOpenClose);
+				// Invoke 는 (코루틴과 달리) 그 사이 부모가 꺼져도 멈추지 않는다: 시작한 닫기는 PostClose 까지 간다
+				Invoke("EndClose", animTime);
 			}
 			else
 			{
@@ -88,7 +90,6 @@ namespace JalroRio
 		{
 			StopOpenClose();
 
-			m_isActive = true;
 			gameObject.SetActive(true);
 			Init();
 
@@ -101,9 +102,9 @@ namespace JalroRio
 		/// </summary>
 		internal bool BeginClose(bool waitAnim)
 		{
-			if (m_isActive == false)
+			if (IsActive == false)
 			{
-				if (m_etorOpenClose != null)
+				if (m_isClosing)
 				{
 					if (waitAnim == false)
 					{
@@ -119,7 +120,7 @@ namespace JalroRio
 			}
 
 			StopOpenClose();
-			m_isActive = false;
+			m_isClosing = true;
 
 			PrevClose();
 			return true;
@@ -130,6 +131,7 @@ namespace JalroRio
 		/// </summary>
 		internal void EndClose()
 		{
+			m_isClosing = false;
 			gameObject.SetActive(false);
 			PostClose();
 		}
@@ -166,7 +168,6 @@ namespace JalroRio
 		public void SetActive(bool isActive)
 		{
 			StopOpenClose();
-			m_isActive = isActive;
 			gameObject.SetActive(isActive);
 		}
 
@@ -177,19 +178,17 @@ namespace JalroRio
 			PostOpen();
 		}
 
-		private IEnumerator WaitPostClose(float waitTime)
-		{
-			yield return YieldInsturctionCache.WaitForSeconds(waitTime);
-			m_etorOpenClose = null;
-			EndClose();
-		}
-
 		private void StopOpenClose()
 		{
 			if (m_etorOpenClose != null)
 			{
 				StopCoroutine(m_etorOpenClose);
 				m_etorOpenClose = null;
+			}
+			if (m_isClosing)
+			{
+				CancelInvoke("EndClose");
+				m_isClosing = false;
 			}
 		}
 		#endregion
