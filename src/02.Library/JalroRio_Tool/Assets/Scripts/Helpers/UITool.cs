@@ -159,21 +159,36 @@ namespace JalroRio
 			return GetComponentsInChildren<T>(first, new Transform[] { second }, includeInactive);
 		}
 
-		/// <summary>root 와 나머지들(subRoots, 순서대로)에서 모은다.</summary>
+		/// <summary>
+		/// root 와 나머지들(subRoots, 순서대로)에서 모은다.
+		/// includeInactive 가 false 면 그 안에서 꺼 둔 것(activeSelf)만 뺀다: 그것을 가진 화면이 아직 꺼져 있어도
+		/// (전투 화면의 모듈은 화면이 켜지기 전에 초기화된다) 켜 둔 것은 모은다.
+		/// </summary>
 		public static T[] GetComponentsInChildren<T>(Transform root, Transform[] subRoots, bool includeInactive)
 		{
-			List<T> result = new List<T>(GetComponentsInChildren<T>(root, includeInactive));
+			List<T> result = new List<T>();
+			Collect<T>(root, includeInactive, result);
 			if (subRoots != null)
 			{
 				for (int i = 0; i < subRoots.Length; ++i)
 				{
-					if (subRoots[i] != null)
-					{
-						result.AddRange(subRoots[i].GetComponentsInChildren<T>(includeInactive));
-					}
+					Collect<T>(subRoots[i], includeInactive, result);
 				}
 			}
 			return result.ToArray();
+		}
+
+		private static void Collect<T>(Transform tr, bool includeInactive, List<T> result)
+		{
+			if (tr == null || (includeInactive == false && tr.gameObject.activeSelf == false))
+			{
+				return;
+			}
+			result.AddRange(tr.GetComponents<T>());
+			for (int i = 0; i < tr.childCount; ++i)
+			{
+				Collect<T>(tr.GetChild(i), includeInactive, result);
+			}
 		}
 
 		/// <summary>

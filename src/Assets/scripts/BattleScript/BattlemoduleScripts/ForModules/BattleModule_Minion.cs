@@ -148,7 +148,7 @@ public class BattleModule_Minion : BattleModule_Base, IBattle_Module
             case BattleType.CLAN:
             case BattleType.REVENGE:
             case BattleType.DAILY:
-                NguiAnim[] info = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, true); // the screen is not active yet when its modules initialise
+                NguiAnim[] info = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, false);
                 if (info != null)
                 {
                     toggleMinions = new ToggleMinion[info.Length];
@@ -176,7 +176,7 @@ public class BattleModule_Minion : BattleModule_Base, IBattle_Module
                 break;
 
             case BattleType.RECORD:
-                NguiAnim[] info2 = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, true); // as above
+                NguiAnim[] info2 = UITool.GetComponentsInChildren<NguiAnim>(Trans, subAnims, false);
                 RecordHeader.UnitBuilding.MinionInfo[] TempInfo = CommanderManager.instance.recordManager.recordGroup.Header.Offensive.minions;
 
                 toggleMinions = new ToggleMinion[info2.Length];
