@@ -85,6 +85,8 @@ public class BattleTests : GameTest
 		Assert.Equal("3", finish.Params["star"]);
 		Assert.True(UIManager.Instance.Get<UIResult_Manager>().IsActivate);
 		Assert.Equal(2, UserDataManager.Instance.users.Stage_IDX);
+		// the mana the townhall gave still flies to the gauge: the battle stays under its result popup and takes it as over
+		RunFrames(120);
 	}
 
 	// A PVE battle lasts 180 s (the timer module's Reset sets it): nobody attacks, the time runs out, the stage is lost with one star.

@@ -274,4 +274,24 @@ public class ModesTests : GameTest
 		Assert.True(reward.gameObject.activeInHierarchy);
 		Assert.Equal(gold, reward.GetComponent<UILabel>().text);
 	}
+
+	// Job 29: the result screen is loaded for the battle it follows and goes when it closes: after a PvP result and the way
+	// back to town, the daily battle's result is made anew with the daily panels and menu.
+	[Fact]
+	public void DailyResultAfterAPvpResultShowsItsOwnPanels()
+	{
+		EachModesResultShowsItsNextActionButtons(UIResult_Manager.BattleMode.PVP, true, "btnPVPLobby btnPVPSearch", "btnRevengeAgain", "/pvp/finish/success", "result_pvp", "150");
+		Harness.Click("btnTown");
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.LOBBY)));
+		UIManager.Instance.Get<UILobby>().OnClickSevenGate();
+		Harness.Click("btnEntryReset");
+		Harness.Click("btnPrice");
+		Harness.Click("btnPlay");
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DAILY) && UIManager.Instance.Get<UIBattleDaily_Manager>().IsActivate));
+
+		BattleManager.Instance.RequestFinish(true);
+		Assert.True(Harness.RunUntil(() => GameObject.Find("btnDungeonLobby") != null));
+		Assert.Equal("result_daily", UIResult_Manager.instance.GetComponentInChildren<UI_Result.Result.Result_Base>(true).name);
+		Assert.Null(GameObject.Find("btnPVPLobby"));
+	}
 }

@@ -50,13 +50,26 @@ namespace JalroRio
 		}
 
 		/// <summary>
-		/// 끄기 : PrevClose → 비활성화 → PostClose
+		/// 끄기 : PrevClose → 비활성화 → PostClose.
+		/// 다른 화면을 따라 읽힌 화면(UIManager 의 Dynamic UI, 예: 전투의 결과 화면)은 꺼지면 내린다:
+		/// 그 화면이 다음에 켜질 때 새로 읽는다.
 		/// </summary>
 		internal virtual void Deactivate()
 		{
 			if (BeginClose(false))
 			{
 				EndClose();
+			}
+
+			UIManager manager = SingletonBase<UIManager>.Instance;
+			if (manager.Get(GetType()) == this)
+			{
+				manager.ClearDynamicDict(GetType());
+				if (manager.Get(GetType()) == null)
+				{
+					Release();
+					Destroy(gameObject);
+				}
 			}
 		}
 
