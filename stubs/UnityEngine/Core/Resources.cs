@@ -92,7 +92,8 @@ namespace UnityEngine
 
 		// A prefab is a placeholder; where <path>.prefab.json ships, it carries the components (and their
 		// serialized fields) that it names, and children (by a/b path, in order) described the same way:
-		// {"tag": "Tag", "components": {"TypeName": {"field": value}}, "children": {"a/b": {"components": {...}}}}.
+		// {"tag": "Tag", "components": {"TypeName": {"field": value}}, "children": {"a/b": {"components": {...}}}};
+		// "active": false marks an object the prefab holds switched off.
 		// A reference field (a GameObject or a component, as in an EventDelegate's mTarget) is given as the
 		// path of an object inside the prefab ("" for the root), "path#TypeName" naming the component.
 		static GameObject Prefab(string path, string assetName)
@@ -171,6 +172,10 @@ namespace UnityEngine
 				{
 					Describe(go.transform.Find(child.Name).gameObject, (Newtonsoft.Json.Linq.JObject)child.Value);
 				}
+			}
+			if (description["active"] != null)
+			{
+				go.SetActive((bool)description["active"]);
 			}
 		}
 
