@@ -247,10 +247,14 @@ public class ClanTests : GameTest
 		Transform slot = null;
 		Assert.True(Harness.RunUntil(() => (slot = Made(donation.transform.FindChild("Anim/Content/Resource/List"), "Slot_0")) != null));
 		Assert.Equal("100", slot.FindChild("Price").GetComponent<UICard.UIItemInfo>().m_lblPrice.text);
+		// the clan points the row gives: the slot's two rewards, then the popup that the answer opens
+		Assert.Equal("+10", slot.FindChild("Reward/Reward01").GetComponent<UICard.UIItemInfo>().m_lblCount.text);
+		Assert.Equal("+20", slot.FindChild("Reward/Reward02").GetComponent<UICard.UIItemInfo>().m_lblCount.text);
 		Harness.Click(slot.gameObject);
 		Harness.Click("btnPrice");
 		Assert.True(Harness.RunUntil(() => Harness.Requests("/clan/donation/resource").Count == 1));
 		Harness.RunFrames(5);
+		Assert.Equal(new[] { "+10", "+20" }, PopupManager.instance.popup.GetComponentsInChildren<UICard.UIItemInfo>().Select(i => i.m_lblCount.text));
 		Assert.Equal("1", Harness.Requests("/clan/donation/resource")[0].Params["donation_idx"]);
 		Assert.Equal("2", donation.transform.FindChild("Anim/Content/DonationCount").GetComponent<UISliderInfo>().label.text);
 		Assert.Equal(520, UserDataManager.Instance.UsersClan.CAP);

@@ -70,6 +70,7 @@ public class EventsTests : GameTest
 		UIAttendance_Controller page = UIManager.Instance.Get<UIAttendance_Controller>();
 		UIAttendance.Sub.UIAttendance_Monthly monthly = Shown<UIAttendance.Sub.UIAttendance_Monthly>(page);
 		Assert.True(Harness.RunUntil(() => monthly.GetComponentsInChildren<UIAttendance.Sub.UIAttendance_Slot>().Length == 4, 300));
+		Assert.Equal("+200", Child(monthly, "Slot_01", "ItemInfo").GetComponent<UICard.UIItemInfo>().m_lblCount.text);
 		GameObject today = Child(monthly, "Slot_02", "Activate");
 		Assert.True(today.activeSelf);
 		Harness.Click(today);
