@@ -173,7 +173,7 @@ public class ModesTests : GameTest
 		Assert.False(data.FindChild("btnBattle/Lock").gameObject.activeSelf);
 
 		Harness.Click(data.FindChild("btnBattle").gameObject);
-		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DEFENCE)));
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DEFENCE) && UIManager.Instance.Get<UIBattleDefence_Manager>().IsActivate));
 		Assert.Equal(25, UserDataManager.Instance.users.Wing);
 		Assert.Equal("1", Harness.Requests("/defence/start").Single().Params["defence_idx"].ToString());
 		Assert.Equal(UIResult_Manager.BattleMode.DEFENCE, BattleManager.Instance.battleMode);

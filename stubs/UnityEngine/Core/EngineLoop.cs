@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -114,10 +115,10 @@ namespace UnityEngine
 		/// <summary>Destroys every object, clears the scene and pending work, and resets Time, PlayerPrefs and Resources (for tests).</summary>
 		public static void Reset()
 		{
-			// what the teardown itself makes (a singleton an OnDisable asks for) goes with the scene too
+			// newest first, so that what an OnDisable asks for is still there; what the teardown itself makes goes too
 			for (int pass = 0; pass < 8 && GameObject.s_scene.Count > 0; pass++)
 			{
-				foreach (GameObject go in GameObject.s_scene.ToArray())
+				foreach (GameObject go in GameObject.s_scene.AsEnumerable().Reverse().ToArray())
 				{
 					if (go.transform.parent == null)
 					{
