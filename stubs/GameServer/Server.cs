@@ -98,16 +98,21 @@ namespace GameServer
 					{
 					}
 				}
-				for (int i = 0; i < 100 && sockets.Count > 0; i++)
+				// each socket's loop takes itself off the list once the client's close frame is in
+				for (int i = 0; i < 100 && SocketCount() > 0; i++)
 				{
 					Thread.Sleep(20);
-					lock (m_sockets)
-					{
-						sockets = new List<WebSocket>(m_sockets);
-					}
 				}
 				m_listener.Close();
 				m_listener = null;
+			}
+		}
+
+		int SocketCount()
+		{
+			lock (m_sockets)
+			{
+				return m_sockets.Count;
 			}
 		}
 
