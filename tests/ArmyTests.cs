@@ -170,6 +170,15 @@ public class ArmyTests : GameTest
 		Harness.RunFrames(10);
 	}
 
+	// Taps a buy button, then the price button of its popup; the route is sent with that shop item.
+	static void BuyThroughPricePopup(UIButton buy, string route, string shopIdx)
+	{
+		Harness.Click(buy.gameObject);
+		Harness.Click("btnPrice");
+		WaitAnswer(route);
+		Assert.Equal(shopIdx, Harness.Requests(route).Single().Params["shop_idx"].ToString());
+	}
+
 	[Fact]
 	public void AvatarManagementListsTheAvatarsAndChangeSendsItsRouteAndSelectsTheNewOne()
 	{
@@ -190,6 +199,14 @@ public class ArmyTests : GameTest
 		Assert.Equal("1011", Harness.Requests("/avatar/costume/change").Single().Params["costume_idx"].ToString());
 		Assert.Equal(1011, UserDataManager.Instance.GetSelectedAvatarCostumeIdx());
 		Assert.True(costumes.UsingTransform.gameObject.activeSelf);
+
+		// a costume not yet owned is bought through its buy button and the price popup (the popup shows its avatar)
+		Harness.Click(avatars.Model.CCostumeListView.m_ListView.GetItem(2));
+		Assert.True(costumes.BuyButton.gameObject.activeSelf);
+		BuyThroughPricePopup(costumes.BuyButton, "/avatar/costume/buy", "4012");
+		Assert.Equal(420, UserDataManager.Instance.users.Ruby);
+		Assert.True(UserDataManager.Instance.users_avatar_costumes[1001].ContainsKey(1012));
+		Assert.True(costumes.SelectButton.gameObject.activeSelf);
 
 		avatars.Model.CAvatarListView.ChangeSelectIndex(1);
 		avatars.Model.OpenPopup_AvatarUsed();
@@ -322,11 +339,7 @@ public class ArmyTests : GameTest
 		Harness.Click(avatars.Model.CAvatarListView.m_ListView.GetItem(1));
 		Assert.True(mode.BuyButton.gameObject.activeSelf);
 
-		Harness.Click(mode.BuyButton.gameObject);
-		Harness.Click("btnPrice");
-		WaitAnswer("/avatar/buy");
-
-		Assert.Equal("4002", Harness.Requests("/avatar/buy").Single().Params["shop_idx"].ToString());
+		BuyThroughPricePopup(mode.BuyButton, "/avatar/buy", "4002");
 		Assert.Equal(400, UserDataManager.Instance.users.Ruby);
 		Assert.True(UserDataManager.Instance.users_avatars.ContainsKey(1002));
 		Assert.False(mode.BuyButton.gameObject.activeSelf);

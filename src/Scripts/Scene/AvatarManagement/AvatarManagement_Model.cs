@@ -157,6 +157,7 @@ public class AvatarManagement_Model : MonoBehaviour
 
 		string title = string.Empty;
 		string message = string.Empty; 
+		int avatarIdx = shopData.ShopData.table_idx;
 
 		switch (shopData.ShopData.item_type)
 		{
@@ -171,6 +172,7 @@ public class AvatarManagement_Model : MonoBehaviour
 			callback.parameters[0] = param;
 			title = GlobalFunction.GetString(10060019);  //코스튬 구매
 			message = GlobalFunction.GetString(180025); //해당 코스튬을 구매할까요?
+			avatarIdx = SingletonBase<TableManager>.Instance.Get<TableUnitCostume>().GetData( avatarIdx ).unit_idx;
 			break;
 		default:
 			title = GlobalFunction.GetString(181001);
@@ -178,7 +180,7 @@ public class AvatarManagement_Model : MonoBehaviour
 			break;
 		}
 		
-		PopupManager.instance.AddAvatarPopup( title, message, shopData.ShopData.table_idx, (Global.EDEF_CASH_TYPE)shopData.Cash_Type, shopData.Price, callback, null, true);
+		PopupManager.instance.AddAvatarPopup( title, message, avatarIdx, (Global.EDEF_CASH_TYPE)shopData.Cash_Type, shopData.Price, callback, null, true);
 	}
 
 	public void OpenPopup_AvatarUsed()

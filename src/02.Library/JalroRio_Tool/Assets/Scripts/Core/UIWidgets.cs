@@ -268,13 +268,6 @@ public class UITimer : MonoBehaviour
 }
 
 /// <summary>
-/// 파티클 같은 Unity Renderer 를 NGUI 깊이(depth) 순서에 끼워 넣는 위젯.
-/// </summary>
-public class UIUnityRenderer : UIWidget
-{
-}
-
-/// <summary>
 /// 방어 실패 알림 팝업 : 자리를 비운 사이 약탈당한 자원을 보여 준다.
 /// </summary>
 public class UIDefenceFail : JalroRio.UIBase
