@@ -72,6 +72,7 @@ public class ExpertSkill_MovePct : MonoBehaviour, IExpertBase
 
 	public void Release()
 	{
+		Closed();
 		_target = null;
 		Destroy(this);
 	}
@@ -142,7 +143,7 @@ public class ExpertSkill_MoveSpeedUpNearPct : MonoBehaviour, IExpertBase
 
 	protected virtual bool IsInside(float sqrDistance, float range)
 	{
-		return sqrDistance <= range;
+		return sqrDistance <= range * range;
 	}
 
 	public void OnUpdate()
@@ -181,6 +182,6 @@ public class ExpertSkill_MoveSpeedUpFarPct : ExpertSkill_MoveSpeedUpNearPct
 {
 	protected override bool IsInside(float sqrDistance, float range)
 	{
-		return sqrDistance > range;
+		return sqrDistance > range * range;
 	}
 }
