@@ -19,7 +19,22 @@ public class RecordManager
 		TypeNameHandling = TypeNameHandling.Auto,
 		ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 		ContractResolver = new BlankCreator(),
+		Binder = new RecordBinder(),
 	};
+
+	// 기록의 $type 은 RecordBody 계열 명령 클래스만 허용한다.
+	private class RecordBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = base.BindToType(assemblyName, typeName);
+			if (type == null || !typeof(RecordBody).IsAssignableFrom(type))
+			{
+				throw new JsonSerializationException("Unexpected record type: " + typeName);
+			}
+			return type;
+		}
+	}
 
 	// 기록 클래스들은 인자 없는 생성자가 없다 (AvatarInfo 등): 읽을 때는 빈 오브젝트를 만들어 필드를 채운다.
 	private class BlankCreator : Newtonsoft.Json.Serialization.DefaultContractResolver
