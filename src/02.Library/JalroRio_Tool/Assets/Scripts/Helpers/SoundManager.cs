@@ -18,6 +18,7 @@ public class SoundManager : GlobalBaseDontDestroy<SoundManager>
 	private List<AudioSource> m_sfxSources = new List<AudioSource>();
 	private List<float> m_sfxVolumes = new List<float>();
 	private Dictionary<AudioSource, string> m_cappedIDs = new Dictionary<AudioSource, string>();
+	private HashSet<AudioSource> m_pendingSources = new HashSet<AudioSource>();
 
 	#region static
 	/// <summary>배경음 볼륨 (0~1)</summary>
@@ -178,7 +179,9 @@ public class SoundManager : GlobalBaseDontDestroy<SoundManager>
 	{
 		if (delay > 0f)
 		{
+			m_pendingSources.Add(source);
 			yield return YieldInsturctionCache.WaitForSeconds(delay);
+			m_pendingSources.Remove(source);
 		}
 		source.Play();
 
@@ -204,7 +207,7 @@ public class SoundManager : GlobalBaseDontDestroy<SoundManager>
 	{
 		for (int i = 0; i < m_sfxSources.Count; ++i)
 		{
-			if (m_sfxSources[i].isPlaying == false)
+			if (m_sfxSources[i].isPlaying == false && m_pendingSources.Contains(m_sfxSources[i]) == false)
 			{
 				return i;
 			}
