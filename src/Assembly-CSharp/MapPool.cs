@@ -112,7 +112,7 @@ public class MapPool : JalroRio.SingletonBase<MapPool>
 		string[] split = prefabName.Split('/');
 		
 		SpawnPool spawnPool = GetSpawnPool();
-		if(spawnPool.prefabs.ContainsKey(prefabName) == false)
+		if(spawnPool.prefabs.ContainsKey(split[split.Length-1]) == false)
 		{
 			if(JalroRio.GlobalBaseDontDestroy<PatchManager>.Instance.isContainKey(prefabName))
 			{
@@ -182,7 +182,7 @@ public class MapPool : JalroRio.SingletonBase<MapPool>
 		List<PrefabPool> listPrefabPool = spawnPool.GetPool;
 		for(int i = listPrefabPool.Count - 1; i >= 0; --i)
 		{
-			if(listPrefabPool[i].prefab.name == homeTownMapName)
+			if(listPrefabPool[i].prefab.name == homeTownMapName.Substring(homeTownMapName.LastIndexOf('/') + 1))
 			{
 				continue;
 			}
