@@ -461,7 +461,7 @@ public class PatchManager : GlobalBaseDontDestroy<PatchManager>
 			yield return null;
 		}
 
-		WWW www = WWW.LoadFromCacheOrDownload(url, 0);
+		WWW www = new WWW(url);
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error))
 		{
@@ -571,13 +571,15 @@ public class PatchManager : GlobalBaseDontDestroy<PatchManager>
 		string path = GlobalFunction.getPathForDocumentsFile(dir + ".assetBundle");
 		path = "file://" + path;
 		WWW temp = null;
-		using (temp = new WWW(path))
+		temp = new WWW(path);
+		while(!temp.isDone)
 		{
-			while(temp.isDone && temp.error == null)
-			{
-				return temp;
-			}
 		}
+		if(temp.error == null)
+		{
+			return temp;
+		}
+		temp.Dispose();
 		return null;
 		
 	}
