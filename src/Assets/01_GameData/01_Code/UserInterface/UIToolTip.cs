@@ -226,14 +226,14 @@ public class UIToolTip : UIBase
 		
 		if (uiRoot.fitWidth) 
 		{
-			float aspectRatio = (float)Screen.width / (float)Screen.height;
+			float aspectRatio = (float)Screen.height / (float)Screen.width;
 			maxWid = uiRoot.manualWidth / 2.0f;
-			maxHig = (uiRoot.manualHeight * aspectRatio) / 2.0f;
+			maxHig = (uiRoot.manualWidth * aspectRatio) / 2.0f;
 		}
 		else
 		{
-			float aspectRatio = (float)Screen.height / (float)Screen.width;
-			maxWid = (uiRoot.manualWidth * aspectRatio) / 2.0f;
+			float aspectRatio = (float)Screen.width / (float)Screen.height;
+			maxWid = (uiRoot.manualHeight * aspectRatio) / 2.0f;
 			maxHig = uiRoot.manualHeight / 2.0f;
 		}
 		
