@@ -10,10 +10,10 @@ public class BulletCondition_PoisonDotPct : BulletConditionBase
     if(targetInfo == null)
       return false;
 
-    BulletCondition_FireDotPct condition = targetInfo.conditionInfo.BulletConditionGroup.Get_BulletCondition<BulletCondition_FireDotPct>(Global.BulletCondition_Type.POISON_DOT_PCT);
+    BulletCondition_PoisonDotPct condition = targetInfo.conditionInfo.BulletConditionGroup.Get_BulletCondition<BulletCondition_PoisonDotPct>(Global.BulletCondition_Type.POISON_DOT_PCT);
     if(condition == null)
     {
-      condition = targetInfo.trs.gameObject.AddComponent<BulletCondition_FireDotPct>();
+      condition = targetInfo.trs.gameObject.AddComponent<BulletCondition_PoisonDotPct>();
       condition.timer = 0f;
       condition.steptimer = 0f;
       condition._ConditionData = data;
