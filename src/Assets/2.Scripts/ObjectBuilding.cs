@@ -184,7 +184,7 @@ public class ObjectBuilding : ObjectBase, IUnitTargetInfomation, IDrag_Hit {
             boxCollider = GetComponent<BoxCollider>();
         }
 
-        boxCollider.size   = VVector3.GetVec3(sizeX - boxCollider.size.x, boxCollider.size.y, sizeZ - boxCollider.size.z);
+        boxCollider.size   = VVector3.GetVec3(sizeX, boxCollider.size.y, sizeZ);
         boxCollider.center = VVector3.GetVec3(0, boxCollider.size.y / 2.0f, 0);
     }
 
