@@ -163,8 +163,7 @@ namespace UIMod_DailyDungeon
 			{
 				m_deckInfo.OnClickBack();
 			}
-			
-			if( m_dailyInfo.IsActive )
+			else if( m_dailyInfo.IsActive )
 			{
 				m_dailyInfo.OnClickBack();
 			}
