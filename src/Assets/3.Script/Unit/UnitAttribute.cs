@@ -253,11 +253,12 @@ public class UnitAttribute : AttributeBase
         rarity = unitData.rarity;
 
         HP_MAX.Init(unitData.hp + unitData.hp_increase * (level - 1));
+        HP.Init(HP_MAX.NowValue - decreaseHP);
         max_mp = unitData.mp + unitData.mp_increase * (level - 1);
         mp = max_mp;
         moveType = unitData.move_type;
         ATT.Init(unitData.ap + unitData.ap_increase * (level - 1));
-        MOVE_SPEED.Init(unitData.move_speed);
+        MOVE_SPEED.Init(unitData.move_speed * 0.01f);
         sizeType = unitData.size;
         recallTime = unitData.recall_time;
         recallCost = unitData.recall_cost;
