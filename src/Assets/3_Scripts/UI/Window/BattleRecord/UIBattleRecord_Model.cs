@@ -35,13 +35,13 @@ public class UIBattleRecord_Model : MonoBehaviour, IModel
 	{
 		if (recordAttaks != null) {
 			for (int i = 0; i < recordAttaks.Length; i++) {
-				recordAttaks [i].OnRelease ();
+				if (recordAttaks [i] != null) recordAttaks [i].OnRelease ();
 				recordAttaks [i] = null;
 			}
 		}
 		if (recordDefences != null) {
 			for (int i = 0; i < recordDefences.Length; i++) {
-				recordDefences [i].OnRelease ();
+				if (recordDefences [i] != null) recordDefences [i].OnRelease ();
 				recordDefences [i] = null;
 			}
 		}
