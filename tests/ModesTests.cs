@@ -269,7 +269,7 @@ public class ModesTests : GameTest
 		UI_Result.Result.Result_Base result = UIResult_Manager.instance.GetComponentInChildren<UI_Result.Result.Result_Base>(true);
 		Assert.Equal(mode != UIResult_Manager.BattleMode.DAILY, result.gameObject.activeInHierarchy);
 		Assert.Equal(panel, result.name);
-		Transform reward = mode == UIResult_Manager.BattleMode.DAILY ? UIResult_Manager.instance.UI.tresurebox.transform.FindChild("Slot_0/Item/count Label")
+		Transform reward = mode == UIResult_Manager.BattleMode.DAILY ? UIResult_Manager.instance.UI.tresurebox.transform.FindChild("Grid/Slot_0/Item/count Label")
 			: UIResult_Manager.instance.GetComponentInChildren<UI_Result.Reward.Reward_Base>().transform.FindChild("infomation/reward/gold/lblValue");
 		Assert.True(reward.gameObject.activeInHierarchy);
 		Assert.Equal(gold, reward.GetComponent<UILabel>().text);

@@ -156,7 +156,7 @@ public class TresureBox : MonoBehaviour {
 			_slot.Create(new TresureBox_Slot.ItemInfo(item_data, itemname, atlas, icon, isnew, boxcnt));
 			_slot.LeagueIdx = leaugeidx;
 		
-			RewardTable.transform.parent = _slot.transform;
+			_slot.transform.parent = RewardTable.transform;
 			getAddBox++;
 
 			_slot.SetActive(false);
