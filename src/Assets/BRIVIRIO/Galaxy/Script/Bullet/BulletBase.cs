@@ -231,11 +231,11 @@ public class BulletBase : MonoBehaviour
         {
             pierceList = new List<DragHit_Event>();
 
-            Vector3 v3 = (targetPosition - tr.position);
+            Vector3 v3 = (targetPosition - muzzlePosition);
             v3.y = 0;
             v3.Normalize();
 
-            targetPosition = v3 * limitRange;
+            targetPosition = muzzlePosition + v3 * limitRange;
         }
 
         
@@ -635,6 +635,7 @@ public class BulletBase : MonoBehaviour
             Boom(pos);
             JalroRio.SingletonBase<BulletManager>.Instance.RemoveBullet(this);
             JalroRio.SingletonBase<BulletManager>.Instance.Despawn(tr);
+            return pos;
         }
 
         //목적지 도달시
@@ -928,6 +929,7 @@ public class BulletBase : MonoBehaviour
 
         for (int i = 0; i < hitCollider.Length; i++)
         {
+            DHE = null;
             if (ReferenceEquals(hitCollider[i], null))
                 continue;
 
