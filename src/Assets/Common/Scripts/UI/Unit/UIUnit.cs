@@ -42,7 +42,7 @@ public class UIUnit : MonoBehaviour
 		}
 
 		this.spawnedCharacterTransform = SingletonBase<UnitPool>.Instance.RequestSpawn( prefabName, this.tr, string.Empty );
-		this.spawnedCharacterLocalScale = this.spawnedCharacterTransform.lossyScale;
+		this.spawnedCharacterLocalScale = this.spawnedCharacterTransform.localScale;
 		this.spawnedCharacterTransform.localScale = Vector3.one * this.scaleFactor;
 		this.spawnedCharacterTransform.localPosition = Vector3.zero;
 
