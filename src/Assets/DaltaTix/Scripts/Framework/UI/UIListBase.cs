@@ -59,7 +59,7 @@ public abstract class UIListBase<T> : UIObjectBase
     {
         if(false == object.ReferenceEquals(DataList, data))
         {
-            DataList.Clear();
+            m_dataList = new List<T>();
         }
         
         if (null != data)
