@@ -527,7 +527,9 @@ public class UIManager : SingletonBase<UIManager> {
 			// 로딩하기전에 이미 Deactivate를 시도하고 있으면 해당 UI 를 Deactivate 해준다.
 			if(listDeactivate.Contains(uiList[idx].SystemType))
 			{
-				uiList[idx].uiBase.Deactivate();
+				UIBase pendingBase = Get(uiList[idx].SystemType);
+				if(pendingBase != null)
+					pendingBase.Deactivate();
 				stackUIbase.Remove(uiList[idx].SystemType);
 				listDeactivate.Remove(uiList[idx].SystemType);
 			}
