@@ -64,6 +64,19 @@ public class LobbyTests : GameTest
 		Assert.Equal("150", Bar("Ruby"));
 	}
 
+	// A receive that the server refuses is not sent again: the queue goes on past the daily reward.
+	[Fact]
+	public void RefusedRubyPackageReceiveIsNotSentAgain()
+	{
+		Harness.LoginAsGuest("lobby");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(Harness.Server.DataFolder, "user", "ruby_pkg", "receive.json"), "{\"error_code\":1}");
+		UIBuildingComplete complete = UIManager.Instance.Get<UIBuildingComplete>();
+		Assert.True(Harness.RunUntil(() => complete.IsActivate, 300));
+		complete.OnClickBack();
+		Harness.RunFrames(300);
+		Assert.Single(Harness.Requests("/user/ruby_pkg/receive"));
+	}
+
 	[Fact]
 	public void ConstructPlacesTheBoughtBuildingInTheTown()
 	{

@@ -47,6 +47,7 @@ namespace UI_Lobby.LobbyPopup
             else
             {
                 m_restart = true;
+                enabled = true;
             }
         }
 
@@ -384,6 +385,10 @@ namespace UI_Lobby.LobbyPopup
 			else
 			{
 				EndView(EPopup_Type.DAILY_REWARD);
+				if (EPopup_Type.DAILY_REWARD == m_viewPopupType)
+				{
+					SetNextPopupType();
+				}
 			}
 		}
 
