@@ -62,7 +62,7 @@ public class BattleModule_Base : MonoBehaviour
         if (Trans != null)
         {
             LeanTween.cancel(Trans.gameObject);
-            LeanTween.moveLocalX(Trans.gameObject, goalPosX, time).setEase(LeanTweenType.animationCurve);
+            LeanTween.moveLocalX(Trans.gameObject, goalPosX, time).setEase(leanType);
         }
         if (subAnims != null)
         {
@@ -71,7 +71,7 @@ public class BattleModule_Base : MonoBehaviour
                 if (subAnims[i] != null)
                 {
                     LeanTween.cancel(subAnims[i].gameObject);
-                    LeanTween.moveLocalX(subAnims[i].gameObject, goalPosX, time).setEase(LeanTweenType.animationCurve);
+                    LeanTween.moveLocalX(subAnims[i].gameObject, goalPosX, time).setEase(leanType);
                 }
             }
         }
@@ -82,7 +82,7 @@ public class BattleModule_Base : MonoBehaviour
         if (Trans != null)
         {
             LeanTween.cancel(Trans.gameObject);
-            LeanTween.moveLocalY(Trans.gameObject, goalPosX, time).setEase(LeanTweenType.animationCurve);
+            LeanTween.moveLocalY(Trans.gameObject, goalPosX, time).setEase(leanType);
         }
         if (subAnims != null)
         {
@@ -91,7 +91,7 @@ public class BattleModule_Base : MonoBehaviour
                 if (subAnims[i] != null)
                 {
                     LeanTween.cancel(subAnims[i].gameObject);
-                    LeanTween.moveLocalY(subAnims[i].gameObject, goalPosX, time).setEase(LeanTweenType.animationCurve);
+                    LeanTween.moveLocalY(subAnims[i].gameObject, goalPosX, time).setEase(leanType);
                 }
             }
         }
