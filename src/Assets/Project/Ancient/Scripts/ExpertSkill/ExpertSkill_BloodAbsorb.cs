@@ -53,9 +53,12 @@ public class ExpertSkill_BloodAbsorb : MonoBehaviour, IExpertBase
         {
             unit.GetDragHit().OnHeal(heal);
 
-            effObject.transform.localPosition = Vector3.zero;
-            effObject.SetActive(false);
-            effObject.SetActive(true);
+            if (effObject != null)
+            {
+                effObject.transform.localPosition = Vector3.zero;
+                effObject.SetActive(false);
+                effObject.SetActive(true);
+            }
         }
     }
 
