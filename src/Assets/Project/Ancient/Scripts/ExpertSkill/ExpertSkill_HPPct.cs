@@ -38,7 +38,7 @@ public class ExpertSkill_HPPct : MonoBehaviour , IExpertBase
 
 
         Transform effpost = GlobalFunction.RecursiveFindChildTransform(_target.trs, "head");
-        if (effpost != null)
+        if (effpost != null && effObject != null)
         {
             effObject.transform.parent = effpost;
             effObject.transform.localPosition = Vector3.zero;
