@@ -27,9 +27,9 @@ public class ExpertSkill_HpUnderPct : MonoBehaviour , IExpertBase {
 
     public void Init(params object[] args )
     {
-        standardpct =(int)args[0] * 0.0001f;
-        value1 = (int)args[1] * 0.0001f;
-        value2 =(int)args[2] * 0.0001f;
+        standardpct =(int)args[1] * 0.0001f;
+        value1 = (int)args[2] * 0.0001f;
+        value2 =(int)args[3] * 0.0001f;
     }
 
     public void Open()
