@@ -525,7 +525,9 @@ public class UIBattleDefence_Manager : UIBase, IBattleController{
 
 		
 
-		var summon = dicMoudle[BattleModule_Type.SUMMONGAUGE] as BattleModule_Summon;
+		IBattle_Module summonModule;
+		dicMoudle.TryGetValue(BattleModule_Type.SUMMONGAUGE, out summonModule);
+		var summon = summonModule as BattleModule_Summon;
 		if(summon != null)
 		{
 
