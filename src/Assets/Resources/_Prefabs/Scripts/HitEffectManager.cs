@@ -106,7 +106,7 @@ public class HitEffectManager : MonoBehaviour
 			}
 			else
 			{
-				dicEffects[effType] = tempList;
+				dicEffects[effType].AddRange(tempList);
 			}
 		}
 	}
