@@ -115,7 +115,6 @@ public class MiniGameManager : JalroRio.SingletonBase<MiniGameManager>
 
             case Global.MiniGameType.MINIGAME_LUCKYBOX:
                 {
-                    Vector2 size = VVector2.GetVec2(1, 1);
                     Vector2 luckyboxSize = VVector2.GetVec2(2, 2);
                     int[] cell = new int[2];
                     for (int i = 0; i < targetGameData.show_object_cnt; ++i)
@@ -132,7 +131,7 @@ public class MiniGameManager : JalroRio.SingletonBase<MiniGameManager>
                             pos = nn.clampedPosition;
 
                             cell = JalroRio.SingletonBase<CellManager>.Instance.GetCellPosXZ(pos);
-                            canConstruct = JalroRio.SingletonBase<CellManager>.Instance.CanConstruct(cell[0], cell[1], (int)size.x, (int)size.y);
+                            canConstruct = JalroRio.SingletonBase<CellManager>.Instance.CanConstruct(cell[0], cell[1], (int)luckyboxSize.x, (int)luckyboxSize.y);
 
                             if (canConstruct)
                             {
