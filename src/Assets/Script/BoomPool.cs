@@ -160,9 +160,10 @@ public class BoomPool : SingletonBase<BoomPool>
     {
         if (dicBoomObjects.ContainsKey(prefabName))
         {
+            dicBoomObjects[prefabName].RemoveAll(g => g == null);
             for (int i = 0; i < dicBoomObjects[prefabName].Count; i++)
             {
-                if (!dicBoomObjects[prefabName][i].gameObject.activeInHierarchy)
+                if (!dicBoomObjects[prefabName][i].gameObject.activeSelf)
                 {
                     return dicBoomObjects[prefabName][i].transform;
                 }
