@@ -340,7 +340,7 @@ public class UnitManager : SingletonBase<UnitManager>
 			var nn = AstarPath.active.graphs[0].GetNearestForce (nonFixedPosition, NNConstraint.Default);
 			nonFixedPosition = nn.clampedPosition;
 
-			spawnedUnitTransform.transform.position = spawnPosition;
+			spawnedUnitTransform.transform.position = nonFixedPosition;
 			spawnedUnitTransform.transform.rotation = Quaternion.identity;
 			UnitAttribute attr = spawnedUnitTransform.GetComponent<UnitAttribute>();
 			if (attr != null)
@@ -446,7 +446,7 @@ public class UnitManager : SingletonBase<UnitManager>
 			var nn = AstarPath.active.graphs[0].GetNearestForce (nonFixedPosition, NNConstraint.Default);
 			nonFixedPosition = nn.clampedPosition;
 
-			spawnedUnitTransform.transform.position = spawnPosition;
+			spawnedUnitTransform.transform.position = nonFixedPosition;
 			spawnedUnitTransform.transform.rotation = Quaternion.identity;
 			UnitAttribute attr = spawnedUnitTransform.GetComponent<UnitAttribute>();
 			if (attr != null)
