@@ -100,7 +100,7 @@ public class PatchdownLoad : MonoBehaviour
 		
 		string url = RequestHandler.Instance.PatchUrl + "CnC_PatchTable_" + GameMain.Instance.store + ".csv";
 
-		WWW www = WWW.LoadFromCacheOrDownload(url, 0);
+		WWW www = new WWW(url);
 		yield return www;
 		
 		if (www.error != null && www.error.Length > 0)
@@ -450,7 +450,7 @@ public class PatchdownLoad : MonoBehaviour
 
 	IEnumerator DownLoadNextRes()
 	{
-		if (requestPatch != null && requestPatch.Count > 0)
+		if (requestPatch != null && _patchCount < requestPatch.Count)
 		{
 			_isDownload = true;
 			PatchHeader data = requestPatch[_patchCount];
@@ -490,14 +490,8 @@ public class PatchdownLoad : MonoBehaviour
 				}
 				else
 				{
-					string str = myPatchTable.dicHeader[serverPatchTable[i].filename].ver.Replace(".", string.Empty);
-					int idLocal = int.Parse(str);
-
-					string strServer = serverPatchTable[i].ver.Replace(".", string.Empty);
-					int idServer = int.Parse(strServer);
-
 					if (!myPatchTable.dicHeader.ContainsKey(serverPatchTable[i].filename)
-					    || idLocal < idServer )
+					    || CompareVer(myPatchTable.dicHeader[serverPatchTable[i].filename].ver, serverPatchTable[i].ver) < 0 )
 					{
 						requestPatch.Add(serverPatchTable[i]);
 					}
@@ -549,6 +543,21 @@ public class PatchdownLoad : MonoBehaviour
 		GC.WaitForPendingFinalizers();
 
 		IsComplete = true;
+	}
+
+	private static int CompareVer(string a, string b)
+	{
+		string[] pa = a.Split('.');
+		string[] pb = b.Split('.');
+		int n = Math.Max(pa.Length, pb.Length);
+		for (int i = 0; i < n; i++)
+		{
+			int va = i < pa.Length ? int.Parse(pa[i]) : 0;
+			int vb = i < pb.Length ? int.Parse(pb[i]) : 0;
+			if (va != vb)
+				return va.CompareTo(vb);
+		}
+		return 0;
 	}
 
 	private static bool IsRelativeSubPath(string path)
