@@ -131,7 +131,7 @@ public class UnitMode_SkySearch : UnitMode_Base
                 if (search2_idx == recordtarget.Get_Idx())
                 {
                     getSampleUnit.IsBonusDmg = true;
-                    getSampleUnit.BonusPercent += (float)search2_bonuspercent * 0.0001f;
+                    getSampleUnit.BonusPercent = (float)search2_bonuspercent * 0.0001f;
                 }
                 else
                 {
@@ -252,14 +252,14 @@ public class UnitMode_SkySearch : UnitMode_Base
             Vector3 tragetBuildpos = VVector3.GetVec3(targetBuilding.position.x, 0, targetBuilding.position.z);
             Vector3 mydirection = tragetBuildpos - tr.position;
 
-            if (mydirection.sqrMagnitude > getSampleUnit.GetAttribute.Range)
+            if (mydirection.sqrMagnitude > getSampleUnit.GetAttribute.Range * getSampleUnit.GetAttribute.Range)
             {
                 getSampleUnit.TargetObject = info.trs;
                 return;
             }
         }
         //접근하지 않았다 라고 판단 !
-        if ((targetBuilding.position - tr.position).sqrMagnitude > (info as ObjectBase).CellSizeX * 0.5f + getSampleUnit.GetAttribute.Range)
+        if ((targetBuilding.position - tr.position).sqrMagnitude > ((info as ObjectBase).CellSizeX * 0.5f + getSampleUnit.GetAttribute.Range) * ((info as ObjectBase).CellSizeX * 0.5f + getSampleUnit.GetAttribute.Range))
         {
             if (approch != null)
             {
