@@ -44,4 +44,14 @@ public class TutorialTests : GameTest
 		Assert.Equal(2, PlayerPrefs.GetInt("guide_1001"));
 		Assert.Equal("Open the quests", GuideManager.Instance.GetGuideDescript());
 	}
+
+	// Once the last guide (its group_next 0) has ended, the 0 it stored means no guide: the lobby opens without one.
+	[Fact]
+	public void AfterTheLastGuideTheLobbyShowsNoGuide()
+	{
+		PlayerPrefs.SetInt("guide_1001", 0);
+		Harness.LoginAsGuest();
+		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.LOBBY)));
+		Assert.Equal(string.Empty, GuideManager.Instance.GetGuideDescript());
+	}
 }

@@ -23,7 +23,8 @@ namespace Guide
 				}
 				if (guide_idx <= 0) {
 					GuideIdx = !PlayerPrefs.HasKey(GuideKey) ? kGuideStartIdx : PlayerPrefs.GetInt(GuideKey);
-					EndCheck();
+					if (guide_idx > 0)
+						EndCheck();
 				}
 				return guide_idx;
 			}
