@@ -397,7 +397,7 @@ public class UIBattlePVEP_Manager : JalroRio.UIBase, IBattleController
 
         if ((PlayingState & PlayingStateList.PLAYING) == PlayingStateList.PLAYING)
         {
-            if ((PlayingState & PlayingStateList.GAME_OVER_WIN) == 0 || (PlayingState & PlayingStateList.GAME_OVER_LOSE) == 0)
+            if ((PlayingState & PlayingStateList.GAME_OVER_WIN) == 0 && (PlayingState & PlayingStateList.GAME_OVER_LOSE) == 0)
             {
                 if (ReferenceEquals(queueEndCheck, null) == false)
                 {
