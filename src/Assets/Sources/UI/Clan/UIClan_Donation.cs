@@ -628,7 +628,7 @@ namespace UIClan.Donation
         void OnResponceClanDonationResource(JsonData jsonData, int errorCode)
         {
             TableClanDonation.Data donationData = SingletonBase<TableManager>.Instance.Get<TableClanDonation>().GetData(donationIDX);
-            if(donationData != null)
+            if(donationData != null && GlobalFunction.IsSuccess(jsonData, errorCode, false) == true)
             {
                 PopupManager.instance.AddResourceGetPopup(GlobalFunction.GetString(10130032), GlobalFunction.GetString(10050183), Global.EDEF_ITEM_TYPE.CCP, 0, donationData.GetCCP, Global.EDEF_ITEM_TYPE.CAP, 0, donationData.GetCAP);
             }
