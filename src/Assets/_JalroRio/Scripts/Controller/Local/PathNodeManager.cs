@@ -84,7 +84,7 @@ public class PathNodeManager : JalroRio.GlobalBase<PathNodeManager>
         gridGraph.depth = (separate <= 0) ? (depth + entryZoneDepth) : ((depth + entryZoneDepth) * separate) + 1;
         gridGraph.nodeSize = (separate <= 0) ? length : length / separate;
         gridGraph.center = Vector3.zero + offset;
-        gridGraph.center.z += entryZoneDepth * -0.5f;
+        gridGraph.center.z += entryZoneDepth * length * -0.5f;
         gridGraph.cutCorners = cutCorners;
         gridGraph.neighbours = connections;
         gridGraph.erodeIterations = 0;
@@ -146,6 +146,7 @@ public class PathNodeManager : JalroRio.GlobalBase<PathNodeManager>
                 VectorLine.Destroy(ref borderLine);
             borderLine = new VectorLine("BorderLine", borderPoints, 2.0f, LineType.Continuous, Joins.Fill);
             borderLine.SetColor(new Color32(140,160,255, 255));
+            LeanTween.cancel(gameObject);
             LeanTween.value(gameObject, 1.0f, 0.5f, 1.0f).setLoopPingPong().setOnUpdate((float alphaMultiplier) => {
                 borderLine.SetColor(new Color32(140, 160, 255, (byte)(255.0f * alphaMultiplier)));
             });
