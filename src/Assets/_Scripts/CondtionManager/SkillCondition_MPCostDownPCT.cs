@@ -21,6 +21,7 @@ public class SkillCondition_MPCostDownPCT : SkillConditionBase
         if (condition == null) return false;
         if (condition._ConditionData.CalcedValuePct <= data.CalcedValuePct)
         {
+            condition._ConditionData = data;
             return true;
         }
 
