@@ -311,6 +311,12 @@ public IEnumerator LoadResourceGame()
 
 		public void EditorCall_DefenceRemoveNote(int arrayindex)
 		{
+			DefenceBattle_Info info = Instance.listDefenceNote [arrayindex];
+			if (info.SummonType == Global.DEFENCEBATTLE_SUMMONTYPE.AVATAR && AvatarSummonCount.ContainsKey (info.Idx))
+				AvatarSummonCount [info.Idx]--;
+			else if (info.SummonType == Global.DEFENCEBATTLE_SUMMONTYPE.MINION && MinionSummonCount.ContainsKey (info.Idx))
+				MinionSummonCount [info.Idx]--;
+			GameObject.Destroy (info.Defobject.gameObject);
 			Instance.listDefenceNote.RemoveAt (arrayindex);
 		}
 }
