@@ -241,11 +241,11 @@ public class UnitSkill : MonoBehaviour
                         if (!ReferenceEquals(dragBullet, null))
                         {
                             dragBullet.Create_CircularSectorMesh(Drag_Bullet.DragType.CIRCULARSECTOR
-                                             , IsHealType(_info.targetType)
-                                             , 90
-                                             , 5f
-                                             , datas[skillSlot].attackDistance
-                                             , 14f);
+                                             , IsHealType((byte)_info.targetType)
+                                             , Get_LayerMask(_info.targetType)
+                                             , length: datas[skillSlot].attackDistance
+                                             , intervaldregee: 5f
+                                             , degree: 90);
                             dragBullet.ClearTarget();
                             dragBullet.AddTarget(Global.TARGETLIST.ALL);
                         }
@@ -792,6 +792,8 @@ public class UnitSkill : MonoBehaviour
             }
             else if (skill.locationType == Global.SKILL_LOCATIONTYPE.TARGET_POSITION)
             {
+                if (targetTransform == null)
+                    return;
                 if (skill.attackType == Global.ATTACKTYPE.HEAL)
                 {
                     DragHit_Event dragHit = targetTransform.GetComponent<DragHit_Event>();
