@@ -356,11 +356,11 @@ public class UIBattle : UIBase, IBattleController
 			}
 		}
 
-		UserDataManager.Users_Avatar_Skill skill = UserDataManager.Instance.users_avatar_skills[avatarInfo.Unit_IDX][unitSkillData[0].idx];
+		UserDataManager.Users_Avatar_Skill skill = unitSkillData[0] != null ? UserDataManager.Instance.users_avatar_skills[avatarInfo.Unit_IDX][unitSkillData[0].idx] : null;
 		costLabel_0 = btnAvatarSkill_0.transform.FindChild("CostLabel").GetComponent<UILabel>();
 		SkillBtn1 = SetBtnSkillData(0, btnAvatarSkill_0, costLabel_0, skill, unitSkillData[0]);
 
-		skill = UserDataManager.Instance.users_avatar_skills[avatarInfo.Unit_IDX][unitSkillData[1].idx];
+		skill = unitSkillData[1] != null ? UserDataManager.Instance.users_avatar_skills[avatarInfo.Unit_IDX][unitSkillData[1].idx] : null;
 		costLabel_1 = btnAvatarSkill_1.transform.FindChild("CostLabel").GetComponent<UILabel>();
 		SkillBtn2 = SetBtnSkillData(1, btnAvatarSkill_1, costLabel_1, skill, unitSkillData[1]);
 	}
@@ -720,7 +720,7 @@ public class UIBattle : UIBase, IBattleController
         bool flag = true;
 
 		int minimumCost = int.MaxValue;
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < toggleMinions.Length; i++)
 		{
 			int unitIdx = ConvertBtnMinionIdxToUnitIdx(i);
 			TableUnit.Data tableUnitData = tableUnit.GetData(unitIdx);
