@@ -28,7 +28,7 @@ public class ConvertJson
 			return false;
 		}
 		
-		return Convert.ToBoolean(jsonData);
+		return Convert.ToBoolean(boolStr);
 	}
 	
 	public static byte ToByte(JsonData jsonData)
