@@ -435,6 +435,8 @@ public class NguiAnim : NguiAnimSystem
 		if (nGUIScaleOut.Enable)
 		{
 			nGUIScaleOut.tween = UITweener.Begin<TweenScale>(transform.gameObject, 1);
+			nGUIScaleOut.tween.from = transform.localScale;
+			nGUIScaleOut.tween.to = Vector3.zero;
 			nGUIScaleOut.tween.animationCurve = nGUIScaleOut.curve;
 			nGUIScaleOut.tween.duration = nGUIScaleOut.Time;
 			nGUIScaleOut.tween.delay = nGUIScaleOut.Delay;
