@@ -268,6 +268,7 @@ public class PlayerGroup
     /// <returns></returns>
     public Sample_Unit Get_HealTarget_Third(Vector3 vec)
     {
+        if (DicHealTargetInfomations == null) return null;
         foreach (var unit in DicHealTargetInfomations)
         {
             var list = unit.Value;
@@ -290,6 +291,7 @@ public class PlayerGroup
     /// <returns></returns>
     public Sample_Unit Get_HealTarget_Second(Vector3 vec)
     {
+        if (DicHealTargetInfomations == null) return null;
         Sample_Unit A_Now = null;
         Sample_Unit B_Now = null;
         Sample_Unit C_Now = null;
@@ -413,6 +415,7 @@ public class PlayerGroup
     /// <returns></returns>
     public Sample_Unit Get_HealTarget_First()
     {
+        if (DicHealTargetInfomations == null) return null;
         Sample_Unit Target = null;
 
         if (DicHealTargetInfomations.ContainsKey(Global.HealTargetRating.A))
