@@ -350,7 +350,7 @@ public class UIBattleDaily_Manager : UIBase,IBattleController
         else if((PlayingState & PlayingStateList.PLAYING) != 0)
         {
 
-            if(((PlayingState & PlayingStateList.GAME_OVER_WIN) == 0 ||
+            if(((PlayingState & PlayingStateList.GAME_OVER_WIN) == 0 &&
             (PlayingState & PlayingStateList.GAME_OVER_LOSE) == 0))
             {
 
