@@ -350,7 +350,7 @@ public class Mode_AvatarSelect : ModeBase
 
         //스킬 포인트 변경
         var skillPoint = 0;
-        if(GlobalBase<UserDataManager>.Instance.users_avatar_skills.ContainsKey(unit.idx))
+        if(GlobalBase<UserDataManager>.Instance.users_avatars.ContainsKey(unit.idx))
             skillPoint = GlobalBase<UserDataManager>.Instance.users_avatars[unit.idx].Skill_Point;
         SkillPoint.text = skillPoint.ToString();
         ObjSkillNew.SetActive(skillPoint > 0);
