@@ -62,9 +62,9 @@ public class UIResult_Model : MonoBehaviour
             for (int i = current_illa_level_before; i < GlobalBase<UserDataManager>.Instance.GetSelectedAvatar().Unit_Level; i++)
             {
                 data_avatar_level = table_level.GetData(i);
-                if (i == current_illa_level)
+                if (i == current_illa_level_before)
                 {
-                    avatar_add_exp = data_avatar_level.avatar_need_exp - current_illa_exp;
+                    avatar_add_exp = data_avatar_level.avatar_need_exp - current_illa_exp_before;
                 }
                 else
                 {
