@@ -77,7 +77,7 @@ public class UnitMode_StraightMove : UnitMode_Base, IUnitMode_Base {
             if (unitState == Global.Unit_Animation_State.WALK)
             {
                 var fwd = tr.TransformDirection(Vector3.forward);
-                tr.Translate(fwd * (speed * 0.1f) * CommanderManager.instance.AllUnitSpeed);
+                tr.Translate(fwd * (speed * 0.1f) * CommanderManager.instance.AllUnitSpeed, Space.World);
             }
         
         
