@@ -89,7 +89,7 @@ namespace UIArmy
 
             if (m_objCant != null)
             {
-                m_objCant.SetActive(isRegist);
+                m_objCant.SetActive(!isRegist);
             }
 
             UITool.SetButtonEnable(m_btnRegist, isRegist);
