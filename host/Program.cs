@@ -111,7 +111,9 @@ public static class Host
 					plain[field.Name] = field.Value;
 				}
 			}
+			Resources.ReferenceRoot = pair.Key.transform.root.gameObject;
 			JsonUtility.FromJsonOverwrite(plain.ToString(), pair.Key);
+			Resources.ReferenceRoot = null;
 		}
 		foreach (GameObject go in roots)
 		{

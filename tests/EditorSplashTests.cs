@@ -29,14 +29,16 @@ public class EditorSplashTests : GameTest
 	[Fact]
 	public void LogoAndCIScenesHandOnToTheGameScene()
 	{
-		// Nothing holds the Game scene's activation, so it replaces the logo as soon as it loads (the logo clip's event
-		// that calls RunCI again is not needed); the CI scene plays its movie (not shown) and loads it after 2.8 s.
+		// The logo holds the loaded Game scene back until its clip (the scene's 2 s fade, shown after 0.5 s) has called
+		// RunCI again; the CI scene plays its movie (not shown) and loads it after 2.8 s.
 		foreach (string scene in new[] { "Logo", "CI" })
 		{
 			Harness.StartGame(scene: scene);
 			Harness.RunFrames(1);
 			GameObject splash = GameObject.Find(scene);
+			float shown = Time.time;
 			Assert.True(Harness.RunUntil(() => splash == null && Object.FindObjectOfType<GameMain>() != null, 120));
+			Assert.True(Time.time - shown >= 2.5f);
 		}
 	}
 

@@ -56,6 +56,7 @@ public class SplashSceneController : MonoBehaviour
     IEnumerator ChangeScene()
     {
         AsyncOperation asyncOperation =  SceneManager.LoadSceneAsync("Game");
+        asyncOperation.allowSceneActivation = false;
         while (asyncOperation.progress < 0.9f || !ciEnded)
         {
             yield return YieldInsturctionCache.WaitForEndOfFrame;

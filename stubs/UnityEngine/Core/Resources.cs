@@ -112,6 +112,9 @@ namespace UnityEngine
 
 		[ThreadStatic] static GameObject s_prefabRoot;
 
+		// Where the references nested in serialized fields ("child/path#Type") are found while a host reads a scene's root.
+		public static GameObject ReferenceRoot { set { s_prefabRoot = value; } }
+
 		internal class PrefabReference : Newtonsoft.Json.JsonConverter
 		{
 			public override bool CanConvert(Type objectType)
