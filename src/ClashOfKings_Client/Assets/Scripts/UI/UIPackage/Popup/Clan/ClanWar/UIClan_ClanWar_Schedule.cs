@@ -91,7 +91,7 @@ namespace UIClan
 					}
 					else
 					{
-						if (finalData.CompareDate(TimeManager.Instance.ServerTime))
+						if (this.m_datas[i].CompareDate(TimeManager.Instance.ServerTime))
 						{
 							finalData = this.m_datas[i];
 						}
