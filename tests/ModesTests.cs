@@ -260,6 +260,8 @@ public class ModesTests : GameTest
 			case UIResult_Manager.BattleMode.DAILY: DailyDungeonResetsItsEntriesAndStartsItsBattle(); break;
 			case UIResult_Manager.BattleMode.DEFENCE: DefenceWarShowsTheStageAndStartsItsBattle(); break;
 		}
+		// The battle is played once its entry direction has handed it over.
+		Assert.True(Harness.RunUntil(() => DefenceManager.Instance.state == DEFENCE_STATE.BATTLE));
 		BattleManager.Instance.RequestFinish(win);
 		Assert.True(Harness.RunUntil(() => GameObject.Find("btnTown") != null));
 		Assert.Single(Harness.Requests(route));
@@ -288,7 +290,7 @@ public class ModesTests : GameTest
 		Harness.Click("btnPrice");
 		Harness.Click("btnPlay");
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DAILY) && UIManager.Instance.Get<UIBattleDaily_Manager>().IsActivate));
-
+		Assert.True(Harness.RunUntil(() => DefenceManager.Instance.state == DEFENCE_STATE.BATTLE));
 		BattleManager.Instance.RequestFinish(true);
 		Assert.True(Harness.RunUntil(() => GameObject.Find("btnDungeonLobby") != null));
 		Assert.Equal("result_daily", UIResult_Manager.instance.GetComponentInChildren<UI_Result.Result.Result_Base>(true).name);

@@ -111,6 +111,7 @@ public class DirectionManager : JalroRio.SingletonBase<DirectionManager> {
 		{
 			endPos = VVector3.GetVec3(JalroRio.SingletonBase<CameraMove>.Instance.initPosition.x, JalroRio.SingletonBase<CameraMove>.Instance.initPosition.y, -61.2f);
 		}
+		nextPhase = false;
 		LeanTween.move(mainCamera.gameObject, endPos, 0.8f).setEase(LeanTweenType.easeOutCubic).setOnComplete(delegate {
 			nextPhase = true;
 		});
