@@ -208,12 +208,6 @@ public class TouchProcessor : SingletonBase<TouchProcessor> {
 				return;
 
 			mode = TouchProcessor.MODE.PRESS;
-
-			if (isMinigame == true)
-			{
-				var touchPoint = TouchManagerInstance.Instance.ActiveTouches[0];
-				Pressed(touchPoint.Target, ScreenToWorldPosition(touchPoint.Position));
-			}
 			
 			pressElapsedTime	= 0f;
 			pressPosition 		= Touches[0].Position;
@@ -308,9 +302,9 @@ public class TouchProcessor : SingletonBase<TouchProcessor> {
 			if (TouchManagerInstance.Instance.NumberOfTouches > 1 ){
 				break;
 			}
-			if (null != selectTarget && selectTarget == Touches[0].Target)
+			if (Touches[0].Target != null && string.Compare(Touches[0].Target.tag, InstantDragTag) == 0)
 			{
-				selectTarget.SendMessage("OnDragEnd", 	ScreenToWorldPosition(pressPosition), SendMessageOptions.DontRequireReceiver);
+				Touches[0].Target.SendMessage("OnDragEnd", 	ScreenToWorldPosition(pressPosition), SendMessageOptions.DontRequireReceiver);
 			}	
 			mode = TouchProcessor.MODE.NONE;
 
