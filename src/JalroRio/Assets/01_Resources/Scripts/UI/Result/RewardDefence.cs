@@ -39,6 +39,7 @@ namespace UI_Result.Reward
                 GameObject go_firstSlot = NGUITools.AddChild(this.m_objFirstSlotBase.transform.parent.gameObject, this.m_objFirstSlotBase);
                 UIComponent.UIRewardSlot slot = new UIComponent.UIRewardSlot();
                 slot.Init(go_firstSlot);
+                this.m_firstSlot.Add(slot);
                 slot.SetData(defenceBattleData.first_items[i]);
             }
 
