@@ -193,8 +193,6 @@ public class UIGachaShop_UI : UIObjectBase
             {
                 if (m_animSkip.isState == false)
                     m_animSkip.PlayForward();
-                else if (m_animSkip.isState == true)
-                    m_animSkip.PlayReverse();
             }
             else
             {
