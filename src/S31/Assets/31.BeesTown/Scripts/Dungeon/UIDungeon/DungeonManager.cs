@@ -188,7 +188,8 @@ public class DungeonManager : JalroRio.GlobalBase<DungeonManager>
 
     private void OnResponse_DailyStart(JsonData jsonData, int errorCode)
     {
-        m_daily_cnt++;
+        if (GlobalFunction.IsSuccess(jsonData, errorCode, RequestHandler.EERROR_SHOW_TYPE.NONE))
+            m_daily_cnt++;
 
         m_daily_last_info_time = JalroRio.GlobalBase<TimeManager>.Instance.ServerTime;
 
