@@ -86,7 +86,7 @@ public class UnitCreate
                 AddModuleAttack(UnitCreate.ModuleAttack.AvatarAttack, ref sunit, ref unittype);
 
                 Transform mbol = sunit.transform.FindChild("shape/Collider");
-                if (mbol != null && mbol.GetComponent<UnitApproch_ShieldMan>() == null)
+                if (mbol != null && sunit.GetComponent<UnitApproch_ShieldMan>() == null)
                 {
                     sunit.gameObject.AddComponent<UnitApproch_ShieldMan>();
                 }
@@ -429,7 +429,7 @@ public class UnitCreate
                 break;
 
             case ModuleCircle.Sacrifice:
-                AvatarSpawnCircle ascSC = sunit.GetComponent<AvatarSpawnCircle>();
+                AvatarSpawnCircle ascSC = sunit.GetComponentInChildren<AvatarSpawnCircle>();
                 if (ascSC == null)
                 {
                     GameObject nObj = new GameObject("Circle");
@@ -449,7 +449,7 @@ public class UnitCreate
                 break;
 
             case ModuleCircle.Revive:
-                AvatarSpawnCircle ascRV = sunit.GetComponent<AvatarSpawnCircle>();
+                AvatarSpawnCircle ascRV = sunit.GetComponentInChildren<AvatarSpawnCircle>();
                 if (ascRV == null)
                 {
                     GameObject nObj = new GameObject("Circle");
@@ -461,7 +461,7 @@ public class UnitCreate
                     ((Component)ascRV).gameObject.SetActive(true);
                 }
 
-                UnitEventZone_Revive zoneRV = sunit.GetComponent<UnitEventZone_Revive>();
+                UnitEventZone_Revive zoneRV = sunit.GetComponentInChildren<UnitEventZone_Revive>();
                 if (zoneRV == null)
                 {
                     UnitEventZone_Revive uez = ((Component)ascRV).gameObject.AddComponent<UnitEventZone_Revive>();
