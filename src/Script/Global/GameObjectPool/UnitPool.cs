@@ -461,7 +461,7 @@ public class UnitPool : SingletonBase<UnitPool>
             KeyValuePair<string, PrefabPool> data = etor.Current;
             if (data.Value == null || data.Value.spawned == null) continue;
 
-            for (int i = data.Value.spawned.Count - 1; i > 0; i--)
+            for (int i = data.Value.spawned.Count - 1; i > -1; i--)
             {
                 if (data.Value.spawned[i].CompareTag("Minion") && spawnPool != null)
                 {
