@@ -196,7 +196,7 @@ public class BattleModule_DefenceNote : BattleModule_Base,IBattle_Module
 		switch(sType)
 		{
 		case Global.DEFENCEBATTLE_SUMMONTYPE.AVATAR:
-			for (int i = avatariconViewCnt; i < avatarIconPool.Length; i++)
+			for (int i = 0; i < avatarIconPool.Length; i++)
 			{
 				if(!avatarIconPool[i].gameObject.activeInHierarchy)
 				{
@@ -207,7 +207,7 @@ public class BattleModule_DefenceNote : BattleModule_Base,IBattle_Module
 			}
 			break;
 		case Global.DEFENCEBATTLE_SUMMONTYPE.MINION:
-			for (int i = minioniconViewCnt; i < minionIconPool.Length; i++)
+			for (int i = 0; i < minionIconPool.Length; i++)
 			{
 				if(!minionIconPool[i].gameObject.activeInHierarchy)
 				{
@@ -218,7 +218,7 @@ public class BattleModule_DefenceNote : BattleModule_Base,IBattle_Module
 			}
 			break;
 		case Global.DEFENCEBATTLE_SUMMONTYPE.ITEM:
-			for (int i = itemiconViewCnt; i < itemIconPool.Length; i++)
+			for (int i = 0; i < itemIconPool.Length; i++)
 			{
 				if(!itemIconPool[i].gameObject.activeInHierarchy)
 				{
