@@ -99,7 +99,12 @@ namespace UIClan.ClanWar
         {
             if (m_isGetSchedule)
             {
+                bool wasDuring = m_isDuring;
                 UpdateRemainTime();
+                if (wasDuring != m_isDuring)
+                {
+                    Refresh();
+                }
             }
         }
 
