@@ -87,7 +87,6 @@ public class StateEffect : MonoBehaviour
 
     private float _feverTime = 1; //공격 만 피버타임 처리
 
-    private List<GameObject> list = new List<GameObject>();
 
     private void Awake()
     {
@@ -830,7 +829,7 @@ public class StateEffect : MonoBehaviour
             return null;
         }
 
-        list.Clear();
+        List<GameObject> list = new List<GameObject>();
         for (int i = dicEffects[_type].Count, k = 0; k < i; k++)
         {
             GameObject _obj = null;
@@ -854,6 +853,7 @@ public class StateEffect : MonoBehaviour
                     if (_obj != null)
                     {
                         _obj.transform.localPosition = tmp[k].offset;
+                        _obj.transform.localScale = tmp[k].scale;
                         list.Add(_obj);
                     }
                 }
