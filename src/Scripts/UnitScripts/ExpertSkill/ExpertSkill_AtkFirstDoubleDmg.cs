@@ -30,6 +30,7 @@ public class ExpertSkill_AtkFirstDoubleDmg : MonoBehaviour ,IExpertBase {
     public void Init(params object[] args)
     {
         Open();
+        isChange = true;
     }
 
     public void Open()
