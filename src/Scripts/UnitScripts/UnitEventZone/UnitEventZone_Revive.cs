@@ -85,8 +85,16 @@ public class UnitEventZone_Revive : MonoBehaviour {
             if (enemy != null && enemy.phoenixZone != null && !enemy.phoenixZone.Get_Revived())
             {
                 enemy.phoenixZone.Pop();
-                _dieStack.Pop();
+                RemoveFromStack(enemy);
             }
         }
+    }
+
+    private void RemoveFromStack(UnitMode_Die unit)
+    {
+        var items = new List<UnitMode_Die>(_dieStack);
+        items.Remove(unit);
+        items.Reverse();
+        _dieStack = new Stack<UnitMode_Die>(items);
     }
 }
