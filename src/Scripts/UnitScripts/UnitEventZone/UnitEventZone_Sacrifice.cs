@@ -93,9 +93,11 @@ public class UnitEventZone_Sacrifice : MonoBehaviour {
 
             if (enemy != null)
             {
-                enemy.SacrifaiceOnHit = null;
                 if (_eventList != null && _eventList.Contains(enemy))
+                {
+                    enemy.SacrifaiceOnHit = null;
                     _eventList.Remove(enemy);
+                }
             }
         }
     }
