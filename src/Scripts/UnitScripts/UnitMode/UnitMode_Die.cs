@@ -186,6 +186,7 @@ public class UnitMode_Die : UnitMode_Base, IUnitMode_Base {
             }
 
             SingletonBase<UnitManager>.Instance.Despawn(transform);
+            yield break;
         }
         else if (unitType == Global.DEF_UNIT_TYPE.DEF_UNIT_TYPE_MINION) 
         {
