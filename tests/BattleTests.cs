@@ -52,6 +52,7 @@ public class BattleTests : GameTest
 		Assert.Equal(UIResult_Manager.BattleMode.PVE, BattleManager.Instance.battleMode);
 		BattleModule_Timer timer = (BattleModule_Timer)battle.dicMoudle[BattleModule_Type.TIMER];
 		float remain = timer.GetRemainTime;
+		Assert.InRange(remain, 149f, 150f);
 		RunFrames(60);
 		Assert.True(timer.GetRemainTime < remain);
 	}
@@ -89,13 +90,13 @@ public class BattleTests : GameTest
 		RunFrames(120);
 	}
 
-	// A PVE battle lasts 180 s (the timer module's Reset sets it): nobody attacks, the time runs out, the stage is lost with one star.
+	// A stage battle lasts its stage's play_time (150 s): nobody attacks, the time runs out, the stage is lost with one star.
 	[Fact]
 	public void TimeOutLosesTheStageWithOneStar()
 	{
 		StartStageBattle(1);
 
-		RunFrames(180 * 30);
+		RunFrames(150 * 30);
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_RESULT)));
 
 		GameServer.Request finish = Harness.Requests("/stage/finish/failure").Single();

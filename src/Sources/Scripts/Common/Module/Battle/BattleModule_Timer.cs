@@ -79,6 +79,7 @@ public class BattleModule_Timer : BattleModule_Base, IBattle_Module
 		IsEnd = false;
 
 		Battletype = btype;
+		Reset();
 
 		#region static Battletype
 		if (GlobalBase<GameMain>.Instance.PreviousScene == GameMain.SCENE.RECON)
@@ -99,7 +100,7 @@ public class BattleModule_Timer : BattleModule_Base, IBattle_Module
 		}
 		else
 		{
-			Reset();
+			flowTime = 0;
 		}
 		
 		#endregion
