@@ -378,7 +378,7 @@ public class UIBattleClan_Manager : UIBase, IBattleController
 		}
 		else if ((PlayingState & PlayingStateList.PLAYING) != 0)
 		{
-			if (((PlayingState & PlayingStateList.GAME_OVER_WIN) == 0) || ((PlayingState & PlayingStateList.GAME_OVER_LOSE) == 0))
+			if (((PlayingState & PlayingStateList.GAME_OVER_WIN) == 0) && ((PlayingState & PlayingStateList.GAME_OVER_LOSE) == 0))
 			{
 				if (!(object.ReferenceEquals(queueEndCheck, null) == true) && queueEndCheck.Count > 0)
 				{
