@@ -282,6 +282,14 @@ public class UIHUD : UIBase
 		}
 		
 		this.dictBarrack.Clear();
+
+		foreach (var gaugeIter in this.dictGauge)
+		{
+			if (gaugeIter.Value != null)
+				Destroy(gaugeIter.Value.gameObject);
+		}
+
+		this.dictGauge.Clear();
 	}
 
 	// 자원획득진영 전진배치중
