@@ -955,7 +955,7 @@ public class CommanderManager : MonoBehaviour
 
                     if (minDistance == null)
                     {
-                        minDistance = Vector3.SqrMagnitude(vec_1 - kvE.Value[i].GetPosition());
+                        minDistance = float.MaxValue;
                     }
 
                     float distance = Vector3.SqrMagnitude(vec_1 - kvE.Value[i].GetPosition());
@@ -1043,7 +1043,7 @@ public class CommanderManager : MonoBehaviour
 
                     if (minDistance == null)
                     {
-                        minDistance = Vector3.SqrMagnitude(vec_1 - _infos[i].GetPosition());
+                        minDistance = float.MaxValue;
                     }
 
                     float distance = Vector3.SqrMagnitude(vec_1 - _infos[i].GetPosition());
