@@ -169,7 +169,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
                 if (search2_idx == target.Get_Idx())
                 {
                     getSampleUnit.IsBonusDmg = true;
-                    getSampleUnit.BonusPercent += (float)search2_bonuspercent * 0.0001f;
+                    getSampleUnit.BonusPercent = (float)search2_bonuspercent * 0.0001f;
                 }
                 else
                 {
@@ -357,7 +357,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
             return false;
         }
         Vector3 vector = targetBuilding.position - tr.position;
-        if (vector.sqrMagnitude > getSampleUnit.GetAttribute.Range && ObjectSurroundPositions != null)
+        if (vector.sqrMagnitude > getSampleUnit.GetAttribute.Range * getSampleUnit.GetAttribute.Range && ObjectSurroundPositions != null)
         {
             Vector3 v;
             if (ObjectSurroundPositions.Approach_Out(tr, getSampleUnit.GetAttribute.Range, out v))
@@ -804,7 +804,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
                     }
                     if (!num.HasValue)
                     {
-                        num = (vector - item2.Value[i].GetPosition()).sqrMagnitude;
+                        num = 3.40282347E+38f;
                     }
                     float num2 = (vector - item2.Value[i].GetPosition()).sqrMagnitude;
                     if (num.HasValue && num.GetValueOrDefault() > num2 && item2.Value[i].attakerCount < 20 && item2.Value[i].Get_TargetHP() > 0)
