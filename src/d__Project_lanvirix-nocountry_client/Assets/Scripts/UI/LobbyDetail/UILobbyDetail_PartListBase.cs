@@ -354,7 +354,7 @@ namespace LobbyDetail {
                 ObjectBuilding objBuilding = SingletonBase<ObjectManager>.Instance.GetObjectBuilding(lobbyDetail.GetUsersBLDGIndex());
                 _beforeData = (int)((int)objBuilding.Attr.ATT.NowValue / (currentLevelData.attack_speed * (float)objBuilding.Attr.ATT_SPEED.NowReverseValue)) - _intCurDps;
             }
-            dataLst.Add(new StatSlotData((int)ETEXTID.DPS, _intCurDps, _beforeData, _diffData, maxLevelData.damage, "Frame_EXPbar"));
+            dataLst.Add(new StatSlotData((int)ETEXTID.DPS, _intCurDps, _beforeData, _diffData, (int)(maxLevelData.damage / maxLevelData.attack_speed), "Frame_EXPbar"));
         }
 
         private void AddData_ResourceOutputBarrack(List<StatSlotData> dataLst, TableBuildingLevel.Data currentLevelData, TableBuildingLevel.Data nextLevelData, TableBuildingLevel.Data maxLevelData) {
