@@ -161,9 +161,9 @@ public class SkillPopup : JalroRio.UIObjectBase
                     break;
                 }
             }
-
-            sp = JalroRio.GlobalBase<UserDataManager>.Instance.users_avatars[dataUnitSkill.unit_idx].Skill_Point;
         }
+        if (JalroRio.GlobalBase<UserDataManager>.Instance.users_avatars.ContainsKey(dataUnitSkill.unit_idx) == true)
+            sp = JalroRio.GlobalBase<UserDataManager>.Instance.users_avatars[dataUnitSkill.unit_idx].Skill_Point;
 
         lblSkillName.text = string.Format("{0} {1}", JalroRio.UITool.GetLevelString(level, 1), dataUnitSkill.name);
         lblDesc.text = GlobalFunction.GetSkillDesc(skillIDX, level);
