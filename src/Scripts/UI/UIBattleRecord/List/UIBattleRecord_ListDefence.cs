@@ -7,7 +7,7 @@ namespace UIBattleRecord.List
 	{
         public override void Reset()
         {
-            SetData(new System.Collections.Generic.List<UIBattleSlot_Module.RECORD_MODULE>(Model.recordDefences));
+            SetData(new System.Collections.Generic.List<UIBattleSlot_Module.RECORD_MODULE>(System.Linq.Enumerable.Where(Model.recordDefences, record => record != null)));
 
             base.Reset();
         }
