@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16-20 of JOBS.md (army, avatars, gacha, shop and billing) on the answers in tests/data/army.
+// Army, avatars, gacha, shop and billing on the answers in tests/data/army.
 public class ArmyTests : GameTest
 {
 	static UIShop_Manager OpenShop()

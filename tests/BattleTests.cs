@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 28 of JOBS.md (a PVE battle started as the stage recon starts it) and the rules the battle rests on:
+// A PVE battle started as the stage recon starts it, and the rules the battle rests on:
 // buff (skill condition) maths, the target search, the unit's mode changes.
 public class BattleTests : GameTest
 {

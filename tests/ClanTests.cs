@@ -4,7 +4,7 @@ using UIClan;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12-15 of JOBS.md (clan): lobby, create, info, search and join; members; donation, lab, shop; clan war.
+// Clan: lobby, create, info, search and join; members; donation, lab, shop; clan war.
 // A prefab's button calls its page's public handler: the tests send that handler (SendMessage) as the button would.
 public class ClanTests : GameTest
 {
@@ -80,7 +80,7 @@ public class ClanTests : GameTest
 		Assert.Equal("Tester", Label(info, "Anim/Content/ClanInfo/lblMasterName").text);
 	}
 
-	// Job 12: the lobby's search button opens the search page on the clan ranking; recommend and a name search fill the
+	// The lobby's search button opens the search page on the clan ranking; recommend and a name search fill the
 	// other list; a found clan chosen shows its details, and its join button sends /clan/join; the answer is a waiting
 	// request (status 0) and the page goes back to the main lobby, which shows the request as waiting.
 	[Fact]
@@ -164,7 +164,7 @@ public class ClanTests : GameTest
 		Assert.Equal(new[] { "We hunt", "10", "Y" }, new[] { "introduce", "condition", "auto_join_yn" }.Select(k => edit.Params[k].ToString()));
 	}
 
-	// Job 14: the lobby's shop button opens the clan shop; its slots are made from Grid/Slot; buying slot 0 (the handler
+	// The lobby's shop button opens the clan shop; its slots are made from Grid/Slot; buying slot 0 (the handler
 	// the confirm popup calls) sends /clan/shop/buy, spends the member's clan points and marks the slot bought.
 	[Fact]
 	public void ClanShopShowsItsSlotAndBuysIt()
@@ -190,7 +190,7 @@ public class ClanTests : GameTest
 		Assert.False(slot.FindChild("BuyNo").gameObject.activeSelf);
 	}
 
-	// Job 14: the lobby's board button opens the board on /clan/bbs/select's posts; a comment written and submitted
+	// The lobby's board button opens the board on /clan/bbs/select's posts; a comment written and submitted
 	// sends /clan/bbs/write and the list shows the answer's posts, the new one first.
 	[Fact]
 	public void BoardShowsItsPostsAndWritesOne()
@@ -211,7 +211,7 @@ public class ClanTests : GameTest
 		Assert.Equal("Hello", Label(list, "Slot_1/Info/lblComment").text);
 	}
 
-	// Job 14: a buff slot of the lobby opens the buff page: the attack buff that the login reports runs (its member shows),
+	// A buff slot of the lobby opens the buff page: the attack buff that the login reports runs (its member shows),
 	// the attack-speed slot's exercise button sends /clan/buff/enable and the answer's buff turns that slot on.
 	[Fact]
 	public void BuffPageShowsTheRunningBuffAndEnablesAnother()
@@ -235,7 +235,7 @@ public class ClanTests : GameTest
 		Assert.Equal(50, UserDataManager.Instance.users.Ruby);
 	}
 
-	// Job 14: donation then lab. The donation page lists clan__donation's gold row; its slot and the price popup's button send
+	// Donation then lab. The donation page lists clan__donation's gold row; its slot and the price popup's button send
 	// /clan/donation/resource and the count left shows 2. The lab lists the researches at /clan/lab's levels; gold bonus chosen,
 	// its upgrade (clan__lab's cap price) sends /clan/lab/upgrade and the detail shows the answer's new level.
 	[Fact]
@@ -277,7 +277,7 @@ public class ClanTests : GameTest
 		Assert.Equal(UITool.GetLevelString(2), Label(list, "Slot_0/UnLock/lblResearchLevel").text);
 	}
 
-	// Job 15: the lobby's clan-war button opens the war page; /clan/war/lobby answers a war appointed for later,
+	// The lobby's clan-war button opens the war page; /clan/war/lobby answers a war appointed for later,
 	// so the state shows the schedule (not the empty state), the appointed part and both clans' scores.
 	[Fact]
 	public void ClanWarLobbyShowsTheAppointedWar()
@@ -299,7 +299,7 @@ public class ClanTests : GameTest
 		Assert.Equal("1,234", Label(state, "GetSchedule/Common/TeamInfo02/lblPoint").text);
 	}
 
-	// Job 15: the war page's users button opens its pop-up, listing /clan/war/enter_user's members with the count of the
+	// The war page's users button opens its pop-up, listing /clan/war/enter_user's members with the count of the
 	// clan's places; its records button opens the records pop-up, listing /clan/war/record's wars.
 	[Fact]
 	public void ClanWarUsersAndRecordsShowTheirLists()
@@ -324,7 +324,7 @@ public class ClanTests : GameTest
 		Assert.Equal("Owls Lv4: 1200 to 900", Label(list, "Slot_0/Info/lblDesc").text);
 	}
 
-	// Job 15: the master's declaration button opens the declaration page; after its search animation it sends
+	// The master's declaration button opens the declaration page; after its search animation it sends
 	// /clan/war/target_match and shows the matched clan with the confirm button.
 	[Fact]
 	public void ClanWarDeclarationMatchesATarget()

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Jobs 31 and 32 of JOBS.md: the splash scenes, and the map and defence-battle editors (dev scenes), each started
+// The splash scenes, and the map and defence-battle editors (dev scenes), each started
 // from its scene in host/settings.json as the host starts it.
 public class EditorSplashTests : GameTest
 {

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 7, 8, 9, 10, 11, 21, 23 and 30 of JOBS.md: attendance, mailbox, friends and visiting, mini-games, chat, quests, options, ads.
+// Attendance, mailbox, friends and visiting, mini-games, chat, quests, options, ads.
 public class EventsTests : GameTest
 {
 	static UILobby Lobby

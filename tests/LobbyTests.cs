@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4-6 of JOBS.md (lobby and town, construction and buildings, barracks) on the answers in tests/data/lobby:
+// Lobby and town, construction and buildings, barracks on the answers in tests/data/lobby:
 // a town hall (1), a gold mine (2) that the login reports upgraded, an empty barrack (3) and a goblin minion (101).
 public class LobbyTests : GameTest
 {

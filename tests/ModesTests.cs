@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 24 to 27 and 29 of JOBS.md on the answers in tests/data/modes: the PvE world map, act, recon, sweep and act reward;
+// The battle modes on the answers in tests/data/modes: the PvE world map, act, recon, sweep and act reward;
 // PvP search, records, revenge and replay request; the daily dungeon's entries, reset and start; the defence war; each
 // mode's battle result and its next-action buttons.
 public class ModesTests : GameTest
@@ -119,7 +119,7 @@ public class ModesTests : GameTest
 		Assert.True(Harness.RunUntil(() => (play = GameObject.Find("btnPlay")) != null));
 		Assert.Equal(0, DungeonManager.Instance.GetDaily_EntryCount());
 
-		// Job 26: the user's Seven Gate (level 1) opens the dungeon; play sends its difficulty and reaches the daily battle.
+		// The user's Seven Gate (level 1) opens the dungeon; play sends its difficulty and reaches the daily battle.
 		Assert.True(play.GetComponent<UIButton>().isEnabled);
 		Harness.Click(play);
 		Assert.True(Harness.RunUntil(() => Harness.InScene(GameMain.SCENE.BATTLE_DAILY) && UIManager.Instance.Get<UIBattleDaily_Manager>().IsActivate));
@@ -128,7 +128,7 @@ public class ModesTests : GameTest
 		Assert.Equal(UIResult_Manager.BattleMode.DAILY, BattleManager.Instance.battleMode);
 	}
 
-	// Job 25: the lobby's PvP button loads the league (/pvp/league/info) into the world map's PvP lobby; its search pays
+	// The lobby's PvP button loads the league (/pvp/league/info) into the world map's PvP lobby; its search pays
 	// the league's gold (/pvp/target/search) and the search screen shows the target found.
 	[Fact]
 	public void PvpLobbySearchesATargetAndTheSearchScreenShowsIt()
@@ -147,7 +147,7 @@ public class ModesTests : GameTest
 		Assert.Equal("77", UserDataManager.Instance.target.Target_IDX.ToString());
 	}
 
-	// Job 27: the lobby's defence-war button opens DEFENCE_LOBBY with the user's stage (defence_idx 1) selected; the list's
+	// The lobby's defence-war button opens DEFENCE_LOBBY with the user's stage (defence_idx 1) selected; the list's
 	// next/prev buttons show each stage's data (its wing price), and the battle button sends /defence/start for stage 1.
 	// (On open the stage data is filled before the list's PostOpen selects the stage, so its price shows after a move: the
 	// viewer opens the list then the data panel in one PrevOpen, and UIObjectBase.Open runs PostOpen a frame later, which
@@ -189,7 +189,7 @@ public class ModesTests : GameTest
 		return records;
 	}
 
-	// Job 25: the records' attack tab lists the user's attack; its replay button asks /pvp/replay for the record and plays it
+	// The records' attack tab lists the user's attack; its replay button asks /pvp/replay for the record and plays it
 	// (the record: the attacker's avatar with its skills and five minion slots, as the battle start writes it).
 	[Fact]
 	public void ARecordReplayPlaysItsRecord()
@@ -213,7 +213,7 @@ public class ModesTests : GameTest
 		Assert.False(records.isProcessing);
 	}
 
-	// Job 25: the lobby's record button opens the records (/pvp/log/attack, then /pvp/log/defence); the defence tab lists the
+	// The lobby's record button opens the records (/pvp/log/attack, then /pvp/log/defence); the defence tab lists the
 	// raid of its route; its revenge button searches the raider (/pvp/target/search.revenge) into the revenge recon, whose
 	// attack starts the revenge battle (/pvp/start) and reaches the battle scene.
 	[Fact]
@@ -238,7 +238,7 @@ public class ModesTests : GameTest
 		Assert.Equal(UIResult_Manager.BattleMode.REVENGE, BattleManager.Instance.battleMode);
 	}
 
-	// Job 29: each mode's battle, reached as its test above reaches it, reports its end (BattleManager.RequestFinish) on the
+	// Each mode's battle, reached as its test above reaches it, reports its end (BattleManager.RequestFinish) on the
 	// mode's finish route; the result screen opens for that mode, shows the gold its answer gives (the PvP plunder, nothing
 	// on a loss, the defence repeat reward; the daily reward item in the treasure box that replaces the panels) and its
 	// menu shows that mode's next-action buttons.
@@ -277,7 +277,7 @@ public class ModesTests : GameTest
 		Assert.Equal(gold, reward.GetComponent<UILabel>().text);
 	}
 
-	// Job 29: the result screen is loaded for the battle it follows and goes when it closes: after a PvP result and the way
+	// The result screen is loaded for the battle it follows and goes when it closes: after a PvP result and the way
 	// back to town, the daily battle's result is made anew with the daily panels and menu.
 	[Fact]
 	public void DailyResultAfterAPvpResultShowsItsOwnPanels()

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1-3 of JOBS.md (start, login, first avatar) and the rules they rest on: tables, requests, error codes.
+// Start, login, first avatar and the rules they rest on: tables, requests, error codes.
 public class StartTests : GameTest
 {
 	[Fact]

@@ -4,7 +4,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 22, 31 and 32 of JOBS.md: tutorial and guides, the map and defence-battle editors, the splash.
+// Tutorial and guides, the map and defence-battle editors, the splash.
 public class TutorialTests : GameTest
 {
 	// A new guest whose login says tutorial step 1: the player's steps of host/settings.json, ending in the tutorial.
