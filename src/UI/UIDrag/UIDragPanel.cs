@@ -88,8 +88,8 @@ public class UIDragPanel : MonoBehaviour
 		Vector2 vector2 = posA + sizeA / 2f;
 		Vector2 vector3 = posB - sizeB / 2f;
 		Vector2 vector4 = posB + sizeB / 2f;
-		float num = 3.40282347E+38f;
-		float num2 = -3.40282347E+38f;
+		float num = float.MaxValue;
+		float num2 = -float.MaxValue;
 		if (vector.x < vector3.x && vector3.x < vector2.x)
 		{
 			num = vector3.x;
@@ -106,19 +106,19 @@ public class UIDragPanel : MonoBehaviour
 		{
 			num2 = vector2.x;
 		}
-		if (num != 3.40282347E+38f || num2 != -3.40282347E+38f)
+		if (num != float.MaxValue || num2 != -float.MaxValue)
 		{
-			if (num == 3.40282347E+38f)
+			if (num == float.MaxValue)
 			{
 				num = Mathf.Min(vector.x, vector3.x);
 			}
-			if (num2 == -3.40282347E+38f)
+			if (num2 == -float.MaxValue)
 			{
 				num2 = Mathf.Max(vector2.x, vector4.x);
 			}
 		}
-		float num3 = 3.40282347E+38f;
-		float num4 = -3.40282347E+38f;
+		float num3 = float.MaxValue;
+		float num4 = -float.MaxValue;
 		if (vector.y < vector3.y && vector3.y < vector2.y)
 		{
 			num3 = vector3.y;
@@ -135,18 +135,18 @@ public class UIDragPanel : MonoBehaviour
 		{
 			num4 = vector2.y;
 		}
-		if (num3 != 3.40282347E+38f || num4 != -3.40282347E+38f)
+		if (num3 != float.MaxValue || num4 != -float.MaxValue)
 		{
-			if (num3 == 3.40282347E+38f)
+			if (num3 == float.MaxValue)
 			{
 				num3 = Mathf.Min(vector.y, vector3.y);
 			}
-			if (num4 == -3.40282347E+38f)
+			if (num4 == -float.MaxValue)
 			{
 				num4 = Mathf.Max(vector2.y, vector4.y);
 			}
 		}
-		if (num != 3.40282347E+38f && num2 != -3.40282347E+38f && num3 != 3.40282347E+38f && num4 != -3.40282347E+38f)
+		if (num != float.MaxValue && num2 != -float.MaxValue && num3 != float.MaxValue && num4 != -float.MaxValue)
 		{
 			return (num2 - num) * (num4 - num3);
 		}

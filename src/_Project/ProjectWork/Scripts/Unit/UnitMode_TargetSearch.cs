@@ -375,7 +375,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_AirUnit(Vector3 pos, ref Dictionary<string, PlayerGroup> currentGroup)
     {
         Vector3 vector = VVector3.GetVec3(pos.x, 0f, pos.z);
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findAirUnit == null)
         {
             findAirUnit = new List<IUnitTargetInfomation>();
@@ -439,7 +439,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
             return null;
         }
         Vector3 vector = VVector3.GetVec3(pos.x, 0f, pos.z);
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findAirUnit == null)
         {
             findAirUnit = new List<IUnitTargetInfomation>();
@@ -490,7 +490,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_Unit(Vector3 pos, ref Dictionary<string, PlayerGroup> currentGroup)
     {
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findtUnit == null)
         {
             findtUnit = new List<IUnitTargetInfomation>();
@@ -554,7 +554,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
             return null;
         }
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findtUnit == null)
         {
             findtUnit = new List<IUnitTargetInfomation>();
@@ -608,7 +608,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_NearEMTarget(Vector3 pos, ref Dictionary<string, PlayerGroup> currentGroup)
     {
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -689,7 +689,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
             return null;
         }
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -804,7 +804,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
                     }
                     if (!num.HasValue)
                     {
-                        num = 3.40282347E+38f;
+                        num = float.MaxValue;
                     }
                     float num2 = (vector - item2.Value[i].GetPosition()).sqrMagnitude;
                     if (num.HasValue && num.GetValueOrDefault() > num2 && item2.Value[i].attakerCount < 20 && item2.Value[i].Get_TargetHP() > 0)
@@ -854,7 +854,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
             return null;
         }
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -1021,7 +1021,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_BuildingTarget(Vector3 pos, ref Dictionary<string, PlayerGroup> currentGroup, Global.SearchType _stype)
     {
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -1086,7 +1086,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_BuildingTarget(Vector3 pos, ref PlayerGroup currentGroup, Global.SearchType _stype)
     {
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -1155,7 +1155,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_BattleEMTarget(Vector3 pos, ref Dictionary<string, PlayerGroup> currentGroup)
     {
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -1237,7 +1237,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_BattleEMTarget(Vector3 pos, ref PlayerGroup currentGroup)
     {
         Vector3 vector = pos;
-        float num = 3.40282347E+38f;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
