@@ -119,6 +119,15 @@ public class ModesTests : GameTest
 		Assert.True(Harness.RunUntil(() => (play = GameObject.Find("btnPlay")) != null));
 		Assert.Equal(0, DungeonManager.Instance.GetDaily_EntryCount());
 
+		// Back with the deck's avatar pop-up open closes the pop-up only: the dungeon stays open.
+		UIDungeon_DailyManager daily = UIManager.Instance.Get<UIDungeon_DailyManager>();
+		daily.GetComponentInChildren<UIDeck>(true).OnClick_Avatar();
+		Assert.True(Harness.RunUntil(() => UIManager.Instance.Get<UIArmy_Avatar>().IsActivate));
+		daily.OnClickBack();
+		Assert.True(Harness.RunUntil(() => !UIManager.Instance.Get<UIArmy_Avatar>().IsActivate));
+		Harness.RunFrames(30);
+		Assert.True(daily.IsActivate);
+
 		// The user's Seven Gate (level 1) opens the dungeon; play sends its difficulty and reaches the daily battle.
 		Assert.True(play.GetComponent<UIButton>().isEnabled);
 		Harness.Click(play);
