@@ -86,8 +86,12 @@ public class BattleTests : GameTest
 		Assert.Equal("3", finish.Params["star"]);
 		Assert.True(UIManager.Instance.Get<UIResult_Manager>().IsActivate);
 		Assert.Equal(2, UserDataManager.Instance.users.Stage_IDX);
-		// the mana the townhall gave still flies to the gauge: the battle stays under its result popup and takes it as over
+		// the mana the townhall gave still flies to the gauge: the battle stays under its result popup and takes it as over,
+		// its timer stopped
+		BattleModule_Timer timer = (BattleModule_Timer)battle.dicMoudle[BattleModule_Type.TIMER];
+		float remain = timer.GetRemainTime;
 		RunFrames(120);
+		Assert.Equal(remain, timer.GetRemainTime);
 	}
 
 	// A stage battle lasts its stage's play_time (150 s): nobody attacks, the time runs out, the stage is lost with one star.
