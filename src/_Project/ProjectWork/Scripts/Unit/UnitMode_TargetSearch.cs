@@ -773,7 +773,7 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
     public IUnitTargetInfomation Find_NearTarget(Vector3 pos, ref Dictionary<string, PlayerGroup> currentGroup)
     {
         Vector3 vector = pos;
-        float? num = null;
+        float num = float.MaxValue;
         if (findBuild == null)
         {
             findBuild = new List<IUnitTargetInfomation>();
@@ -802,17 +802,13 @@ public class UnitMode_TargetSearch : UnitMode_Base, IUnitMode_Base, ISearch_Base
                     {
                         continue;
                     }
-                    if (!num.HasValue)
-                    {
-                        num = float.MaxValue;
-                    }
                     float num2 = (vector - item2.Value[i].GetPosition()).sqrMagnitude;
-                    if (num.HasValue && num.GetValueOrDefault() > num2 && item2.Value[i].attakerCount < 20 && item2.Value[i].Get_TargetHP() > 0)
+                    if (num > num2 && item2.Value[i].attakerCount < 20 && item2.Value[i].Get_TargetHP() > 0)
                     {
                         num = num2;
                         iUnitTargetInfomation = item2.Value[i];
                     }
-                    else if (num.HasValue && num.GetValueOrDefault() > num2 && item2.Value[i].Get_Category() == 0)
+                    else if (num > num2 && item2.Value[i].Get_Category() == 0)
                     {
                         num = num2;
                         iUnitTargetInfomation = item2.Value[i];

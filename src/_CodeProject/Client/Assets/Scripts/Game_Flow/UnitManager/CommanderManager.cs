@@ -920,7 +920,7 @@ public class CommanderManager : MonoBehaviour
     {
         Vector3 vec_1 = trUnit.position;
 
-        float? minDistance = null;
+        float minDistance = float.MaxValue;
 
         if (findBuild == null)
         {
@@ -952,11 +952,6 @@ public class CommanderManager : MonoBehaviour
                 {
                     if (kvE.Value[i] == null) { continue; }
                     if (kvE.Value[i].Get_TargetHP() <= 0 || !kvE.Value[i].IsTargetable()) { continue; }
-
-                    if (minDistance == null)
-                    {
-                        minDistance = float.MaxValue;
-                    }
 
                     float distance = Vector3.SqrMagnitude(vec_1 - kvE.Value[i].GetPosition());
                     if (minDistance > distance && kvE.Value[i].attakerCount < 20 && kvE.Value[i].Get_TargetHP() > 0)
@@ -1015,7 +1010,7 @@ public class CommanderManager : MonoBehaviour
 
         Vector3 vec_1 = trUnit.position;
 
-        float? minDistance = null;
+        float minDistance = float.MaxValue;
 
         if (findBuild == null)
         {
@@ -1040,11 +1035,6 @@ public class CommanderManager : MonoBehaviour
                 {
                     if (_infos[i] == null) { continue; }
                     if (_infos[i].Get_TargetHP() <= 0 || !_infos[i].IsTargetable()) { continue; }
-
-                    if (minDistance == null)
-                    {
-                        minDistance = float.MaxValue;
-                    }
 
                     float distance = Vector3.SqrMagnitude(vec_1 - _infos[i].GetPosition());
                     if (minDistance > distance && _infos[i].attakerCount < 20 && _infos[i].Get_TargetHP() > 0)
