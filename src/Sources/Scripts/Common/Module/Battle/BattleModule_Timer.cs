@@ -98,10 +98,6 @@ public class BattleModule_Timer : BattleModule_Base, IBattle_Module
 			float time = SingletonBase<TableManager>.Instance.Get<TableDefenceBattle>().GetData(UIBattleDefence_Manager.instance.tableIndex).playTime;
 			SetRemainTime(time);
 		}
-		else
-		{
-			flowTime = 0;
-		}
 		
 		#endregion
 		
