@@ -259,7 +259,8 @@ public class UnitMode_SkySearch : UnitMode_Base
             }
         }
         //접근하지 않았다 라고 판단 !
-        if ((targetBuilding.position - tr.position).sqrMagnitude > ((info as ObjectBase).CellSizeX * 0.5f + getSampleUnit.GetAttribute.Range) * ((info as ObjectBase).CellSizeX * 0.5f + getSampleUnit.GetAttribute.Range))
+        float reach = (info as ObjectBase).CellSizeX * 0.5f + getSampleUnit.GetAttribute.Range;
+        if ((targetBuilding.position - tr.position).sqrMagnitude > reach * reach)
         {
             if (approch != null)
             {
