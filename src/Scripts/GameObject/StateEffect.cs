@@ -87,7 +87,6 @@ public class StateEffect : MonoBehaviour
 
     private float _feverTime = 1; //공격 만 피버타임 처리
 
-
     private void Awake()
     {
         tr = transform;
