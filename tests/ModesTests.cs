@@ -284,6 +284,12 @@ public class ModesTests : GameTest
 			: UIResult_Manager.instance.GetComponentInChildren<UI_Result.Reward.Reward_Base>().transform.FindChild("infomation/reward/gold/lblValue");
 		Assert.True(reward.gameObject.activeInHierarchy);
 		Assert.Equal(gold, reward.GetComponent<UILabel>().text);
+		if (mode == UIResult_Manager.BattleMode.PVP)
+		{
+			// the avatar's honor point attribute of the answer is shown on the honor slot, not on the rank point's
+			Assert.Equal("+5", result.transform.FindChild("infomation/reward/honor/lblAttrBonus").GetComponent<UILabel>().text);
+			Assert.False(result.transform.FindChild("infomation/reward/rankpoint/lblAttrBonus").gameObject.activeSelf);
+		}
 	}
 
 	// The result screen is loaded for the battle it follows and goes when it closes: after a PvP result and the way

@@ -207,8 +207,8 @@ public class UIResult_Model : MonoBehaviour
                 int rewardLimeAdditionPVP = (int)args[11];
                 UIBattleSlot_Module.attributeGroup defeat_Condition = (UIBattleSlot_Module.attributeGroup)args[12];
 
-                bAttributeOk_Honor = GlobalFunction.GetAvatarAttributeValue(manager.battleMode, Global.EDEF_ITEM_TYPE.RANK_POINT, defeat_Condition, ref HonorValue);
-                bAttributeOk_Rank = GlobalFunction.GetAvatarAttributeValue(manager.battleMode, Global.EDEF_ITEM_TYPE.HONOR_POINT, defeat_Condition, ref RankValue);
+                bAttributeOk_Honor = GlobalFunction.GetAvatarAttributeValue(manager.battleMode, Global.EDEF_ITEM_TYPE.HONOR_POINT, defeat_Condition, ref HonorValue);
+                bAttributeOk_Rank = GlobalFunction.GetAvatarAttributeValue(manager.battleMode, Global.EDEF_ITEM_TYPE.RANK_POINT, defeat_Condition, ref RankValue);
 
                 bAttributeOk_Gold = GlobalFunction.GetAvatarAttributeValue(manager.battleMode, Global.EDEF_ITEM_TYPE.GOLD, defeat_Condition, ref GoldValue);
                 bAttributeOk_Lime = GlobalFunction.GetAvatarAttributeValue(manager.battleMode, Global.EDEF_ITEM_TYPE.LIME, defeat_Condition, ref LimeValue);
