@@ -164,11 +164,11 @@ public class UnitMode_TownRoam : AIPath_Clone, IUnitMode_Base
         if(Opening != null)
         {
             yield return YieldInsturctionCache.WaitForSeconds(Opening.length);
-            unitState = Global.Unit_Animation_State.IDLE;
-            touchAction = false;
-            StartCoroutine("Roaming");
-            yield return null;
         }
+        unitState = Global.Unit_Animation_State.IDLE;
+        touchAction = false;
+        StartCoroutine("Roaming");
+        yield return null;
 
     }
 
