@@ -26,10 +26,10 @@ public class MinionAI : UnitAI
 		if (this.animator == null)
 		{
 			this.animator = base.GetComponentInChildren<tk2dSpriteAnimator>();
-			if (this.animator != null)
-			{
-				this.animator.AnimationEventTriggered +=  new Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int>(this.AnimationEventHandler);
-			}
+		}
+		if (this.animator != null)
+		{
+			this.animator.AnimationEventTriggered +=  new Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip, int>(this.AnimationEventHandler);
 		}
 	}
 	public override void OnDisable()
