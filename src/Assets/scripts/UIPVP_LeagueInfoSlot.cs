@@ -47,7 +47,7 @@ public class UIPVP_LeagueInfoSlot : UIListSlotBase<TablePVPLeague.Data>
         m_lblLeagueName.text = Data.name;
         m_lblRankPoint.SetData_Count(Data.rank_point_min);
         m_lblLeagueBonusGold.text = Data.gold.ToString("#,0");
-        m_lblLeagueBonusLime.text = Data.gold.ToString("#,0");
+        m_lblLeagueBonusLime.text = Data.lime.ToString("#,0");
 
 
         for (int i = 0; i < m_seasonRewardSlots.Count; i++)
