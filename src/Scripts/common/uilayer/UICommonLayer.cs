@@ -170,7 +170,7 @@ public class UICommonLayer : JalroRio.UIObjectBase
 				}
 				else
 				{
-					m_animBack.PlayForwardFirstFrame();
+					m_animBack.PlayForwardLastFrame();
 				}
 			}
 			else
@@ -184,7 +184,7 @@ public class UICommonLayer : JalroRio.UIObjectBase
 				}
 				else
 				{
-					m_animBack.PlayForwardLastFrame();
+					m_animBack.PlayForwardFirstFrame();
 				}
 			}
 		}
