@@ -105,8 +105,6 @@ public class UnitMode_SkySearch : UnitMode_Base
     {
         for (int i = 0 ; i < searchList.Length ; i++)
         {
-          
-            recordtarget = StepbyStepSearch(searchList[i]);
             if (recordtarget != null && recordtarget.trs.name.Contains("bd_"))
             {
                 Check_Approch(recordtarget, recordtarget.trs);
@@ -157,6 +155,7 @@ public class UnitMode_SkySearch : UnitMode_Base
         if (recordtarget != null)
         {
             RecordSearchTarget(recordtarget);
+            return null;
         }
         IUnitTargetInfomation target = null;
 
